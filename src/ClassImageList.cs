@@ -1,0 +1,46 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace CyberDeck
+{
+    /// <summary>
+    /// Treats one texture as a grid of equal frames, numbered row by row from the top left.
+    /// </summary>
+    public class ClassImageList
+    {
+        Texture2D Image;
+        int ImageX;
+        int ImageY;
+        int ImageWidth;
+        int ImageHeight;
+
+        public ClassImageList(Texture2D Texture, int ImagesAcross, int ImagesDown)
+        {
+            Image = Texture;
+            ImageX = ImagesAcross;
+            ImageY = ImagesDown;
+
+            // Integer division, so any leftover pixels on the right or bottom edge of the texture
+            // are never drawn.
+            ImageWidth = Texture.Width / ImageX;
+            ImageHeight = Texture.Height / ImageY;
+        }
+
+        public void DrawImage(SpriteBatch spriteBatch, int ImageNum, Vector2 Pos)
+        {
+            // With 4 frames across, frame 6 is column 2, row 1.
+            int x = ImageNum % ImageX;
+            int y = ImageNum / ImageX;
+
+            x *= ImageWidth;
+            y *= ImageHeight;
+
+            Rectangle PictureBounds = new Rectangle(x, y, ImageWidth, ImageHeight);
+            spriteBatch.Draw(Image, Pos, PictureBounds, Color.White);
+        }
+    }
+}
