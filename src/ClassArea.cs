@@ -101,12 +101,12 @@ namespace CyberDeck
             {
                 // Only area 0 holds the main SPU, and it also becomes the system CPU; every other
                 // area gets a secondary SPU.
-                AreaSPU = new ClassNode(this, ClassNode.NODE_TYPES.NT_SPU, NodeNumber++);
+                AreaSPU = new ClassNode(this, ClassNode.NODE_TYPES.NT_CPU, NodeNumber++);
                 system.SystemCPU = AreaSPU;
             }
             else
             {
-                AreaSPU = new ClassNode(this, ClassNode.NODE_TYPES.NT_SEC_SPU, NodeNumber++);
+                AreaSPU = new ClassNode(this, ClassNode.NODE_TYPES.NT_SPU, NodeNumber++);
             }
             nodeList.Add(AreaSPU);
 

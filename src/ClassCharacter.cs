@@ -981,6 +981,10 @@ namespace CyberDeck
                         // rating is lower.
                         Chip[OrderItemClass] = OrderItemRating;
                     }
+                    else if (OrderItemType == IT_HARDWARE)
+                    {
+                        Hardware[OrderItemClass] = OrderItemRating;
+                    }
 
                     OrderItemType = -1;
                 }
@@ -1218,8 +1222,8 @@ namespace CyberDeck
             ChipDesign = int.Parse(sr.ReadLine());
             SkillPoints = int.Parse(sr.ReadLine());
             Image = int.Parse(sr.ReadLine());
-            // Images above NumCharImages fall back to 0.
-            if (Image > GameGlobals.NumCharImages)
+            // Images past the 17 portraits of the character select (0..16) fall back to 0.
+            if (Image > 16)
             {
                 Image = 0;
             }

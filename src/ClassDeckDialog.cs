@@ -181,7 +181,7 @@ namespace CyberDeck
             }
 
             //Load
-            GameGlobals.Character.GetLoadRatings(out Light, out Heavy, out Max);
+            GameGlobals.Character.GetLoadRatings(ref Light, ref Heavy, ref Max);
             // Light is exclusive and Heavy inclusive. With Light 10, Heavy 20 and Max 30 this
             // shows 0-9, 10-20 and 21-30.
             LightString = string.Format("Light Load: 0 - {0} MP", Light - 1);

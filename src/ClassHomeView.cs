@@ -282,7 +282,7 @@ namespace CyberDeck
             {
                 // Source type 0 is shown as a program and any other type as a chip. The class name
                 // lookup follows the same split.
-                P.AddRow(new string[] { (S.Type == 0 ? "Program" : "Chip") ,  S.Type == 0 ? ClassProgram.GetProgramClassName(S.Class) : ClassShopItem.GetChipName(S.Class), S.Rating.ToString() }, 0);
+                P.AddRow(new string[] { (S.Type == 0 ? "Program" : "Chip") ,  S.Type == 0 ? ClassProgram.GetProgramClassName(S.Class) : ClassShopItem.GetChipName(S.Class), S.Rating.ToString() }, GameGlobals.Character.SourceCode.IndexOf(S));
             }
             P.Display();
         }

@@ -231,6 +231,8 @@ namespace CyberDeck
         {
             // The character is built with the chosen bonus before the character select screen
             // opens. That screen calls OnFinishCreate when it closes.
+            // A fresh character under the entered name, so nothing of an earlier game carries over.
+            GameGlobals.Character = new ClassCharacter() { Name = GameGlobals.Character.Name };
             GameGlobals.Character.CreateNew(Bonus);
             new ClassCharacterSelect(this, OnFinishCreate);
         }

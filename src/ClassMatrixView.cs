@@ -290,6 +290,7 @@ namespace CyberDeck
         int DesiredIndex;
         bool HalfTime;
         bool Trace;
+        bool Arrested;
         int DumpCause;
         int ButtonTextTime;
         string ButtonText = "";
@@ -1623,7 +1624,7 @@ namespace CyberDeck
                     }
                     else
                     {
-                        Txt.AppendFormat("%s program failed.", Program.Name);
+                        Txt.AppendFormat("{0} program failed.", Program.Name);
                         MessageView.AddMessage(Txt, Color.Blue);
                     }
                     break;
@@ -2181,6 +2182,9 @@ namespace CyberDeck
             // ICE act in the order given by this sort. DoAction returning true means the run has
             // ended, so the rest of the turn is skipped.
             GameGlobals.Character.CurrentICEList.Sort(new GameGlobals.ICESorter(2, true, true));
+            // ICE elsewhere act after them, so responders, followers and probes move. They are
+            // listed before any ICE moves, so none acts twice.
+            List<ClassICE> OtherICE = GameGlobals.Character.System.IceList.FindAll((ClassICE O) => O.CurrentNode != GameGlobals.Character.CurrentNode);
             int IceI = 0;
             while (IceI < GameGlobals.Character.CurrentICEList.Count)
             {
@@ -2189,6 +2193,9 @@ namespace CyberDeck
                     return;
                 I.WasAccessed = false;
             }
+            foreach (ClassICE I in OtherICE)
+                if (GameGlobals.Character.System.IceList.Contains(I) && I.DoAction(this))
+                    return;
             // Mental damage that overflows carries into physical health. Example: mental at -2
             // takes 2 from physical. Deck damage is applied only when mental health holds, and its
             // overflow carries the same way.
@@ -2487,7 +2494,7 @@ namespace CyberDeck
                     {
                         new ClassMessageBox(new Rectangle(490, 310, 300, 100), "The police have been sent to arrest you.\nYour lifestyle has dropped to poverty.", Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(ShowResults), null);
                         GameGlobals.Character.Lifestyle = 0;
-                        GameGlobals.Character.ClearCurrentContract();
+                        Arrested = true;
                         GameGlobals.Character.Contracts.Clear();
                         GameGlobals.Character.GenerateContracts();
                         return;
@@ -2510,7 +2517,7 @@ namespace CyberDeck
             foreach (ClassFile F in FileList)
             {
                 // Only files downloaded and not marked STATE_EDITED_D pay out. Type 1 pays
-                // credits, Type 5 becomes a program, and Type 7 becomes source code.
+                // credits, Type 5 becomes a program, and Types 6 and 7 become source code.
                 if (((F.State & ClassFile.STATE_IN_DECK) != 0) && ((F.State & ClassFile.STATE_EDITED_D) == 0))
                 {
                     if (F.Type == 1)
@@ -2521,10 +2528,10 @@ namespace CyberDeck
                         P.GetInitValues(F.Contents, F.Value);
                         GameGlobals.Character.Software.Add(P);
                     }
-                    else if (F.Type == 7)
+                    else if ((F.Type == 6) || (F.Type == 7))
                     {
                         ClassSource S = new ClassSource();
-                        S.Type = 1;
+                        S.Type = F.Type - 6;
                         S.Class = F.Contents;
                         S.Rating = F.Value;
                         GameGlobals.Character.SourceCode.Add(S);
@@ -2543,7 +2550,7 @@ namespace CyberDeck
                     GameGlobals.Character.RepPoints = 0;
                 // Loss of reputation level when points fall below the threshold computed from the
                 // level below.
-                if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1))))
+                if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1)))
                 {
                     PayPenalty = -1;
                     GameGlobals.Character.RepLevel -= 1;
@@ -2558,7 +2565,7 @@ namespace CyberDeck
                 GameGlobals.Character.RepPoints -= GameGlobals.Character.Contract.Difficulty / 2;
                 if (GameGlobals.Character.RepPoints < 0)
                     GameGlobals.Character.RepPoints = 0;
-                if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1))))
+                if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1)))
                 {
                     PayPenalty = -1;
                     GameGlobals.Character.RepLevel -= 1;
@@ -2610,15 +2617,16 @@ namespace CyberDeck
                 GameGlobals.Character.SystemAlerts[GameGlobals.Character.System.nCorporation] = (byte)((GameGlobals.Character.System.Rating + 4) / 5 * 7 + 1);
             else
                 GameGlobals.Character.SystemAlerts[GameGlobals.Character.System.nCorporation] = 0;
-            // A partial result (0) keeps the contract, while success and failure clear it. Success
-            // also adds a new contract.
-            if (Success != 0)
+            // A partial result (0) keeps the contract, while success, failure and an arrest clear
+            // it. Success also adds a new contract.
+            if ((Success != 0) || Arrested)
                 GameGlobals.Character.ClearCurrentContract();
             // The system is released before returning to the previous screen. Nothing after this
             // line may read Character.System.
             GameGlobals.Character.System = null;
             GameGlobals.Character.CurrentICEList.Clear();
             GameGlobals.Character.OnRun = false;
+            GameGlobals.Character.ClientProgramStatus = 0;
             if (GameGlobals.Character.PassTime(1, this))
                 GameGlobals.Character.GameOver = true;
             if (Success == 1)
@@ -3656,7 +3664,7 @@ namespace CyberDeck
                 if (GameGlobals.Character.CurrentNode == GameGlobals.Character.CurrentNode.ParentArea.AreaPortalIn)
                 {
                     Area--;
-                    if (Area > 0)
+                    if (Area >= 0)
                     {
                         ClassArea T = GameGlobals.Character.System.AreaList[Area];
                         DoEnterNode(T.AreaPortalOut, -2);

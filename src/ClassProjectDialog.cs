@@ -229,12 +229,11 @@ namespace CyberDeck
 
         private void OnDay()
         {
-            // If PassTime returns true, the screen closes through BPressed(-100) before any
-            // project progress is applied. Every caller leaves BPressed set, so it must not be
-            // null when this happens.
+            // If PassTime returns true (game over), the screen closes before any project progress
+            // is applied, as the rest dialog does.
             if (GameGlobals.Character.PassTime(1, this))
             {
-                BPressed(-100);
+                GoPrevious();
                 return;
             }
             int tmp = mSkill * (1 + GameGlobals.Character.Hardware[7]);
@@ -261,7 +260,7 @@ namespace CyberDeck
 
             if (GameGlobals.Character.PassTime(tmp, this))
             {
-                BPressed(-100);
+                GoPrevious();
                 return;
             }
             // The whole span is taken off at once. This can push ProjectTimeLeft below zero, and
@@ -280,7 +279,7 @@ namespace CyberDeck
             tmp = (GameGlobals.Character.ProjectTimeLeft + Skill - 1) / Skill;
             if (GameGlobals.Character.PassTime(tmp, this))
             {
-                BPressed(-100);
+                GoPrevious();
                 return;
             }
             // After the rounded-up number of days the work is surely done, so the time left is set

@@ -275,8 +275,8 @@ namespace CyberDeck
                     foreach (ClassProgram cp in GameGlobals.Character.Software)
                     {
                         // A program class and rating is skipped if any owned program of that class
-                        // has Rating >= j.
-                        if (cp.Class == i && cp.Rating >= j)
+                        // has Rating >= j+1.
+                        if (cp.Class == i && cp.Rating > j)
                         {
                             skip = true;
                             break;
@@ -305,7 +305,7 @@ namespace CyberDeck
                 for (int j = 0; j < (GameGlobals.Character.Lifestyle*2)+6; j++)
                 {
                     // Only ratings above the current chip level are offered.
-                    if (j > GameGlobals.Character.Chip[i])
+                    if (j >= GameGlobals.Character.Chip[i])
                     {
                         ClassShopItem item = new ClassShopItem();
                         item.Type = 1;
@@ -327,7 +327,7 @@ namespace CyberDeck
                 for (int j = 0; j < max; j++)
                 {
                     // Only ratings above the current hardware level are offered.
-                    if(j > GameGlobals.Character.Hardware[i])
+                    if(j >= GameGlobals.Character.Hardware[i])
                     {
                         ClassShopItem item = new ClassShopItem();
                         item.Type = 2;

@@ -173,8 +173,6 @@ namespace CyberDeck
                 // stay unique in the system.
                 area.GenerateArea(nDepth++, nLevel++, ref id);
                 AreaList.Add(area);
-
-                nodeList.AddRange(area.NodeList);
             }
 
             //
@@ -252,12 +250,11 @@ namespace CyberDeck
 								cNodes.Add(n);
 						}
 						// When the chosen area has no free I/O node, a new one is attached to the
-						// area SPU and also added to the system node list.
+						// area SPU.
 						if (cNodes.Count == 0)
 						{
 							s=area.NodeList.Count;
 							node=area.AddNode(area.AreaSPU, ClassNode.NODE_TYPES.NT_IO, ref s);
-							nodeList.Add(node);
 							node.GenerateName();
 						}
 						else
@@ -296,7 +293,6 @@ namespace CyberDeck
 							{
 								s=area.NodeList.Count;
 								node=area.AddNode(area.AreaSPU, Type, ref s);
-								nodeList.Add(node);
 								node.GenerateName();
 							}
 							else
@@ -310,6 +306,11 @@ namespace CyberDeck
 					}
 					break;
 			}
+
+            // The system list is built area by area, as Load rebuilds it, once the contract nodes
+            // (and any junctions they brought) are in their areas.
+            foreach (ClassArea a in AreaList)
+                nodeList.AddRange(a.NodeList);
 
             //
             // Randomly generate ICE
