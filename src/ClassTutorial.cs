@@ -1168,13 +1168,11 @@ namespace CyberDeck
 
         public static void MatrixTut15()
         {
-            // Type 17 is the scan program at rating 7. It is also set as ActiveScan, so the view
-            // already shows it as the active scan.
+            // Type 17 is the scan program at rating 7. The player runs it, which starts the scan.
             ClassProgram P = new ClassProgram();
             P.GetInitValues(17, 7);
             P.LoadedRating = P.Rating;
             GameGlobals.Character.Software.Add(P);
-            GameGlobals.Character.ActiveScan = P;
             CMV.SoftwareView.InsertItem(P);
             // Adds four generated files to the node so that the scan has something to report.
             for (int i = 0; i < 4; ++i)

@@ -41,14 +41,21 @@ namespace CyberDeck.Tests
         public void Press(params Keys[] keys)
         {
             KeyboardPad.ReadKeys = () => new KeyboardState(keys);
-            Frame();
-            KeyboardPad.ReadKeys = () => new KeyboardState();
+            try
+            {
+                Frame();
+            }
+            finally
+            {
+                KeyboardPad.ReadKeys = () => new KeyboardState();
+            }
             Frame();
         }
 
-        /// <summary>Leaves only the given screen, active and drawn.</summary>
+        /// <summary>Leaves only the given screen, active and drawn, and no tutorial step waiting.</summary>
         public T Show<T>(T screen) where T : Screen
         {
+            ClassTutorial.CheckStep = null;
             ScreenManager.screens.Clear();
             screen.IsActive = screen.DrawScreen = true;
             ScreenManager.AddScreen(screen);
