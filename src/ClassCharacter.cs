@@ -1222,8 +1222,8 @@ namespace CyberDeck
             ChipDesign = int.Parse(sr.ReadLine());
             SkillPoints = int.Parse(sr.ReadLine());
             Image = int.Parse(sr.ReadLine());
-            // Images past the 17 portraits of the character select (0..16) fall back to 0.
-            if (Image > 16)
+            // Images above NumCharImages fall back to 0.
+            if (Image > GameGlobals.NumCharImages)
             {
                 Image = 0;
             }

@@ -117,7 +117,7 @@ namespace CyberDeck
         public static int NUM_CORP = 100;
 
         public static ClassImageList ICEImages;
-        public static int NumCharImages = 15;
+        public static int NumCharImages = 16;
         public static ClassImageList CharImages;
         public static ClassImageList NodeBackgrounds;
         public static ClassImageList MiscNodeImages;
