@@ -28,6 +28,8 @@ namespace CyberDeck.Tests
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new CyberDeckGame();
             Game.RunOneFrame();
+            // The same rolls on every run, so a test's bounded retries come out the same way.
+            GameGlobals.rnd = new Random(1);
         }
 
         /// <summary>Runs n frames of the game loop.</summary>
