@@ -11,13 +11,13 @@ namespace CyberDeck
         static void Main(string[] args)
         {
             // An exception that escapes the game loop is handed to a second game that shows it,
-            // instead of ending the process.
+            // instead of ending the process. The failed game is left undisposed, or the second
+            // game would delete its graphics context a second time.
             try
             {
-                using (CyberDeckGame game = new CyberDeckGame())
-                {
-                    game.Run();
-                }
+                CyberDeckGame game = new CyberDeckGame();
+                game.Run();
+                game.Dispose();
             }
             catch (Exception e)
             {

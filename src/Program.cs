@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Managers;
 
 namespace CyberDeck
 {
@@ -39,19 +40,19 @@ namespace CyberDeck
             {
                 // Every one of the four pads is polled, so any connected controller can close the
                 // screen.
-                if (GamePad.GetState(player).Buttons.Back == ButtonState.Pressed)
+                if (KeyboardPad.GetState(player).Buttons.Back == ButtonState.Pressed)
                     this.Exit();
 
                 // The text moves the opposite way to the pad: Left adds to X and Up adds to Y.
                 // Only one direction applies per pad per frame, and it moves one pixel per frame
                 // for as long as it is held.
-                if (GamePad.GetState(player).DPad.Left == ButtonState.Pressed)
+                if (KeyboardPad.GetState(player).DPad.Left == ButtonState.Pressed)
                     Pos.X += 1;
-                else if (GamePad.GetState(player).DPad.Right == ButtonState.Pressed)
+                else if (KeyboardPad.GetState(player).DPad.Right == ButtonState.Pressed)
                     Pos.X -= 1;
-                else if (GamePad.GetState(player).DPad.Up == ButtonState.Pressed)
+                else if (KeyboardPad.GetState(player).DPad.Up == ButtonState.Pressed)
                     Pos.Y += 1;
-                else if (GamePad.GetState(player).DPad.Down == ButtonState.Pressed)
+                else if (KeyboardPad.GetState(player).DPad.Down == ButtonState.Pressed)
                     Pos.Y -= 1;
             }
 

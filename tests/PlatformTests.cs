@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using EasyStorage;
 using Managers;
 using Microsoft.Xna.Framework;
@@ -157,6 +158,31 @@ namespace CyberDeck.Tests
             options.GoBackTo(typeof(ClassMainMenu));
             Assert.Single(ScreenManager.screens);
             Assert.True(menu.IsActive && menu.DrawScreen);
+        }
+
+        /// <summary>
+        /// An exception that escaped the game is shown by CrashDebugGame; Back, from the keyboard
+        /// stand-in as from a pad, closes it. It is not disposed: that would also tear down the
+        /// sound the test game shares with it.
+        /// </summary>
+        [Fact]
+        public void BackClosesTheCrashScreen()
+        {
+            CrashDebugGame crash = new CrashDebugGame(new Exception("test"));
+            bool timedOut = false;
+            KeyboardPad.ReadKeys = () => new KeyboardState(Keys.Back);
+            using (new Timer(_ => { timedOut = true; crash.Exit(); }, null, 10000, Timeout.Infinite))
+            {
+                try
+                {
+                    crash.Run();
+                }
+                finally
+                {
+                    KeyboardPad.ReadKeys = () => new KeyboardState();
+                }
+            }
+            Assert.False(timedOut);
         }
     }
 }
