@@ -855,6 +855,9 @@ namespace CyberDeck
             List<ClassContract> newCont = new List<ClassContract>();
             foreach (ClassContract c in Contracts)
             {
+                // The accepted contract stays listed, but is aged in the Contract block below.
+                if (c == Contract)
+                    continue;
                 // A contract whose DaysLeft equals Days is dropped as well. Each dropped contract
                 // has a one-in-two chance of a replacement. Replacements are added after the loop,
                 // so they are not aged in this call.

@@ -469,6 +469,7 @@ namespace CyberDeck
                     GameGlobals.Character.Hotkeys[i] = null;
             }
 
+            UpdateLoad();
             UpdateControls();
         }
 

@@ -218,9 +218,10 @@ namespace CyberDeck
 
                     // The old hardware is refunded at its full shop price for its current rating.
                     // A rating of 0 means nothing is owned, so no refund is given.
+                    int refund = 0;
                     if (GameGlobals.Character.Hardware[I.SubType] != 0)
                     {
-                        int refund = ClassShopItem.GetHardwarePrice(I.SubType, GameGlobals.Character.Hardware[I.SubType]);
+                        refund = ClassShopItem.GetHardwarePrice(I.SubType, GameGlobals.Character.Hardware[I.SubType]);
                         txt.AppendFormat("Hardware purchased.  You sold your old hardware for {0} credits.", refund);
                         GameGlobals.Character.Credits += refund;
                         new ClassMessageBox(new Rectangle(490, 260, 300, 200), txt.ToString(), Color.Black, Color.LightGray, 1, this, OnShop, null);
@@ -231,7 +232,9 @@ namespace CyberDeck
                     GameGlobals.Character.Hardware[I.SubType] = I.Rating;
                     GameGlobals.Character.Credits -= I.Price;
                     GameGlobals.Character.ShopList.RemoveAt(index);
-                    OnShop();
+                    // After a refund, the refund box reopens the shop when it is closed.
+                    if (refund == 0)
+                        OnShop();
                     break;
                 case 1: //chip
                     // A chip is only bought if its rating is above the owned one. The chip simply

@@ -211,7 +211,7 @@ namespace CyberDeck
                     {
                         ClassSource tmp = GameGlobals.Character.SourceCode[i];
                         if (tmp.Type == 1)
-                            ColData[1][i] = GameGlobals.Character.Chip[tmp.Class].ToString();
+                            ColData[1][i] = ClassShopItem.GetChipName(tmp.Class);
                     }
                 }
             }
@@ -336,10 +336,9 @@ namespace CyberDeck
             //colors now
             s.SetColors(Color.LightGray, Color.Black, Color.White, Color.LightBlue);
 
-            // The loop stops at Count - 1, so the last generated entry is never shown. Times keeps
-            // the same index as Sources only up to that point, which matches the row indices
-            // passed to AddRow.
-            for (int i = 0; i < Sources.Count - 1; i++)
+            // Times keeps the same index as Sources, which matches the row indices passed to
+            // AddRow.
+            for (int i = 0; i < Sources.Count; i++)
             {
                 ClassSource tmp = Sources[i];
                 String one = (tmp.Type == 0 ? "Program" : "Chip");
@@ -382,7 +381,8 @@ namespace CyberDeck
 
                 Times.Add(Time);
 
-                int real = mSkill * (1 + GameGlobals.Character.Hardware[7]);
+                int real = (tmp.Type == 0 ? GameGlobals.Character.Programming : GameGlobals.Character.ChipDesign) *
+                    (1 + GameGlobals.Character.Hardware[7]);
                 // Converts points into the displayed days, rounded up, at the current daily rate.
                 real = (Time + real - 1) / real;
                 String four = "" + real + " Days";

@@ -488,7 +488,7 @@ namespace CyberDeck
                 // screen. The callback receives the selected row's return index, not its position
                 // in the list.
                 GoPrevious();
-                if (toInvoke != null)
+                if (toInvoke != null && SelectedIndex != -1)
                     toInvoke(ReturnIndices[SelectedIndex]);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CyberDeck;
 using Managers;
 using Microsoft.Xna.Framework.GamerServices;
@@ -68,6 +69,12 @@ namespace CyberDeck.Tests
         public Screen Top
         {
             get { return ScreenManager.screens.LastOrDefault(); }
+        }
+
+        /// <summary>A screen's private field, such as the text it draws.</summary>
+        public static T Field<T>(object screen, string name)
+        {
+            return (T)screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
         }
 
         public void SetTrialMode(bool trial)

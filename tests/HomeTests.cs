@@ -189,10 +189,13 @@ namespace CyberDeck.Tests
             game.Press(Keys.Enter);     // Clear All
             Assert.All(C.Software, p => Assert.False(p.LoadByDefault));
             Assert.Null(C.defAttack);
-            Stick();
-            game.Press(Keys.Enter);     // Trash
+            Stick(Keys.I, 2);
+            game.Press(Keys.Enter);     // Load on
+            Stick(Keys.K, 3);
+            game.Press(Keys.Enter);     // Trash it
             Assert.Equal(10, C.Software.Count);
             Assert.DoesNotContain(attack, C.Software);
+            Assert.Equal("Current Load: 0 MP (Light)", GameFixture.Field<string>(game.Top, "LoadString"));
         }
 
         [Fact]
@@ -254,11 +257,16 @@ namespace CyberDeck.Tests
             C.ShopList.Add(new ClassShopItem { Text = "Item", Type = 2, SubType = ClassCharacter.HW_HIGH_BW_BUS, Rating = 2, Price = 1000 });
             C.ShopList.Add(new ClassShopItem { Text = "Item", Type = 1, SubType = ClassCharacter.CHIP_CPU, Rating = 3, Price = 900 });
             C.ShopList.Add(new ClassShopItem { Text = "Item", Type = 1, SubType = ClassCharacter.CHIP_ATTACK, Rating = 1, Price = 100 });
+            C.Hardware[ClassCharacter.HW_HIGH_BW_BUS] = 1;
             Home(3);
             game.Press(Keys.Enter);
+            game.Press(Keys.Enter);     // the bus, with a refund for rating 1
+            Assert.IsType<ClassMessageBox>(game.Top);
+            Assert.DoesNotContain(ScreenManager.screens, s => s is ClassShopScreen);
             game.Press(Keys.Enter);
+            Assert.Single(ScreenManager.screens, s => s is ClassShopScreen);
             game.Press(Keys.Enter);
-            Assert.Equal(10000 - 2400, C.Credits);
+            Assert.Equal(10000 - 2400 + ClassShopItem.GetHardwarePrice(ClassCharacter.HW_HIGH_BW_BUS, 1), C.Credits);
             Assert.Contains(C.Software, p => p.Class == 1 && p.Rating == 3 && p.Name == "Area Attack 3");
             Assert.Equal(2, C.Hardware[ClassCharacter.HW_HIGH_BW_BUS]);
             Assert.Equal(3, C.Chip[ClassCharacter.CHIP_CPU]);
@@ -268,7 +276,7 @@ namespace CyberDeck.Tests
             game.Press(Keys.Enter);
             Assert.IsType<ClassShopScreen>(game.Top);
             Assert.Single(C.ShopList);
-            Assert.Equal(7600, C.Credits);
+            Assert.Equal(7600 + ClassShopItem.GetHardwarePrice(ClassCharacter.HW_HIGH_BW_BUS, 1), C.Credits);
         }
 
         [Fact]
@@ -291,6 +299,13 @@ namespace CyberDeck.Tests
             Assert.Equal(new[] { 2, ClassCharacter.HW_PROXY, 1 }, new[] { C.OrderItemType, C.OrderItemClass, C.OrderItemRating });
             C.PassTime(C.OrderTimeLeft, game.Top);
             Assert.Equal(1, C.Hardware[ClassCharacter.HW_PROXY]);
+            Assert.Equal(-1, C.OrderItemType);
+
+            CloseTo<ClassShopScreen>();
+            C.Credits = 0;
+            game.Press(Keys.Y);
+            game.Press(Keys.Enter);     // Order, with nothing listed
+            Assert.IsType<ClassShopScreen>(game.Top);
             Assert.Equal(-1, C.OrderItemType);
         }
 
@@ -351,6 +366,30 @@ namespace CyberDeck.Tests
         }
 
         [Fact]
+        public void ProjectRowsKeepTheirClassAndTheNewListOffersEveryRatingAtItsOwnSkill()
+        {
+            NewGame();
+            C.Programming = 2;
+            C.ChipDesign = 3;
+            C.ProjectType = 0;
+            C.ProjectTimeLeft = 100;
+            C.SourceCode.Add(new ClassSource { Type = 1, Class = ClassCharacter.CHIP_CPU, Rating = 2 });
+            Home(4);
+            game.Press(Keys.Enter);     // Day
+            Assert.Equal("CPU", GameFixture.Field<List<List<string>>>(game.Top, "ColData")[1][0]);
+
+            Stick(Keys.K, 3);
+            game.Press(Keys.Enter);     // New
+            List<string> times = GameFixture.Field<List<List<string>>>(game.Top, "ColData")[3];
+            int coprocessor3 = ClassCharacter.GetChipComplexity(ClassCharacter.CHIP_COPROCESSOR) * 9;
+            Assert.Equal((coprocessor3 + 2) / 3 + " Days", times.Last());     // at Chip Design 3
+            game.Press(Keys.Up);        // the last row
+            game.Press(Keys.Enter);
+            game.Press(Keys.Enter);     // Yes, replace the active project
+            Assert.Equal(new[] { 1, ClassCharacter.CHIP_COPROCESSOR, 3 }, new[] { C.ProjectType, C.ProjectClass, C.ProjectRating });
+        }
+
+        [Fact]
         public void AProjectDayThatEndsTheGameClosesTheDialog()
         {
             NewGame();
@@ -370,6 +409,8 @@ namespace CyberDeck.Tests
             NewGame();
             C.HealthPhysical = GameGlobals.MAX_HEALTH - 2;
             C.Credits = 1000;
+            C.Contract = C.Contracts[0];
+            C.Contract.DaysLeft = 10;
             Home(5);
             game.Press(Keys.Enter);     // home, partial: 2 days
             game.Press(Keys.Down);
@@ -381,6 +422,7 @@ namespace CyberDeck.Tests
             Assert.Equal(GameGlobals.MAX_HEALTH, C.HealthPhysical);
             Assert.Equal(900, C.Credits);
             Assert.Equal(4, C.DayofMonth);
+            Assert.Equal(6, C.Contract.DaysLeft);
         }
 
         [Fact]
