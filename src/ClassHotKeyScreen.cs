@@ -239,28 +239,28 @@ namespace CyberDeck
                 if (input.GPPressed(Buttons.DPadUp))
                 {
                     // The slot is the direction's offset plus the base for the held trigger;
-                    // GoPrevious runs after the callback.
+                    // GoPrevious runs first, so a box the callback opens stays in front.
+                    this.GoPrevious();
                     ItemSelected.Invoke(ClassCharacter.DPAD_UP + (RTPressed ? ClassCharacter.RIGHT_TRIGGER 
                         : ClassCharacter.LEFT_TRIGGER));
-                    this.GoPrevious();
                 }
                 else if (input.GPPressed(Buttons.DPadRight))
                 {
+                    this.GoPrevious();
                     ItemSelected.Invoke(ClassCharacter.DPAD_RIGHT + (RTPressed ? ClassCharacter.RIGHT_TRIGGER
                         : ClassCharacter.LEFT_TRIGGER));
-                    this.GoPrevious();
                 }
                 else if (input.GPPressed(Buttons.DPadDown))
                 {
+                    this.GoPrevious();
                     ItemSelected.Invoke(ClassCharacter.DPAD_DOWN + (RTPressed ? ClassCharacter.RIGHT_TRIGGER
                         : ClassCharacter.LEFT_TRIGGER));
-                    this.GoPrevious();
                 }
                 else if (input.GPPressed(Buttons.DPadLeft))
                 {
+                    this.GoPrevious();
                     ItemSelected.Invoke(ClassCharacter.DPAD_LEFT + (RTPressed ? ClassCharacter.RIGHT_TRIGGER
                         : ClassCharacter.LEFT_TRIGGER));
-                    this.GoPrevious();
                 }
             }
 

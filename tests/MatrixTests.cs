@@ -211,13 +211,28 @@ namespace CyberDeck.Tests
             C.TargettedICE = AddIce(4, 0, -40);
             C.Hotkeys[ClassCharacter.LEFT_TRIGGER + ClassCharacter.DPAD_UP] = C.defAttack;
             int turn = C.RunTime;
+            Hotkey(Keys.Up);
+            Assert.Equal(turn + 1, C.RunTime);   // the attack ran and ended the turn, hit or miss
+
+            // A box the program opens stays in front of the matrix, which waits for it.
+            ClassProgram analyze = C.Software.Single(p => p.Class == 16);
+            analyze.LoadedRating = analyze.Rating;
+            C.Hotkeys[ClassCharacter.LEFT_TRIGGER + ClassCharacter.DPAD_LEFT] = analyze;
+            C.TargettedICE = AddIce(4, 0, -40);
+            Hotkey(Keys.Left);
+            Assert.IsType<ClassMessageBox>(game.Top);
+            Assert.False(view.IsActive);
+        }
+
+        /// <summary>LT held, then the direction pressed with it: the hotkey overlay runs the slot.</summary>
+        void Hotkey(Keys direction)
+        {
             KeyboardPad.ReadKeys = () => new KeyboardState(Keys.D1);
             game.Frame();
-            KeyboardPad.ReadKeys = () => new KeyboardState(Keys.D1, Keys.Up);
+            KeyboardPad.ReadKeys = () => new KeyboardState(Keys.D1, direction);
             game.Frame();
             KeyboardPad.ReadKeys = () => new KeyboardState();
             game.Frame(2);
-            Assert.Equal(turn + 1, C.RunTime);   // the attack ran and ended the turn, hit or miss
         }
 
         [Fact]

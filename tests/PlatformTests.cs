@@ -125,12 +125,12 @@ namespace CyberDeck.Tests
             }
         }
 
+        /// <summary>The active screen in front alone is updated, even with its parent left active under it.</summary>
         [Fact]
-        public void OnlyActiveScreensUpdateAndAScreenIsAddedOnce()
+        public void OnlyTheActiveScreenInFrontUpdatesAndAScreenIsAddedOnce()
         {
             CountingScreen parent = game.Show(new CountingScreen());
             CountingScreen dialog = new CountingScreen { IsActive = true, DrawScreen = true, PreviousScreen = parent };
-            parent.IsActive = false;
             ScreenManager.AddScreen(dialog);
             ScreenManager.AddScreen(dialog);
             Assert.Equal(2, ScreenManager.screens.Count);

@@ -48,16 +48,15 @@ namespace Managers
         }
 
         /// <summary>
-        /// Updates the active screens bottom to top, over a copy of the list, so a screen added
-        /// during this frame gets its first update in the next one.
+        /// Updates the active screen in front (the last active one in the list), so a press
+        /// reaches that screen alone even where a parent was re-activated under an open box. A
+        /// screen added during this frame gets its first update in the next one.
         /// </summary>
         public static void Update(GameTime gameTime)
         {
-            foreach (Screen s in screens.ToArray())
-            {
-                if (s.IsActive && screens.Contains(s))
-                    s.Update(gameTime);
-            }
+            Screen front = screens.FindLast(s => s.IsActive);
+            if (front != null)
+                front.Update(gameTime);
         }
 
         public static void Draw(GameTime gameTime)
