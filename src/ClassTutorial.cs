@@ -733,23 +733,28 @@ namespace CyberDeck
                     break;
                 case 8:
                     SetupMatrixTut2a();
-                    // Steps 8 to 12 need the gateway and attack ICE from step 7. They are added to
-                    // whatever CurrentNode the loaded character holds.
+                    // Steps 8 to 12 need the gateway and attack ICE from step 7. As in MatrixTut7,
+                    // the loaded character's CurrentNode (NodeList[6]) is entered, then they are
+                    // added to it.
+                    CMV.DoEnterNode(GameGlobals.Character.CurrentNode, -1);
                     SetupStep8();
                     MatrixTut8();
                     break;
                 case 9:
                     SetupMatrixTut2a();
+                    CMV.DoEnterNode(GameGlobals.Character.CurrentNode, -1);
                     SetupStep8();
                     MatrixTut9();
                     break;
                 case 10:
                     SetupMatrixTut2a();
+                    CMV.DoEnterNode(GameGlobals.Character.CurrentNode, -1);
                     SetupStep8();
                     MatrixTut10();
                     break;
                 case 11:
                     SetupMatrixTut2a();
+                    CMV.DoEnterNode(GameGlobals.Character.CurrentNode, -1);
                     SetupStep8();
                     // Software[2] is the third program that SetupMatrixTut2a adds, the hide
                     // program. At step 11 the player has already run it.

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Managers;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -60,8 +62,7 @@ namespace CyberDeck.Tests
             ClassMatrixView view = Assert.IsType<ClassMatrixView>(game.Top.PreviousScreen);
             ClassCharacter c = GameGlobals.Character;
             Assert.Equal("PO-00006", c.CurrentNode.Name);
-            c.Stealth = 20;                                             // so the hide and deceive rolls pass
-            GameGlobals.rnd = new Random(11);                            // and no natural 1 spoils them
+            GameGlobals.rnd = new Random(11);                            // no natural 1 spoils the hide and deceive rolls
             Assert.Equal(1, GameData.TutorialSteps[ClassTutorial.MatrixView]);
 
             Continue(2);
@@ -107,9 +108,54 @@ namespace CyberDeck.Tests
             Assert.True(menu.IsActive);
         }
 
+        /// <summary>
+        /// Resumed at the step, the hide run past the gateway (step 10) and the deceive of the
+        /// probe (step 13) pass on the tutorial's own data on nearly every try: their target is 2,
+        /// which only a natural 1 misses.
+        /// </summary>
+        [Fact]
+        public void MatrixTutorialHideAndDeceiveStepsPassOnTheTutorialsData()
+        {
+            GameGlobals.rnd = new Random(3);
+            int hidden = 0, deceived = 0;
+            for (int i = 0; i < 20; i++)
+            {
+                ShowMenu();
+                GameData.TutorialSteps[ClassTutorial.MatrixView] = 10;
+                game.Press(Keys.Y);                                     // the gateway noticed the move west
+                ClassMatrixView view = Assert.IsType<ClassMatrixView>(game.Top.PreviousScreen);
+                game.Press(Keys.Enter);
+                view.DoRunProgram(GameGlobals.Character.Software[2]);   // Hide
+                game.Frame();
+                game.Press(Keys.Enter);
+                game.Press(Keys.Left);
+                if (GameData.TutorialSteps[ClassTutorial.MatrixView] == 12)
+                    hidden++;
+
+                ShowMenu();
+                GameData.TutorialSteps[ClassTutorial.MatrixView] = 13;
+                game.Press(Keys.Y);
+                view = Assert.IsType<ClassMatrixView>(game.Top.PreviousScreen);
+                game.Press(Keys.Enter);
+                game.Press(Keys.E);
+                view.DoRunProgram(GameGlobals.Character.Software[0]);   // PassGen
+                game.Frame();
+                if (GameData.TutorialSteps[ClassTutorial.MatrixView] == 14)
+                    deceived++;
+            }
+            Assert.InRange(hidden, 18, 20);
+            Assert.InRange(deceived, 18, 20);
+        }
+
         [Fact]
         public void MatrixTutorialResumesAtTheSavedStep()
         {
+            ShowMenu();
+            GameData.TutorialSteps[ClassTutorial.MatrixView] = 8;
+            game.Press(Keys.Y);
+            Assert.True(GameGlobals.Character.System.NodeList[6].Mapped);      // entered, as step 7 left it
+            Assert.Equal(2, GameGlobals.Character.CurrentICEList.Count);
+
             ShowMenu();
             GameData.TutorialSteps[ClassTutorial.MatrixView] = 14;
             game.Press(Keys.Y);
@@ -141,6 +187,26 @@ namespace CyberDeck.Tests
             game.Press(Keys.Enter);                                     // Back
             Assert.DoesNotContain(menu, ScreenManager.screens);
             Assert.True(menu.PreviousScreen.DrawScreen);
+        }
+
+        /// <summary>Every line of the ICE and Programs tutorial boxes ends above the box's OK row.</summary>
+        [Fact]
+        public void TutorialTextFitsInsideItsBoxes()
+        {
+            ClassTutorialMenu menu = ShowMenu();
+            foreach (int tutorial in new[] { ClassTutorial.ICE, ClassTutorial.Programs })
+            {
+                GameData.TutorialSteps[tutorial] = 0;
+                ClassTutorial.StartTutorial(tutorial, menu);
+                for (int box = 0; game.Top is ClassMessageBox; box++)
+                {
+                    Rectangle area = GameFixture.Field<Rectangle>(game.Top, "MidRect");
+                    int lineHeight = GameFixture.Field<int>(game.Top, "LineHeight");
+                    foreach (Vector2 line in GameFixture.Field<List<Vector2>>(game.Top, "MsgPos"))
+                        Assert.True(line.Y + lineHeight <= area.Bottom - 32, string.Format("tutorial {0}, box {1}", tutorial, box));
+                    game.Press(Keys.Enter);
+                }
+            }
         }
 
         [Fact]
