@@ -1896,8 +1896,13 @@ namespace CyberDeck
         public void DoRemoveProgram(ClassProgram Program)
         {
             // Clears whichever single active slot holds the program. The first match wins, and
-            // load is recalculated afterwards.
+            // load is recalculated afterwards. Hotkeys that point to it are cleared.
             SoftwareView.DeleteItem(Program);
+            for (int i = 0; i < ClassCharacter.NUM_HOTKEYS; i++)
+            {
+                if (GameGlobals.Character.Hotkeys[i] == Program)
+                    GameGlobals.Character.Hotkeys[i] = null;
+            }
             if (Program == GameGlobals.Character.defAttack)
             {
                 GameGlobals.Character.defAttack = null;
@@ -3059,16 +3064,11 @@ namespace CyberDeck
         public void OnUnloadOK()
         {
             // The loaded rating is zeroed before removal, so a later load sees the program as not
-            // fully loaded. Hotkeys that point to it are cleared.
+            // fully loaded. DoRemoveProgram clears the hotkeys that point to it.
             SoftwareView.SelectedItem.LoadedRating = 0;
             ClassProgram Program = SoftwareView.SelectedItem;
             SoftwareView.DeleteItem(SoftwareView.SelectedItem);
             DoRemoveProgram(Program);
-            for (int i = 0; i < ClassCharacter.NUM_HOTKEYS; i++)
-            {
-                if (GameGlobals.Character.Hotkeys[i] == Program)
-                    GameGlobals.Character.Hotkeys[i] = null;
-            }
 
         }
         //-------------------------------------

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyberDeck;
@@ -222,6 +223,26 @@ namespace CyberDeck.Tests
             Hotkey(Keys.Left);
             Assert.IsType<ClassMessageBox>(game.Top);
             Assert.False(view.IsActive);
+        }
+
+        [Fact]
+        public void AProgramThatCrashesCanNoLongerBeRunFromItsHotkey()
+        {
+            StartRun();
+            ClassProgram medic = C.Software.Single(p => p.Class == 11);
+            medic.LoadedRating = 1;
+            int slot = ClassCharacter.LEFT_TRIGGER + ClassCharacter.DPAD_LEFT;
+            C.Hotkeys[slot] = medic;
+            for (int i = 0; i < 20 && medic.LoadedRating > 0; i++)
+            {
+                C.HealthDeck = GameGlobals.MAX_HEALTH / 2;
+                Hotkey(Keys.Left);
+            }
+            Assert.DoesNotContain(medic, GameFixture.Field<List<ClassProgram>>(view.SoftwareView, "Programs"));   // "Medic 1 has crashed."
+            Assert.Null(C.Hotkeys[slot]);
+            int turn = C.RunTime;
+            Hotkey(Keys.Left);
+            Assert.Equal(turn, C.RunTime);
         }
 
         /// <summary>LT held, then the direction pressed with it: the hotkey overlay runs the slot.</summary>
