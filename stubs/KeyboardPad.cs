@@ -1,6 +1,7 @@
 // Stand-in for the Xbox 360 controller: these machines have none, so player one's pad state is
 // made from the keyboard whenever no real pad is connected. Enter=A, Escape=B, X=X, Y=Y,
-// Tab=Start, Backspace=Back, arrows=D-pad, W/A/S/D=left stick, I/J/K/L=right stick, Q/E=LB/RB, 1/3=LT/RT.
+// Tab=Start, Backspace=Back, arrows=D-pad, W/A/S/D=left stick, I/J/K/L=right stick, Q/E=LB/RB,
+// 1/3=LT/RT.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
