@@ -678,9 +678,10 @@ namespace CyberDeck
             if (called != null)
                 called(SelectedIndex != -1 ? ReturnIndices[SelectedIndex] : -1);
 
-            // Rechecked every frame so the Purchase label follows credit changes made by
-            // callbacks.
-            UpdateControls();
+            // Rechecked every frame while this screen stays open so the Purchase label follows
+            // credit changes made by callbacks.
+            if (!popme)
+                UpdateControls();
         }
 
         /// <summary>

@@ -277,6 +277,12 @@ namespace CyberDeck.Tests
             Assert.IsType<ClassShopScreen>(game.Top);
             Assert.Single(C.ShopList);
             Assert.Equal(7600 + ClassShopItem.GetHardwarePrice(ClassCharacter.HW_HIGH_BW_BUS, 1), C.Credits);
+
+            C.Chip[ClassCharacter.CHIP_ATTACK] = 0;
+            game.Press(Keys.Enter);     // the last row, and the only one
+            Assert.IsType<ClassShopScreen>(game.Top);
+            Assert.Empty(C.ShopList);
+            Assert.Equal(1, C.Chip[ClassCharacter.CHIP_ATTACK]);
         }
 
         [Fact]
