@@ -47,7 +47,7 @@ namespace CyberDeck
 
             // The step grows with the natural log of the hold time: 0 ms or 1 ms gives a step of
             // 0, 150 ms gives 5, and 3000 ms gives 8.
-            AdjustSize = (int)System.Math.Log(HeldTime);
+            AdjustSize = (int)System.Math.Log(HeldTime + 1);
 
             if (LastAction > 150)
             {

@@ -40,8 +40,8 @@ namespace CyberDeck {
         public void Draw(SpriteBatch spriteBatch) {
             if (!Visible) return;
             Vector2 Pos = new Vector2(Rect.X, Rect.Y);
-            // The selected graphic in slot 1 is stored but never drawn here.
             if (!Enabled) GameGlobals.ButtonImages.DrawImage(spriteBatch, Graphics[2], Pos);
+            else if (Selected) GameGlobals.ButtonImages.DrawImage(spriteBatch, Graphics[1], Pos);
             else GameGlobals.ButtonImages.DrawImage(spriteBatch, Graphics[0], Pos);
         }
         public void Create(Rectangle Location, bool Visibility = false) {

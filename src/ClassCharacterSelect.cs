@@ -49,11 +49,11 @@ namespace CyberDeck
             InputManager Input = ScreenManager.inputManager;
 
             // Index wraps across 17 portraits, 0..16, in both directions.
-            if (Input.GPDown() || Input.GPLeft())
+            if (Input.GPDown() || Input.GPRight())
             {
                 SelectedIndex = (SelectedIndex + 1) % 17;
             }
-            else if (Input.GPUp() || Input.GPRight())
+            else if (Input.GPUp() || Input.GPLeft())
             {
                 --SelectedIndex;
 

@@ -172,8 +172,8 @@ namespace CyberDeck
             RightRectInner = new Rectangle(Pos.X + Pos.Width, Pos.Y, 5, Pos.Height);
 
             // One line is taken by the column headers, so a 200 high list with 20 high lines shows
-            // 200 / 20 - 1 = 9 rows below them.
-            NumDisplayed = (InnerRect.Height / LineHeight) - 1;
+            // 200 / 20 - 1 = 9 rows below them, rows 0 through NumDisplayed = 8.
+            NumDisplayed = (InnerRect.Height / LineHeight) - 2;
 
             //Buttons time, ye filthy animal!  First the textures...
             Vector2 ButtonOffset = new Vector2((float)(MidRect.Width / 4), 0);
@@ -340,6 +340,7 @@ namespace CyberDeck
             //To start off, let's wipe everything already in there
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
             HeaderStrings = Headers;
             ColAlign = Alignments;
 
@@ -434,8 +435,8 @@ namespace CyberDeck
             //Let's do our column headers now
             int StartIndex = 0;
             // Scrolls only as far as keeps the selection on the last visible row, e.g. with 9
-            // shown and index 12 it starts at 3. NumDisplayed + 1 rows are drawn, 0 through
-            // NumDisplayed.
+            // shown (NumDisplayed 8) and index 12 it starts at 4. NumDisplayed + 1 rows are drawn,
+            // 0 through NumDisplayed.
             if (StartIndex + NumDisplayed < SelectedIndex)
             {
                 StartIndex += (SelectedIndex - (StartIndex + NumDisplayed));

@@ -355,7 +355,7 @@ namespace CyberDeck
         private void OnDefault()
         {
             ClassProgram prog = null;
-            ClassProgram temp = GameGlobals.Character.Software[SelectedIndex];
+            ClassProgram temp = GameGlobals.Character.Software[ReturnIndices[SelectedIndex]];
 
             // This acts as a toggle. A program that is already a default is cleared by writing
             // null into its slot. Otherwise it becomes the default for the slot chosen by its
@@ -433,10 +433,14 @@ namespace CyberDeck
         {
             int idx = ReturnIndices[SelectedIndex];
 
+            // A default program first gives up its default slot, as Default does.
+            if (GameGlobals.IsDefaultProgram(GameGlobals.Character.Software[idx]))
+                OnDefault();
+
             // ReturnIndices maps each visible row to an index in Character.Software. After a
             // program is removed, every later index shifts down by one, so the later mappings are
             // reduced to match.
-            ReturnIndices.Remove(SelectedIndex);
+            ReturnIndices.RemoveAt(SelectedIndex);
 
             //Subtract all indices
             int i;
@@ -460,7 +464,7 @@ namespace CyberDeck
 
             // When the last row is deleted, the selection moves up one row. If the list becomes
             // empty it becomes -1, which disables every control.
-            if (SelectedIndex >= GameGlobals.Character.Software.Count)
+            if (SelectedIndex >= ColData[0].Count)
                 SelectedIndex--;
 
             for (i = 0; i < ClassCharacter.NUM_HOTKEYS; i++)
@@ -623,9 +627,10 @@ namespace CyberDeck
             if (Headers.Length != WidthPercentages.Length || Headers.Length != Alignments.Length)
                 throw new ArgumentException("The passed arrays are not the same size.");
 
-            // Creating the columns again throws away all rows.
+            // Creating the columns again throws away all rows and the selection.
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
 
             HeaderStrings = Headers;
             ColAlign = Alignments;
@@ -952,12 +957,12 @@ namespace CyberDeck
             }
 
             // The dialog closes before the callback runs. The callback gets the Software index
-            // mapped to the selected row.
+            // mapped to the selected row, or -1 when the list is empty.
             if (CallCB)
             {
                 GoPrevious();
                 if (CB != null)
-                    CB.Invoke(ReturnIndices[SelectedIndex]);
+                    CB.Invoke(SelectedIndex != -1 ? ReturnIndices[SelectedIndex] : -1);
             }
 
             UpdateControls();

@@ -299,9 +299,8 @@ namespace CyberDeck
         // Hardware[5] must stay below 31 or the shift overflows.
         LoadTime = (Size + (DataBand - 1)) / DataBand;
 
-        // Any computed time under 10 is cut to 1, so times from 2 to 9 never come back; only 1 or
-        // 10 and up are returned.
-        if (LoadTime < 10)
+        // A file takes at least one turn.
+        if (LoadTime < 1)
         {
           LoadTime = 1;
         }

@@ -365,9 +365,9 @@ namespace CyberDeck
         private void OnCredits()
         {
             ClassMessageBox mb = new ClassMessageBox(new Rectangle(240, 110, 800, 500), "", Color.White, Color.DarkBlue, 1, this, null, null);
-            // The x value is 400 minus the title's width, measured from the box's left edge, and
-            // 400 is half of the box's 800-pixel width.
-            mb.AddMessage("Credits", new Vector2(400-(int)GameGlobals.fnt.MeasureString("Credits").X, 0), Color.Yellow);
+            // The x value is 400 minus half the title's width, measured from the box's left edge,
+            // and 400 is half of the box's 800-pixel width.
+            mb.AddMessage("Credits", new Vector2(400-(int)GameGlobals.fnt.MeasureString("Credits").X / 2, 0), Color.Yellow);
             mb.AddMessage("Programming by Alex Rowan", new Vector2(0, mb.GetNextY() + 20), Color.Yellow);
             mb.AddMessage("Twitter: @TorvelioGames", new Vector2(0, mb.GetNextY() + 20), Color.Yellow);
             mb.AddMessage("Homepage: http://www.torveliostudios.example", new Vector2(0, mb.GetNextY() + 20), Color.Yellow);

@@ -103,11 +103,10 @@ namespace CyberDeck
                 NodeVisible = false;
             if (p.Y < Min.Y)
                 NodeVisible = false;
-            // r still holds the size of the last link drawn, or is empty when none was, so this
-            // test depends on that and not on a fixed icon size.
-            if (p.X + (float)r.Width > Max.X)
+            // The icon is 36 pixels square.
+            if (p.X + 36.0F > Max.X)
                 NodeVisible = false;
-            if (p.Y + (float)r.Height > Max.Y)
+            if (p.Y + 36.0F > Max.Y)
                 NodeVisible = false;
             
             if (NodeVisible)

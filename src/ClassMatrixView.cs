@@ -1993,9 +1993,9 @@ namespace CyberDeck
                     SoftwareView.InsertItem(GameGlobals.Character.TransferProgram);
                     GameGlobals.Character.CalcCurrentLoad();
                     ClassGameSound.PlayGameSound(57);
-                    GameGlobals.Character.TransferProgram = null;
                     if (GameGlobals.Character.TransferProgram == GameGlobals.Character.ActiveShield)
                         UpdateBar(BAR_SHIELD);
+                    GameGlobals.Character.TransferProgram = null;
                 }
             }
             else if (GameGlobals.Character.TransferFile != null)
@@ -3304,7 +3304,9 @@ namespace CyberDeck
                 // Erasing clears STATE_IN_NODE and keeps the file in the list, so FileList indices
                 // in open selections stay valid.
                 F.State &= ~ClassFile.STATE_IN_NODE;
-                GameGlobals.Character.FileTransferType = 3;
+                // A running download or edit keeps its own type.
+                if (GameGlobals.Character.TransferFile == null)
+                    GameGlobals.Character.FileTransferType = 3;
                 MessageView.AddMessage("File erased.", Color.Black);
                 DoEndPlayerTurn();
             }
@@ -3797,7 +3799,7 @@ namespace CyberDeck
             if (P == null)
                 GameGlobals.DeckerMessageBox("No Relocate program is loaded.", this);
             else
-                DoRemoveProgram(P);
+                DoRunProgram(P);
         }
         //-------------------------------------
         public void OnDecrypt()

@@ -72,7 +72,7 @@ namespace CyberDeck {
 				if (I < MsgWords.Length)
 					WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
 				// 893 pixels is the same limit AddMessage uses to decide on splitting; each
-				// wrapped line is then added through AddMessage.
+				// wrapped line is added as it is, even a single word wider than that.
 				while ((I < MsgWords.Length) && ((LineLen + SpaceLen + WordLen) < 893)) {
 					MyString.Append(" ");
 					MyString.Append(MsgWords[I++]);
@@ -80,7 +80,9 @@ namespace CyberDeck {
 					if (I < MsgWords.Length)
 						WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
 				}
-				AddMessage(MyString.ToString(), txtColor);
+				if (Lines.Count == 20)
+					Lines.RemoveAt(0);
+				Lines.Add(new MessageLine(MyString.ToString(), txtColor));
 				MyString.Length = 0;
 				LineLen = WordLen;
 			}

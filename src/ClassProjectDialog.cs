@@ -119,8 +119,9 @@ namespace CyberDeck
             LeftRectInner = new Rectangle(Pos.X - 5, Pos.Y, 5, Pos.Height);
             RightRectInner = new Rectangle(Pos.X + Pos.Width, Pos.Y, 5, Pos.Height);
 
-            // One line is taken by the header row, so it is not counted as a visible data row.
-            NumDisplayed = InnerRect.Height / LineHeight - 1;
+            // One line is taken by the header row, so it is not counted as a visible data row;
+            // NumDisplayed is the index of the last visible one.
+            NumDisplayed = InnerRect.Height / LineHeight - 2;
 
 
             Vector2 tmp = new Vector2(MidRect.Width/4, 0);
@@ -503,9 +504,7 @@ namespace CyberDeck
             // tmp is the SourceCode position being removed. Every stored index above it moves down
             // by one so the rows still point to the right sources.
             int tmp = ReturnIndices[SelectedIndex];
-            // Remove(SelectedIndex) removes the first entry equal to that value, not the entry at
-            // that position.
-            ReturnIndices.Remove(SelectedIndex);
+            ReturnIndices.RemoveAt(SelectedIndex);
             for (int i = 0; i < ReturnIndices.Count; i++)
             {
                 if (ReturnIndices[i] > tmp)
@@ -516,7 +515,7 @@ namespace CyberDeck
                 ColData[i].RemoveAt(SelectedIndex);
             // Keeps the selection inside the list after the last row is removed. With no sources
             // left it becomes -1, and then Build and Trash are disabled.
-            if (SelectedIndex >= GameGlobals.Character.SourceCode.Count)
+            if (SelectedIndex >= ColData[0].Count)
                 SelectedIndex--;
             UpdateControls();
         }
@@ -619,6 +618,7 @@ namespace CyberDeck
 
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
             HeaderStrings = Headers;
             ColAlign = Alignments;
 

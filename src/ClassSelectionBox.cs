@@ -57,8 +57,8 @@ namespace CyberDeck
         Callback XPressed, YPressed;
 
         /// <summary>
-        /// Stays -1 until the first AddRow and is never reset to -1 afterwards, so -1 means the
-        /// table has no rows.
+        /// Stays -1 until the first AddRow and is reset to -1 only by CreateColumns, so -1 means
+        /// the table has no rows.
         /// </summary>
         int SelectedIndex = -1;  //index of the currently selected row 
         int SelectWidth;    //width in pixels for the list selection area
@@ -148,8 +148,8 @@ namespace CyberDeck
             LeftRectInner = new Rectangle(Pos.X - 5, Pos.Y, 5, Pos.Height);
             RightRectInner = new Rectangle(Pos.X + Pos.Width, Pos.Y, 5, Pos.Height);
 
-            //number of list rows that fit below the header line
-            NumDisplayed = InnerRect.Height / LineHeight - 1;
+            //index of the last list row that fits below the header line
+            NumDisplayed = InnerRect.Height / LineHeight - 2;
 
             //Now determine the button positions
 
@@ -249,7 +249,7 @@ namespace CyberDeck
         }
 
         /// <summary>
-        /// Calling this again clears all existing rows and return indices. Width percentages are
+        /// Calling this again clears all existing rows, return indices and the selection. Width percentages are
         /// taken from SelectWidth and are not checked to add up to 100.
         /// </summary>
         public void CreateColumns(string[] Headers, int[] WidthPercentages, Alignment[] Alignments)
@@ -262,6 +262,7 @@ namespace CyberDeck
 
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
 
             HeaderStrings = Headers;
             ColAlign = Alignments;
@@ -506,10 +507,10 @@ namespace CyberDeck
                 // The dialog closes before the callback runs, so a callback that opens a new
                 // screen opens it on top of the parent rather than this box. The callback receives
                 // the caller's ReturnIndex for the selected row, not the row's position in the
-                // table.
+                // table. With no rows it is not called.
                 GoPrevious();
 
-                if (CB != null)
+                if (CB != null && SelectedIndex != -1)
                 {
                     CB(ReturnIndices[SelectedIndex]);
                 }

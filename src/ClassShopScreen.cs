@@ -470,6 +470,7 @@ namespace CyberDeck
             // Clears any existing rows, so columns must be created before rows are added.
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
             HeaderStrings = Headers;
             ColAlign = Alignments;
             HeaderX = new int[Headers.Length];

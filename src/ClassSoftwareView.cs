@@ -29,9 +29,9 @@ namespace CyberDeck
 
 			LineSize = (int)RatingSize.Y;
 			Width = 330;
-			// Rows that fit under the header in a 597-pixel-high area. With a 20-pixel line: (597
-			// - 20) / 20 = 28.
-			NumDisplay = ((597 - LineSize) / LineSize);
+			// Index of the last row that fits under the header in a 597-pixel-high area. With a
+			// 20-pixel line: (597 - 20) / 20 - 1 = 27.
+			NumDisplay = ((597 - LineSize) / LineSize) - 1;
 			// The rating column is centred half a "Rating " width in from the right edge.
 			Rating_X = (int)(Width - (RatingSize.X / 2));
 			int StringLen = (int)(Width - RatingSize.X);
@@ -81,7 +81,7 @@ namespace CyberDeck
 				spriteBatch.Draw(PictureManager.GetPicture("Fade"), ItemRect, Color.LightBlue);
 			}
 
-			// Uses <= so NumDisplay + 1 rows are drawn (29 with a 20-pixel line).
+			// Uses <= so NumDisplay + 1 rows are drawn (28 with a 20-pixel line).
 			for (int i = 0; i <= NumDisplay; i++, StartIndex++)
 			{
 				if (StartIndex >= Programs.Count)
@@ -141,9 +141,11 @@ namespace CyberDeck
 
 		public void DeleteItem(ClassProgram P)
 		{
+			// The selection moves up only when the removed program was at or above it.
+			int Index = Programs.IndexOf(P);
 			if (Programs.Contains(P))
 				Programs.Remove(P);
-			if (SelectedIndex != -1)
+			if (SelectedIndex != -1 && Index != -1 && Index <= SelectedIndex)
 				--SelectedIndex;
 		}
 

@@ -261,6 +261,7 @@ namespace CyberDeck
 
             ColData.Clear();
             ReturnIndices.Clear();
+            SelectedIndex = -1;
             HeaderStrings = Headers;
             ColAlign = Alignments;
             HeaderX = new int[Headers.Length];

@@ -135,7 +135,7 @@ namespace CyberDeck
                 {
                     // The first pad to press A becomes the current player. Once Fading is set, no
                     // other pad is read.
-                    for (PlayerIndex x = PlayerIndex.One; x <= PlayerIndex.Four; x++)
+                    for (PlayerIndex x = PlayerIndex.One; x <= PlayerIndex.Four && !Fading; x++)
                     {
                         if (ScreenManager.inputManager.GPPressed(x, Buttons.A))
                         {
@@ -281,22 +281,22 @@ namespace CyberDeck
                 StringBuilder Line = new StringBuilder(50);
 
                 string[] MsgOut = Msg.Split(' ');
-                int LineUp = (int)GameGlobals.fnt.MeasureString(MsgOut[0]).X;
+                int LineUp = (int)GameGlobals.largerFnt.MeasureString(MsgOut[0]).X;
                 int x = 0;
                 int Text = 0;
-                int Spc = (int)GameGlobals.fnt.MeasureString(" ").X;
+                int Spc = (int)GameGlobals.largerFnt.MeasureString(" ").X;
                 while (x < MsgOut.Length)
                 {
                     Line.Append(MsgOut[x++]);
 
-                    Text = x < MsgOut.Length ? (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X : 0;
+                    Text = x < MsgOut.Length ? (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X : 0;
 
                     while (x < MsgOut.Length && LineUp + Spc + Text < LineWidth)
                     {
                         Line.Append(" ");
                         Line.Append(MsgOut[x++]);
                         LineUp += Spc + Text;
-                        if (x < MsgOut.Length) Text = (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X;
+                        if (x < MsgOut.Length) Text = (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X;
                     }
                     AddString(Line.ToString(), LocalPos, Clr);
                     LocalPos.Y += LineHeight;

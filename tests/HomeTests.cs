@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using CyberDeck;
 using Managers;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -191,11 +192,20 @@ namespace CyberDeck.Tests
             Assert.Null(C.defAttack);
             Stick(Keys.I, 2);
             game.Press(Keys.Enter);     // Load on
-            Stick(Keys.K, 3);
+            Stick();
+            game.Press(Keys.Enter);     // Default
+            Stick(Keys.K, 2);
             game.Press(Keys.Enter);     // Trash it
             Assert.Equal(10, C.Software.Count);
             Assert.DoesNotContain(attack, C.Software);
+            Assert.Null(C.defAttack);
             Assert.Equal("Current Load: 0 MP (Light)", GameFixture.Field<string>(game.Top, "LoadString"));
+
+            for (int i = 0; i < 10; i++)
+                game.Press(Keys.Enter); // Trash the rest
+            Assert.Empty(C.Software);
+            game.Press(Keys.Y);         // View Character, with no rows
+            Assert.IsType<ClassCharacterDialog>(game.Top);
         }
 
         [Fact]
@@ -217,6 +227,26 @@ namespace CyberDeck.Tests
             game.Press(Keys.D3, Keys.Up);
             Assert.Same(attack, C.Hotkeys[ClassCharacter.RIGHT_TRIGGER + ClassCharacter.DPAD_UP]);
             Assert.IsType<ClassDeckDialog>(game.Top);
+        }
+
+        [Fact]
+        public void ListsDrawOnlyTheRowsThatFitTheirBoxes()
+        {
+            NewGame();
+            Home(2);
+            AssertRowsFit(Assert.IsType<ClassContractSelection>(game.Top));
+            Menu();
+            game.Press(Keys.Enter);
+            Type("Case");
+            AssertRowsFit(Assert.IsType<ClassSelectionBox>(game.Top));
+        }
+
+        /// <summary>The header line and rows 0 to NumDisplayed, which Draw shows, fill the inner box.</summary>
+        static void AssertRowsFit(Screen list)
+        {
+            int line = GameFixture.Field<int>(list, "LineHeight");
+            int height = GameFixture.Field<Rectangle>(list, "InnerRect").Height;
+            Assert.InRange((GameFixture.Field<int>(list, "NumDisplayed") + 2) * line, height - line + 1, height);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using CyberDeck;
 using Managers;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -231,6 +232,8 @@ namespace CyberDeck.Tests
             StartRun();
             ClassProgram medic = C.Software.Single(p => p.Class == 11);
             medic.LoadedRating = 1;
+            view.SoftwareView.Next();
+            ClassProgram selected = view.SoftwareView.SelectedItem;
             int slot = ClassCharacter.LEFT_TRIGGER + ClassCharacter.DPAD_LEFT;
             C.Hotkeys[slot] = medic;
             for (int i = 0; i < 20 && medic.LoadedRating > 0; i++)
@@ -239,6 +242,7 @@ namespace CyberDeck.Tests
                 Hotkey(Keys.Left);
             }
             Assert.DoesNotContain(medic, GameFixture.Field<List<ClassProgram>>(view.SoftwareView, "Programs"));   // "Medic 1 has crashed."
+            Assert.Same(selected, view.SoftwareView.SelectedItem);
             Assert.Null(C.Hotkeys[slot]);
             int turn = C.RunTime;
             Hotkey(Keys.Left);
@@ -275,6 +279,56 @@ namespace CyberDeck.Tests
             Assert.Null(C.TransferFile);
             Assert.Null(f.Tapeworm);
             Assert.DoesNotContain(worm, C.System.IceList);
+        }
+
+        [Fact]
+        public void TransfersTakeTheFilesLoadTimeAndAnEraseLeavesARunningEditAnEdit()
+        {
+            StartRun();
+            ClassNode ds = C.System.NodeList.First(n => n.NodeType == ClassNode.NODE_TYPES.NT_DS);
+            view.DoEnterNode(ds, -1);
+            foreach (ClassFile other in ds.FileList)
+                other.State &= ~ClassFile.STATE_IN_NODE;
+            C.Hardware[5] = 0;
+            ClassFile edited = AddFile(ds, ClassFile.FT_VALUABLE, 0, 100, ClassFile.STATE_IN_NODE);
+            ClassFile erased = AddFile(ds, ClassFile.FT_VALUABLE, 0, 100, ClassFile.STATE_IN_NODE);
+            edited.Size = 5;
+            Assert.Equal(5, edited.GetLoadTime());
+
+            view.OnEditFile();
+            game.Press(Keys.Enter);     // the first row, edited (5 + 1) / 2 = 3 turns later
+            view.OnEraseFile();
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);     // the second row, erased in the first of them
+            Assert.Equal(0, erased.State & ClassFile.STATE_IN_NODE);
+            view.OnWait();
+            Assert.Same(edited, C.TransferFile);
+            view.OnWait();
+            Assert.Null(C.TransferFile);
+            Assert.NotEqual(0, edited.State & ClassFile.STATE_EDITED_N);
+            Assert.Equal(0, edited.State & ClassFile.STATE_IN_DECK);
+
+            view.OnGetFile();
+            game.Press(Keys.Enter);     // downloaded 5 turns later
+            for (int i = 0; i < 4; i++)
+                view.OnWait();
+            Assert.Same(edited, C.TransferFile);
+            view.OnWait();
+            Assert.NotEqual(0, edited.State & ClassFile.STATE_IN_DECK);
+        }
+
+        [Fact]
+        public void MapWalksOnFromIconsThatFitItsBoxOnly()
+        {
+            StartRun(5);
+            ClassNode here = C.CurrentNode;
+            foreach (ClassNode n in here.ParentArea.NodeList)
+                n.Mapped = true;
+            ScreenManager.spriteBatch.Begin();
+            view.MapView.Draw(ScreenManager.spriteBatch, Vector2.Zero, new Vector2(100, 100));
+            ScreenManager.spriteBatch.End();
+            Assert.Contains(here.ParentArea.NodeList, n => n.Processed[0] != 0 && n != here);
+            Assert.All(here.ParentArea.NodeList.Where(n => n.Processed[0] != 0), n => Assert.True(n == here || here.AdjNode.Contains(n)));
         }
 
         [Fact]
