@@ -249,8 +249,8 @@ namespace CyberDeck
         }
 
         /// <summary>
-        /// Calling this again clears all existing rows, return indices and the selection. Width percentages are
-        /// taken from SelectWidth and are not checked to add up to 100.
+        /// Calling this again clears all existing rows, return indices and the selection. Width
+        /// percentages are taken from SelectWidth and are not checked to add up to 100.
         /// </summary>
         public void CreateColumns(string[] Headers, int[] WidthPercentages, Alignment[] Alignments)
         {
