@@ -138,9 +138,9 @@ namespace CyberDeck
             }
 
 
-            // The Lifestyle < 4 check keeps the Lifestyle + 1 index inside LifestyleMonthlyCost.
-            // An upgrade needs three months of the next level's cost in credits.
-            XVisible = (!GameGlobals.Character.OnRun && GameGlobals.Character.Lifestyle < 4 && !(GameGlobals.Character.Credits< GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * 3));
+            // The Lifestyle < MAX_LIFESTYLE check keeps the Lifestyle + 1 index inside
+            // LifestyleMonthlyCost. An upgrade needs three months of the next level's cost in credits.
+            XVisible = (!GameGlobals.Character.OnRun && GameGlobals.Character.Lifestyle < ClassCharacter.MAX_LIFESTYLE && !(GameGlobals.Character.Credits< GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * GameGlobals.LIFESTYLE_UPGRADE_FACTOR));
 
             IsActive = true;
             DrawScreen = true;
@@ -184,7 +184,7 @@ namespace CyberDeck
             }
 
             //Lifestyle
-            XVisible = !GameGlobals.Character.OnRun && GameGlobals.Character.Lifestyle<4 && !(GameGlobals.Character.Credits < GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * 3);
+            XVisible = !GameGlobals.Character.OnRun && GameGlobals.Character.Lifestyle<ClassCharacter.MAX_LIFESTYLE && !(GameGlobals.Character.Credits < GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * GameGlobals.LIFESTYLE_UPGRADE_FACTOR);
 
 
             
@@ -228,10 +228,10 @@ namespace CyberDeck
             sb.Draw(YButton, YButtonPos, Color.White);
             sb.DrawString(Font, "View Deck", YButtonTextPos, tColor);
 
-            // The layout has two columns. Col2 is the left margin and MidX is the start of the
+            // The layout has two columns. LeftX is the left margin and MidX is the start of the
             // right-hand column.
             int MidX = MidRect.X + MidRect.Width / 2;
-            int Col2 = MidRect.Left + 5;
+            int LeftX = MidRect.Left + 5;
 
             Vector2 DrawPos = new Vector2(MidX, MidRect.Y);
             
@@ -240,21 +240,21 @@ namespace CyberDeck
             sb.DrawString(Font, GameGlobals.Character.Name, DrawPos, tColor);
 
             DrawPos.Y += 50;
-            DrawPos.X = Col2;
+            DrawPos.X = LeftX;
             sb.DrawString(Font, String.Format("Credits: {0}", GameGlobals.Character.Credits), DrawPos, tColor);
             DrawPos.X = MidX;
             // "(Max)" appears when the reputation level reaches the cap for the current lifestyle,
             // (Lifestyle + 1) * 4. For example, lifestyle 1 caps reputation at 8.
             sb.DrawString(Font, String.Format("Reputation: {0}{1}", GameGlobals.RepLevelString[GameGlobals.Character.RepLevel], (GameGlobals.Character.RepLevel == (GameGlobals.Character.Lifestyle+1)*4 ? " (Max)" : "")), DrawPos, tColor);
 
-            DrawPos.X = Col2;
+            DrawPos.X = LeftX;
             DrawPos.Y += LineHeight;
             // DayofMonth is zero-based, so it is shown plus one.
             sb.DrawString(Font, String.Format("Date: {0} {1}, {2}", GameGlobals.MonthNames[GameGlobals.Character.Month], GameGlobals.Character.DayofMonth + 1, GameGlobals.Character.Year), DrawPos, tColor);
             DrawPos.X = MidX;
             sb.DrawString(Font, String.Format("Lifestyle: {0}", GameGlobals.Character.GetLifestyleString()), DrawPos, tColor);
 
-            DrawPos.X = Col2;
+            DrawPos.X = LeftX;
             DrawPos.Y += LineHeight;
             // Days left equal the days in the current month minus the zero-based day. On day index
             // 0 of a 30-day month this shows 30.
@@ -266,7 +266,7 @@ namespace CyberDeck
             {
                 // Shows the same price that the X press deducts: three times the next level's
                 // monthly cost.
-                sb.DrawString(Font, String.Format("Upgrade Cost: {0}", GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * 3), DrawPos, tColor);
+                sb.DrawString(Font, String.Format("Upgrade Cost: {0}", GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle + 1] * GameGlobals.LIFESTYLE_UPGRADE_FACTOR), DrawPos, tColor);
             }
             else
             {
@@ -275,7 +275,7 @@ namespace CyberDeck
 
 
 
-            DrawPos.X = Col2;
+            DrawPos.X = LeftX;
             DrawPos.Y += LineHeight * 2;
 
 
@@ -306,7 +306,7 @@ namespace CyberDeck
             sb.DrawString(Font, String.Format("{0}: {1}", SkillNames[i], GameGlobals.Character.Programming), DrawPos, (i == SelectedSkill ? SelectedColor : tColor));
 
             DrawPos.Y += LineHeight * 2;
-            DrawPos.X = Col2;
+            DrawPos.X = LeftX;
             // HealthPhysical is stored in steps and is scaled by HEALTH_INCREMENT for display.
             sb.DrawString(Font, String.Format("Health: {0}",GameGlobals.Character.HealthPhysical*GameGlobals.HEALTH_INCREMENT), DrawPos, tColor);
             DrawPos.X = MidX;
@@ -412,7 +412,7 @@ namespace CyberDeck
                 // hint and the visibility check.
                 GameGlobals.Character.Lifestyle++;
                 
-                GameGlobals.Character.Credits -= GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle]*3;
+                GameGlobals.Character.Credits -= GameGlobals.LifestyleMonthlyCost[GameGlobals.Character.Lifestyle]*GameGlobals.LIFESTYLE_UPGRADE_FACTOR;
                 UpdateVisible();
             }
         }

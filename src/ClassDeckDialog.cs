@@ -355,14 +355,14 @@ namespace CyberDeck
         private void OnDefault()
         {
             ClassProgram prog = null;
-            ClassProgram temp = GameGlobals.Character.Software[ReturnIndices[SelectedIndex]];
+            ClassProgram SelectedProg = GameGlobals.Character.Software[ReturnIndices[SelectedIndex]];
 
             // This acts as a toggle. A program that is already a default is cleared by writing
             // null into its slot. Otherwise it becomes the default for the slot chosen by its
             // Class.
-            if (!GameGlobals.IsDefaultProgram(temp))
+            if (!GameGlobals.IsDefaultProgram(SelectedProg))
             {
-                prog = temp;
+                prog = SelectedProg;
                 ColData[5][SelectedIndex] = "Yes";
             }
             else
@@ -372,7 +372,7 @@ namespace CyberDeck
 
             // Only these class values have a default slot. Any other class changes only the text
             // in the Default column.
-            switch (temp.Class)
+            switch (SelectedProg.Class)
             {
                 case 12:
                     GameGlobals.Character.defArmor = prog;
@@ -703,17 +703,17 @@ namespace CyberDeck
             spriteBatch.DrawString(Font, "Hardware", Right, Fore);
             Right.Y += LineHeight;
             Right.X += 10;
-            spriteBatch.DrawString(Font, string.Format("CPU Rating: {0}", GameGlobals.Character.Chip[0]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("CPU Rating: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_CPU]), Right, Fore);
             Right.Y += LineHeight;
-            spriteBatch.DrawString(Font, string.Format("Coprocessor: {0}", GameGlobals.Character.Chip[5]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("Coprocessor: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_COPROCESSOR]), Right, Fore);
             Right.Y += LineHeight;
-            spriteBatch.DrawString(Font, string.Format("Attack Firmware: {0}", GameGlobals.Character.Chip[1]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("Attack Firmware: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_ATTACK]), Right, Fore);
             Right.Y += LineHeight;
-            spriteBatch.DrawString(Font, string.Format("Defense Firmware: {0}", GameGlobals.Character.Chip[2]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("Defense Firmware: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_DEFENSE]), Right, Fore);
             Right.Y += LineHeight;
-            spriteBatch.DrawString(Font, string.Format("Stealth Firmware: {0}", GameGlobals.Character.Chip[3]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("Stealth Firmware: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_STEALTH]), Right, Fore);
             Right.Y += LineHeight;
-            spriteBatch.DrawString(Font, string.Format("Analysis Firmware: {0}", GameGlobals.Character.Chip[4]), Right, Fore);
+            spriteBatch.DrawString(Font, string.Format("Analysis Firmware: {0}", GameGlobals.Character.Chip[ClassCharacter.CHIP_ANALYSIS]), Right, Fore);
             Right.X = MidRect.X + MidRect.Width / 2;
             Right.Y = MidRect.Y;
             spriteBatch.DrawString(Font, "Optional Hardware", Right, Fore);
@@ -721,7 +721,7 @@ namespace CyberDeck
             Right.Y += LineHeight;
             // Only the nine optional hardware slots that are not zero are listed. Each one takes a
             // line.
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < ClassCharacter.NUM_HW; i++)
             {
                 if (GameGlobals.Character.Hardware[i] != 0)
                 {
@@ -999,9 +999,7 @@ namespace CyberDeck
 
             for (int i = 0; i < RowData.Length; i++)
             {
-                List<string> temp = ColData[i];
-
-                temp.Add(RowData[i]);
+                ColData[i].Add(RowData[i]);
             }
             
             ReturnIndices.Add(ReturnIndex);

@@ -162,7 +162,7 @@ namespace CyberDeck
             ClassShopItem I = GameGlobals.Character.ShopList[index];
             switch(I.Type)
             {
-                case 0: //software
+                case ClassCharacter.IT_SOFTWARE: //software
                     foreach(ClassProgram P in GameGlobals.Character.Software)
                     {
                         if (P.Class == I.SubType)
@@ -199,7 +199,7 @@ namespace CyberDeck
                     GameGlobals.Character.ShopList.RemoveAt(index);
                     OnShop();
                     break;
-                case 2: //Hardware
+                case ClassCharacter.IT_HARDWARE: //Hardware
                     if (GameGlobals.Character.Hardware[I.SubType] >= I.Rating)
                     {
                         new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You own this level of hardware or better.", Color.Black, Color.LightGray, 1, this, OnShop, null);
@@ -209,7 +209,7 @@ namespace CyberDeck
                     // Upgrading hardware slot 0 while chips are burning asks first. OnCancelChip
                     // clears ChipBurning and then re-runs this purchase, which then passes this
                     // check.
-                    if(I.SubType == 0 && GameGlobals.Character.ChipBurning != null)
+                    if(I.SubType == ClassCharacter.HW_CHIP_BURNER && GameGlobals.Character.ChipBurning != null)
                     {
                         BuyIndex = index;
                         new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You currently have chips cooking.\nIf you upgrade, it will destroy them.\nContinue?", Color.Black, Color.LightGray, 12, this, OnCancelChip, OnShop);
@@ -236,7 +236,7 @@ namespace CyberDeck
                     if (refund == 0)
                         OnShop();
                     break;
-                case 1: //chip
+                case ClassCharacter.IT_CHIP: //chip
                     // A chip is only bought if its rating is above the owned one. The chip simply
                     // replaces the old one, with no refund, unlike hardware.
                     if (GameGlobals.Character.Chip[I.SubType] >= I.Rating)
@@ -306,7 +306,7 @@ namespace CyberDeck
             ScreenManager.AddScreen(CMV);
             this.CMV = CMV;
             //Play sound
-            ClassGameSound.PlayGameSound(38);
+            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ENTERMATRIX);
             // A fresh system is generated for every run from the contract's corporation and size,
             // discarding any earlier one.
             GameGlobals.Character.System = new ClassSystem();

@@ -82,10 +82,10 @@ namespace CyberDeck
             YButton = PictureManager.GetPicture("Y");
 
             //Create the positions and heights of the screen components
-            ULPos = new Vector2((float)(Pos.X - 5), (float)(Pos.Y - 5));
-            URPos = new Vector2((float)(Pos.X + Pos.Width), (float)(Pos.Y - 5));
-            LLPos = new Vector2((float)(Pos.X - 5), (float)(Pos.Y + Pos.Height));
-            LRPos = new Vector2((float)(Pos.X + Pos.Width), (float)(Pos.Y + Pos.Height));
+            ULPos = new Vector2(Pos.X - 5, Pos.Y - 5);
+            URPos = new Vector2(Pos.X + Pos.Width, Pos.Y - 5);
+            LLPos = new Vector2(Pos.X - 5, Pos.Y + Pos.Height);
+            LRPos = new Vector2(Pos.X + Pos.Width, Pos.Y + Pos.Height);
             MidRect = Pos;
 
             UpperRect = new Rectangle(Pos.X, Pos.Y - 5, Pos.Width, 5);
@@ -108,10 +108,10 @@ namespace CyberDeck
             //Inner rect
 
             //Create the positions and heights of the screen components
-            ULPosInner = new Vector2((float)(Pos.X - 5), (float)(Pos.Y - 5));
-            URPosInner = new Vector2((float)(Pos.X + Pos.Width), (float)(Pos.Y - 5));
-            LLPosInner = new Vector2((float)(Pos.X - 5), (float)(Pos.Y + Pos.Height));
-            LRPosInner = new Vector2((float)(Pos.X + Pos.Width), (float)(Pos.Y + Pos.Height));
+            ULPosInner = new Vector2(Pos.X - 5, Pos.Y - 5);
+            URPosInner = new Vector2(Pos.X + Pos.Width, Pos.Y - 5);
+            LLPosInner = new Vector2(Pos.X - 5, Pos.Y + Pos.Height);
+            LRPosInner = new Vector2(Pos.X + Pos.Width, Pos.Y + Pos.Height);
             InnerRect = Pos;
 
             UpperRectInner = new Rectangle(Pos.X, Pos.Y - 5, Pos.Width, 5);
@@ -124,32 +124,32 @@ namespace CyberDeck
             NumDisplayed = InnerRect.Height / LineHeight - 2;
 
 
-            Vector2 tmp = new Vector2(MidRect.Width/4, 0);
-            AButtonPos = new Vector2(MidRect.X, (float)(MidRect.Bottom - AButton.Height));
-            XButtonPos = AButtonPos + tmp;
-            YButtonPos = XButtonPos + tmp;
-            BButtonPos = YButtonPos + tmp;
+            Vector2 BtnOffset = new Vector2(MidRect.Width/4, 0);
+            AButtonPos = new Vector2(MidRect.X, MidRect.Bottom - AButton.Height);
+            XButtonPos = AButtonPos + BtnOffset;
+            YButtonPos = XButtonPos + BtnOffset;
+            BButtonPos = YButtonPos + BtnOffset;
 
             
 
-            tmp = new Vector2(AButton.Width, 0);
-            AButtonTextPos = AButtonPos + tmp;
-            XButtonTextPos = XButtonPos + tmp;
-            YButtonTextPos = YButtonPos + tmp;
-            BButtonTextPos = BButtonPos + tmp;
+            BtnOffset = new Vector2(AButton.Width, 0);
+            AButtonTextPos = AButtonPos + BtnOffset;
+            XButtonTextPos = XButtonPos + BtnOffset;
+            YButtonTextPos = YButtonPos + BtnOffset;
+            BButtonTextPos = BButtonPos + BtnOffset;
 
             Vector2 bs = new Vector2(MidRect.X + MidRect.Width - 152, MidRect.Y + 64);
-            tmp = new Vector2(0, 40);
+            BtnOffset = new Vector2(0, 40);
             Actions = new ClassButton.Action[] { new ClassButton.Action(OnDay), new ClassButton.Action(OnWeek), new ClassButton.Action(OnFinish), 
                 new ClassButton.Action(OnNew), new ClassButton.Action(OnBuild), new ClassButton.Action(OnTrash) };
             
             for (int i = 0; i < 6; i++)
             {
-                ButtonPos[i] = bs + tmp * i;
+                ButtonPos[i] = bs + BtnOffset * i;
                 // After the fourth button there is a gap, so the last two buttons sit level with
                 // the list box.
                 if (i == 3)
-                    bs.Y += (InnerRect.Y - MidRect.Y) - 3 * tmp.Y;
+                    bs.Y += (InnerRect.Y - MidRect.Y) - 3 * BtnOffset.Y;
             }
             UpdateControls();
 
@@ -184,7 +184,7 @@ namespace CyberDeck
                 }
                 // Daily progress is the skill times (1 + Hardware[7]). Skill 3 with Hardware[7] =
                 // 2 gives 9 points a day.
-                tmp *= 1 + GameGlobals.Character.Hardware[7];
+                tmp *= 1 + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST];
                 // Rounds the days up: ceil(ProjectTimeLeft / rate). With 10 points left and a rate
                 // of 3 per day this is (10 + 2) / 3 = 4 days. A rate of zero would divide by zero,
                 // so Programming or ChipDesign must be at least 1.
@@ -210,9 +210,9 @@ namespace CyberDeck
                 {
                     for (int i = 0; i < GameGlobals.Character.SourceCode.Count; i++)
                     {
-                        ClassSource tmp = GameGlobals.Character.SourceCode[i];
-                        if (tmp.Type == 1)
-                            ColData[1][i] = ClassShopItem.GetChipName(tmp.Class);
+                        ClassSource Source = GameGlobals.Character.SourceCode[i];
+                        if (Source.Type == 1)
+                            ColData[1][i] = ClassShopItem.GetChipName(Source.Class);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace CyberDeck
                 // per day. This branch only runs while a chip is burning. OnBuild starts a burn
                 // only when Hardware[0] is not 0, so the divisor is nonzero here.
                 ChipDaysString = "" + ((GameGlobals.Character.ChipBurnTimeLeft +
-                    GameGlobals.Character.Hardware[0] - 1) / GameGlobals.Character.Hardware[0]) + " Days";
+                    GameGlobals.Character.Hardware[ClassCharacter.HW_CHIP_BURNER] - 1) / GameGlobals.Character.Hardware[ClassCharacter.HW_CHIP_BURNER]) + " Days";
             }
         }
 
@@ -237,10 +237,10 @@ namespace CyberDeck
                 GoPrevious();
                 return;
             }
-            int tmp = mSkill * (1 + GameGlobals.Character.Hardware[7]);
+            int DailyPoints = mSkill * (1 + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST]);
             // mSkill holds the skill that UpdateControls last picked for the current project type.
             // Because of that, UpdateControls must run before any of the time buttons are used.
-            GameGlobals.Character.ProjectTimeLeft -= tmp;
+            GameGlobals.Character.ProjectTimeLeft -= DailyPoints;
             if (GameGlobals.Character.ProjectTimeLeft <= 0)
                 DoCompleteProject();
 
@@ -250,23 +250,23 @@ namespace CyberDeck
 
         private void OnWeek()
         {
-            int tmp, Days, Skill = mSkill * (1 + GameGlobals.Character.Hardware[7]);
+            int PassDays, Days, Skill = mSkill * (1 + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST]);
             Days = (GameGlobals.Character.ProjectTimeLeft + Skill - 1) / Skill;
             // Time passes only up to the end of the week, and never past the day the project would
             // finish. Example: DayofWeek 5 with 10 days left passes 2 days.
-            tmp = (7 - GameGlobals.Character.DayofWeek);
+            PassDays = (7 - GameGlobals.Character.DayofWeek);
             
-            if (tmp > Days)
-                tmp = Days;
+            if (PassDays > Days)
+                PassDays = Days;
 
-            if (GameGlobals.Character.PassTime(tmp, this))
+            if (GameGlobals.Character.PassTime(PassDays, this))
             {
                 GoPrevious();
                 return;
             }
             // The whole span is taken off at once. This can push ProjectTimeLeft below zero, and
             // the check below treats any value of zero or less as complete.
-            GameGlobals.Character.ProjectTimeLeft -= Skill * tmp;
+            GameGlobals.Character.ProjectTimeLeft -= Skill * PassDays;
             if (GameGlobals.Character.ProjectTimeLeft <= 0)
                 DoCompleteProject();
             UpdateChip(true);
@@ -276,9 +276,9 @@ namespace CyberDeck
 
         private void OnFinish()
         {
-            int tmp, Skill = mSkill * (1 + GameGlobals.Character.Hardware[7]);
-            tmp = (GameGlobals.Character.ProjectTimeLeft + Skill - 1) / Skill;
-            if (GameGlobals.Character.PassTime(tmp, this))
+            int Days, Skill = mSkill * (1 + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST]);
+            Days = (GameGlobals.Character.ProjectTimeLeft + Skill - 1) / Skill;
+            if (GameGlobals.Character.PassTime(Days, this))
             {
                 GoPrevious();
                 return;
@@ -300,7 +300,7 @@ namespace CyberDeck
                 // Category 0 has 26 classes and the last one (index 25) is skipped. Category 1 has
                 // 6 classes. Category 2 adds nothing because neither test on the next line matches
                 // it.
-                for (int i = 0; i < (x == 0 ? 26 : 6); i++)
+                for (int i = 0; i < (x == 0 ? 26 : ClassCharacter.NUM_CHIPS); i++)
                 {
                     if (x == 1 || (x == 0 && i != 25))
                     {
@@ -309,11 +309,11 @@ namespace CyberDeck
                         for (int j = 1; j <= (x == 0 ? GameGlobals.Character.Programming :
                             GameGlobals.Character.ChipDesign); j++)
                         {
-                            ClassSource tmp = new ClassSource();
-                            tmp.Type = x;
-                            tmp.Class = i;
-                            tmp.Rating = j;
-                            Sources.Add(tmp);
+                            ClassSource Source = new ClassSource();
+                            Source.Type = x;
+                            Source.Class = i;
+                            Source.Rating = j;
+                            Sources.Add(Source);
                         }
                     }
                 }
@@ -341,49 +341,49 @@ namespace CyberDeck
             // AddRow.
             for (int i = 0; i < Sources.Count; i++)
             {
-                ClassSource tmp = Sources[i];
-                String one = (tmp.Type == 0 ? "Program" : "Chip");
-                int max = GetMaxRating(tmp);
+                ClassSource Source = Sources[i];
+                String one = (Source.Type == 0 ? "Program" : "Chip");
+                int max = GetMaxRating(Source);
 
-                String two = (tmp.Type == 0 ? ClassProgram.GetProgramClassName(tmp.Class) :
-                    ClassShopItem.GetChipName(tmp.Class));
-                String three = tmp.Rating.ToString();
-                int Type;
-                if (tmp.Type == 0)
-                    Type = ClassProgram.GetProgramComplexity(tmp.Class);
+                String two = (Source.Type == 0 ? ClassProgram.GetProgramClassName(Source.Class) :
+                    ClassShopItem.GetChipName(Source.Class));
+                String three = Source.Rating.ToString();
+                int Complexity;
+                if (Source.Type == 0)
+                    Complexity = ClassProgram.GetProgramComplexity(Source.Class);
                 else
-                    Type = ClassCharacter.GetChipComplexity(tmp.Class);
+                    Complexity = ClassCharacter.GetChipComplexity(Source.Class);
 
                 int Time;
 
                 // If the rating is above any existing source of this class, the cost grows with
-                // the square of the rating, less what the best source already covers. Type 2,
+                // the square of the rating, less what the best source already covers. Complexity 2,
                 // rating 4 and best source 2 give 2 * (16 - 4) = 24.
-                if (tmp.Rating > max)
+                if (Source.Rating > max)
                 {
-                    Time = Type * (tmp.Rating * tmp.Rating - max * max);
+                    Time = Complexity * (Source.Rating * Source.Rating - max * max);
                 }
                 else
                 {
                     // If the rating is at or below a source already held, the cost runs from the
                     // nearest held rating at or above it. This has a minimum of 1, so rebuilding
                     // an owned rating still takes time.
-                    int tmp2 = max;
-                    foreach (ClassSource t2 in GameGlobals.Character.SourceCode)
+                    int Nearest = max;
+                    foreach (ClassSource Held in GameGlobals.Character.SourceCode)
                     {
-                        if (t2.Type == tmp.Type && t2.Class == tmp.Class &&
-                            t2.Rating >= tmp.Rating && t2.Rating < tmp2)
-                            tmp2 = t2.Rating;
+                        if (Held.Type == Source.Type && Held.Class == Source.Class &&
+                            Held.Rating >= Source.Rating && Held.Rating < Nearest)
+                            Nearest = Held.Rating;
                     }
-                    Time = Type * (tmp2 - tmp.Rating);
+                    Time = Complexity * (Nearest - Source.Rating);
                     if (Time < 1)
                         Time = 1;
                 }
 
                 Times.Add(Time);
 
-                int real = (tmp.Type == 0 ? GameGlobals.Character.Programming : GameGlobals.Character.ChipDesign) *
-                    (1 + GameGlobals.Character.Hardware[7]);
+                int real = (Source.Type == 0 ? GameGlobals.Character.Programming : GameGlobals.Character.ChipDesign) *
+                    (1 + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST]);
                 // Converts points into the displayed days, rounded up, at the current daily rate.
                 real = (Time + real - 1) / real;
                 String four = "" + real + " Days";
@@ -398,10 +398,10 @@ namespace CyberDeck
             // Returns 0 when no source of this type and class exists, so a new rating pays the
             // full squared cost.
             int ret = 0;
-            foreach (ClassSource tmp in GameGlobals.Character.SourceCode)
+            foreach (ClassSource Source in GameGlobals.Character.SourceCode)
             {
-                if (SC.Type == tmp.Type && SC.Class == tmp.Class && tmp.Rating > ret)
-                    ret = tmp.Rating;
+                if (SC.Type == Source.Type && SC.Class == Source.Class && Source.Rating > ret)
+                    ret = Source.Rating;
             }
             return ret;
         }
@@ -442,15 +442,15 @@ namespace CyberDeck
             ClassSource SC = GameGlobals.Character.SourceCode[ReturnIndices[SelectedIndex]];
             if (SC.Type == 0)
             {
-                ClassProgram tmp = new ClassProgram();
-                tmp.Name = ClassProgram.GetProgramClassName(SC.Class) + " " + SC.Rating;
-                tmp.Class = SC.Class; tmp.Rating = SC.Rating; tmp.Sound = SC.Class;
+                ClassProgram Prog = new ClassProgram();
+                Prog.Name = ClassProgram.GetProgramClassName(SC.Class) + " " + SC.Rating;
+                Prog.Class = SC.Class; Prog.Rating = SC.Rating; Prog.Sound = SC.Class;
                 GameGlobals.DeckerMessageBox("Program has been compiled and is available for use.", this);
-                GameGlobals.Character.Software.Add(tmp);
+                GameGlobals.Character.Software.Add(Prog);
             }
             else
             {
-                if (GameGlobals.Character.Hardware[0] == 0)
+                if (GameGlobals.Character.Hardware[ClassCharacter.HW_CHIP_BURNER] == 0)
                 {
                     GameGlobals.DeckerMessageBox("You do not have a chip burner", this);
                     return;
@@ -501,16 +501,16 @@ namespace CyberDeck
 
         private void DoTrash()
         {
-            // tmp is the SourceCode position being removed. Every stored index above it moves down
+            // idx is the SourceCode position being removed. Every stored index above it moves down
             // by one so the rows still point to the right sources.
-            int tmp = ReturnIndices[SelectedIndex];
+            int idx = ReturnIndices[SelectedIndex];
             ReturnIndices.RemoveAt(SelectedIndex);
             for (int i = 0; i < ReturnIndices.Count; i++)
             {
-                if (ReturnIndices[i] > tmp)
+                if (ReturnIndices[i] > idx)
                     ReturnIndices[i]--;
             }
-            GameGlobals.Character.SourceCode.RemoveAt(tmp);
+            GameGlobals.Character.SourceCode.RemoveAt(idx);
             for (int i = 0; i < ColData.Count; i++)
                 ColData[i].RemoveAt(SelectedIndex);
             // Keeps the selection inside the list after the last row is removed. With no sources
@@ -524,20 +524,20 @@ namespace CyberDeck
         {
             // The difficulty goes up with the project rating and down with skill and Hardware[7].
             // Rating 5, skill 3 and Hardware[7] 1 give 10 + 5 - 4 = 11.
-            int Difficulty = 10 + GameGlobals.Character.ProjectRating - (mSkill + GameGlobals.Character.Hardware[7]);
+            int Difficulty = 10 + GameGlobals.Character.ProjectRating - (mSkill + GameGlobals.Character.Hardware[ClassCharacter.HW_DESIGN_ASSIST]);
             if (GameGlobals.DoDieRoll(Difficulty) > 0)
             {
                 GameGlobals.DeckerMessageBox("Your project is now complete.", this);
-                ClassSource tmp = new ClassSource();
-                tmp.Type = GameGlobals.Character.ProjectType;
-                tmp.Class = GameGlobals.Character.ProjectClass;
-                tmp.Rating = GameGlobals.Character.ProjectRating;
-                GameGlobals.Character.SourceCode.Add(tmp);
-                if (tmp.Type == 0)
-                    AddRow(new String[] { "Program", ClassProgram.GetProgramClassName(tmp.Class), tmp.Rating.ToString() },
+                ClassSource Source = new ClassSource();
+                Source.Type = GameGlobals.Character.ProjectType;
+                Source.Class = GameGlobals.Character.ProjectClass;
+                Source.Rating = GameGlobals.Character.ProjectRating;
+                GameGlobals.Character.SourceCode.Add(Source);
+                if (Source.Type == 0)
+                    AddRow(new String[] { "Program", ClassProgram.GetProgramClassName(Source.Class), Source.Rating.ToString() },
                         GameGlobals.Character.SourceCode.Count - 1);
                 else
-                    AddRow(new String[] { "Chip", ClassShopItem.GetChipName(tmp.Class), tmp.Rating.ToString() },
+                    AddRow(new String[] { "Chip", ClassShopItem.GetChipName(Source.Class), Source.Rating.ToString() },
                         GameGlobals.Character.SourceCode.Count - 1);
                 // A ProjectType of -1 marks that no project is active. It disables the Day, Week
                 // and Finish buttons.
@@ -631,10 +631,10 @@ namespace CyberDeck
             int pos = InnerRect.X;
             for (int i = 0; i < Headers.Length; i++)
             {
-                int tmp = HeaderX[i];
+                int w = HeaderX[i];
                 // HeaderX first marks the column centre. Further down it is moved left by half the
                 // header's width so the header sits centred.
-                HeaderX[i] = pos + tmp / 2;
+                HeaderX[i] = pos + w / 2;
                 switch (ColAlign[i])
                 {
                     case Alignment.Left:
@@ -644,12 +644,12 @@ namespace CyberDeck
                         ColumnX[i] = HeaderX[i];
                         break;
                     case Alignment.Right:
-                        ColumnX[i] = pos + tmp;
+                        ColumnX[i] = pos + w;
                         break;
                 }
                 HeaderX[i] -= (int)(Font.MeasureString(Headers[i]).X / 2);
 
-                pos += tmp;
+                pos += w;
                 ColData.Add(new List<string>());
             }
         }
@@ -708,11 +708,11 @@ namespace CyberDeck
             }
 
             // Row 0 of the box is the header, so data row i is drawn at line i + 1.
-            Rectangle tmp = new Rectangle(InnerRect.X, InnerRect.Y + (SelectedIndex + 1 - offset) * LineHeight,
+            Rectangle Dest = new Rectangle(InnerRect.X, InnerRect.Y + (SelectedIndex + 1 - offset) * LineHeight,
                 SelectWidth, LineHeight);
 
             if (SelectedIndex != -1)
-                sb.Draw(MID, tmp, Selection);
+                sb.Draw(MID, Dest, Selection);
 
             for (int x = 0; x < ColData.Count; x++)
             {
@@ -863,8 +863,7 @@ namespace CyberDeck
                     "the number of columns");
             for (int i = 0; i < RowData.Length; i++)
             {
-                List<String> tmp = ColData[i];
-                tmp.Add(RowData[i]);
+                ColData[i].Add(RowData[i]);
             }
             ReturnIndices.Add(ReturnIndex);
             // The first row added selects itself, which enables Build and Trash.

@@ -117,7 +117,7 @@ namespace CyberDeck
 			// Order must match ButtonPos and the RestDlgButtons image indices 0-4.
 			Actions = new ClassButton.Action[] { BuyHomeShort, BuyHomeFull, BuyHospShort, BuyHospFull, Wait };
 
-			Vector2 bottomRightButton = new Vector2((int)(MidRect.X + MidRect.Width - 120), (int)(MidRect.Y + 5.5 * LineHeight - 16));
+			Vector2 bottomRightButton = new Vector2(MidRect.X + MidRect.Width - 120, (int)(MidRect.Y + 5.5 * LineHeight - 16));
 			ButtonPos[0] = bottomRightButton;
 			bottomRightButton += new Vector2(0, LineHeight * 2);
 			ButtonPos[1] = bottomRightButton;

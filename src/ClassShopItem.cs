@@ -51,10 +51,10 @@ namespace CyberDeck
 		{
 			this.Type = Type;
 
-			int r;
+			int PercentShift;
 			switch(Type)
 			{
-				case 0:
+				case ClassCharacter.IT_SOFTWARE:
 					SubType = GameGlobals.Random(26);
 					// Subtype 25 is rerolled, so it is never offered in the shop.
 					while (SubType == 25)
@@ -63,8 +63,8 @@ namespace CyberDeck
 					Price = ClassProgram.GetSoftwarePrice(SubType, Rating);
 					Text = ClassProgram.GetSoftwareText(SubType, Rating);
 					break;
-				case 2:
-					SubType = GameGlobals.Random(9);
+				case ClassCharacter.IT_HARDWARE:
+					SubType = GameGlobals.Random(ClassCharacter.NUM_HW);
 					Rating = 1 + GameGlobals.Random(GameGlobals.Character.Lifestyle+1);
 					// Clamped to the hardware's maximum level.
 					if (Rating > MaxHWLevel[SubType])
@@ -72,8 +72,8 @@ namespace CyberDeck
 					Price = GetHardwarePrice(SubType, Rating);
 					Text = ClassCharacter.GetHardwareString(SubType, Rating);
 					break;
-				case 1:
-					SubType = GameGlobals.Random(6);
+				case ClassCharacter.IT_CHIP:
+					SubType = GameGlobals.Random(ClassCharacter.NUM_CHIPS);
 					Rating = 2*GameGlobals.Character.Lifestyle + GameGlobals.Random(6) + 2;
 					Price = GetChipPrice(SubType, Rating);
 					Text = string.Format("{0}  Level {1}", ChipNames[SubType], Rating);
@@ -83,9 +83,9 @@ namespace CyberDeck
 			}
 
 			// Shifts the price by a roll of Random(31) minus 15, read as a percent. Integer math,
-			// e.g. 1000 with r = -15 gives 850.
-			r = GameGlobals.Random(15*2+1) - 15;
-			Price += Price * r/100;
+			// e.g. 1000 with PercentShift = -15 gives 850.
+			PercentShift = GameGlobals.Random(15*2+1) - 15;
+			Price += Price * PercentShift/100;
 		}
 
 		/// <summary>

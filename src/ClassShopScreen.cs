@@ -148,25 +148,22 @@ namespace CyberDeck
                 string type = "", cost = string.Format("{0} cr", csi.Price), cur = "";
                 switch (csi.Type)
                 {
-                    case 0:
+                    case ClassCharacter.IT_SOFTWARE:
                         type = "Program";
                         break;
-                    case 1:
+                    case ClassCharacter.IT_CHIP:
                         type = "Chip";
                         break;
-                    case 2:
+                    case ClassCharacter.IT_HARDWARE:
                         type = "Hardware";
                         break;
                 }
 
                 // A current level of 0 is shown as "-", meaning the player has none.
-                int i = GameGlobals.Character.GetCurrentItemLevel(csi.Type, csi.SubType);
-                cur = i.ToString();
+                cur = GameGlobals.Character.GetCurrentItemLevel(csi.Type, csi.SubType).ToString();
                 if (cur == "0")
                     cur = "-";
-                string[] ToAdd = new string[] { item, type, cost, cur };
-
-                AddRow(ToAdd, count++);
+                AddRow(new string[] { item, type, cost, cur }, count++);
             }
 
             // AddRow already sets this when a row is added. An empty shop keeps -1, so there is no
@@ -286,7 +283,7 @@ namespace CyberDeck
                     if (!skip)
                     {
                         ClassShopItem item = new ClassShopItem();
-                        item.Type = 0;
+                        item.Type = ClassCharacter.IT_SOFTWARE;
                         item.SubType = i;
                         item.Rating = j;
                         // The item is added before pricing because GetPrice takes an index into
@@ -300,7 +297,7 @@ namespace CyberDeck
             }
 
             // Every available chip
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < ClassCharacter.NUM_CHIPS; i++)
             {
                 for (int j = 0; j < (GameGlobals.Character.Lifestyle*2)+6; j++)
                 {
@@ -308,7 +305,7 @@ namespace CyberDeck
                     if (j >= GameGlobals.Character.Chip[i])
                     {
                         ClassShopItem item = new ClassShopItem();
-                        item.Type = 1;
+                        item.Type = ClassCharacter.IT_CHIP;
                         item.SubType = i;
                         item.Rating = j;
                         AvailableItems.Add(item);
@@ -320,7 +317,7 @@ namespace CyberDeck
             }
 
             // Every available hardware
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < ClassCharacter.NUM_HW; i++)
             {
                 // Hardware uses a per-type maximum instead of the Lifestyle bound.
                 int max = ClassShopItem.GetMaxHardwareRating(i);
@@ -330,7 +327,7 @@ namespace CyberDeck
                     if(j >= GameGlobals.Character.Hardware[i])
                     {
                         ClassShopItem item = new ClassShopItem();
-                        item.Type = 2;
+                        item.Type = ClassCharacter.IT_HARDWARE;
                         item.SubType = i;
                         item.Rating = j;
                         AvailableItems.Add(item);
@@ -363,15 +360,15 @@ namespace CyberDeck
 
                 switch (csi.Type)
                 {
-                    case 0:
+                    case ClassCharacter.IT_SOFTWARE:
                         t = "Program";
                         c = ClassProgram.GetProgramClassName(csi.SubType);
                         break;
-                    case 1:
+                    case ClassCharacter.IT_CHIP:
                         t = "Chip";
                         c = ClassShopItem.GetChipName(csi.SubType);
                         break;
-                    case 2:
+                    case ClassCharacter.IT_HARDWARE:
                         t = "Hardware";
                         c = ClassCharacter.GetHardwareName(csi.SubType);
                         break;
@@ -405,24 +402,24 @@ namespace CyberDeck
         /// </summary>
         int GetTime(int index)
         {
-            int i;
+            int days;
             if (GetPrice(index) < 500)
-                i = 2;
+                days = 2;
             else if (GetPrice(index) < 1000)
-                i = 3;
+                days = 3;
             else if (GetPrice(index) < 5000)
-                i = 4;
+                days = 4;
             else if (GetPrice(index) < 10000)
-                i = 5;
+                days = 5;
             else if (GetPrice(index) < 50000)
-                i = 6;
+                days = 6;
             else
-                i = 7;
+                days = 7;
 
-            if (AvailableItems[index].Type == 0)
-                i--;
+            if (AvailableItems[index].Type == ClassCharacter.IT_SOFTWARE)
+                days--;
 
-            return i;
+            return days;
         }
 
         /// <summary>
@@ -433,9 +430,9 @@ namespace CyberDeck
         {
             ClassShopItem csi = AvailableItems[index];
             int price = 0;
-            if (csi.Type == 0)
+            if (csi.Type == ClassCharacter.IT_SOFTWARE)
                 price = ClassProgram.GetSoftwarePrice(csi.SubType, csi.Rating +1);
-            else if (csi.Type == 1)
+            else if (csi.Type == ClassCharacter.IT_CHIP)
                 price = ClassShopItem.GetChipPrice(csi.SubType, csi.Rating+1);
             else
                 price = ClassShopItem.GetHardwarePrice(csi.SubType, csi.Rating+1);
@@ -559,28 +556,28 @@ namespace CyberDeck
 
             // Display the rest of the columns/rows
             int j, k, here;
-            List<string> temp;
+            List<string> column;
             for (j = 0; j < ColData.Count; j++)
             {
-                temp = ColData[j];
+                column = ColData[j];
                 // Data row k is drawn at line k+1 because line 0 holds the headers.
                 for (k = 0; k <= NumDisplayed; k++)    // One more for the headers
                 {
-                    if (k + topitem < temp.Count)      // j is column, k is row
+                    if (k + topitem < column.Count)      // j is column, k is row
                     {
                         here = ColumnX[j];
                         switch (ColAlign[j])
                         {
                             case Alignment.Center:
-                                here -= (int)(Font.MeasureString(temp[k + topitem]).X / 2);
+                                here -= (int)(Font.MeasureString(column[k + topitem]).X / 2);
                                 break;
                             case Alignment.Right:
-                                here -= (int)(Font.MeasureString(temp[k + topitem]).X);
+                                here -= (int)(Font.MeasureString(column[k + topitem]).X);
                                 // Right-aligned text is pulled 3 pixels in from the edge.
                                 here -= 3; // Take out a few for the scroll bar
                                 break;
                         }
-                        sb.DrawString(Font, temp[k + topitem], new Vector2(here, InnerRect.Y + LineHeight * (k + 1)), Fore);
+                        sb.DrawString(Font, column[k + topitem], new Vector2(here, InnerRect.Y + LineHeight * (k + 1)), Fore);
                     }
                 }
             }
@@ -712,8 +709,7 @@ namespace CyberDeck
                 throw new InvalidOperationException("The number of items passed is not equal to the number of columns");
             for (int i = 0; i < RowData.Length; i++)
             {
-                List<string> rows = ColData[i];
-                rows.Add(RowData[i]);
+                ColData[i].Add(RowData[i]);
             }
             ReturnIndices.Add(ReturnIndex);
 

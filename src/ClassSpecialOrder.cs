@@ -276,7 +276,7 @@ namespace CyberDeck
             int LastX = InnerRect.X;
             for (int a = 0; a < Headers.Length; a++)
             {
-                int XThatWasAdded = (int)HeaderX[a];
+                int XThatWasAdded = HeaderX[a];
 
                 // This first becomes the column's centre. The header text is then shifted left by
                 // half its width so it is centred over the column.
