@@ -16,9 +16,9 @@ namespace CyberDeck
         public void Draw(SpriteBatch spriteBatch, Vector2 Pos, Vector2 Size)
         {
             Color drawColor;
-            if (GameGlobals.Character.System.Alert == 0)
+            if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_GREEN)
                 drawColor = Color.LimeGreen;
-            else if (GameGlobals.Character.System.Alert == 1)
+            else if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_YELLOW)
                 drawColor = Color.Yellow;
             else
                 drawColor = Color.DarkRed;

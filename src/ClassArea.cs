@@ -113,7 +113,7 @@ namespace CyberDeck
             // Add cops
             ClassNode targetNode; 
             targetNode = AddNode(AreaSPU, ClassNode.NODE_TYPES.NT_COP, ref NodeNumber);
-            targetNode.SubType = 1;
+            targetNode.SubType = ClassNode.COP_SECURITY;
 
             // Add data stores
             int nodeCount = 1 + GameGlobals.DieRoll(2, areaSize + 1);
@@ -144,7 +144,7 @@ namespace CyberDeck
 
             // Add ICE sub
             iceIONode = AddNode(AreaSPU, ClassNode.NODE_TYPES.NT_IO, ref NodeNumber);
-            iceIONode.SubType = 3;
+            iceIONode.SubType = ClassNode.IO_ICE_PORT;
 			cnt++;
 			if ((cnt & 3) == 0)
 			{
@@ -155,7 +155,7 @@ namespace CyberDeck
 			if (areaNumber == 0)
             {
                 targetNode = AddNode(AreaSPU, ClassNode.NODE_TYPES.NT_IO, ref NodeNumber);
-                targetNode.SubType = 2;
+                targetNode.SubType = ClassNode.IO_ALARM;
  				cnt++;
 				if ((cnt & 3) == 0)
 				{
@@ -167,7 +167,7 @@ namespace CyberDeck
             if (GameGlobals.Random(30) < system.Rating)
             {
                 highSpeedIONode = AddNode(AreaSPU, ClassNode.NODE_TYPES.NT_IO, ref NodeNumber);
-                highSpeedIONode.SubType = 4;
+                highSpeedIONode.SubType = ClassNode.IO_DECKING;
  				cnt++;
 				if ((cnt & 3) == 0)
 				{

@@ -211,7 +211,7 @@ namespace CyberDeck
         case FT_C_SOURCE:
           if (Type == FT_C_SOURCE)
           {
-            Contents = GameGlobals.Random(6);
+            Contents = GameGlobals.Random(ClassCharacter.NUM_CHIPS);
           }
           else
           {
@@ -294,7 +294,7 @@ namespace CyberDeck
       }
       else
       {
-        int DataBand = 1 << GameGlobals.Character.Hardware[5];
+        int DataBand = 1 << GameGlobals.Character.Hardware[ClassCharacter.HW_HIGH_BW_BUS];
         // Rounds up: with Hardware[5] = 3, DataBand is 8, so Size 20 gives (20 + 7) / 8 = 3.
         // Hardware[5] must stay below 31 or the shift overflows.
         LoadTime = (Size + (DataBand - 1)) / DataBand;

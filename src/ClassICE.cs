@@ -103,7 +103,7 @@ namespace CyberDeck
             // White ICE sense better under an alert but fight worse; black ICE sense worse.
             if ((Which == 2) && (Type >= 4))
                 ret -= 2;
-            else if ((Which == 2) && (GameGlobals.Character.System.Alert > 0))
+            else if ((Which == 2) && (GameGlobals.Character.System.Alert > ClassSystem.ALERT_GREEN))
                 ret += 2;
             else if ((Which == 1) && (Type < 4))
                 ret -= 2;
@@ -147,11 +147,11 @@ namespace CyberDeck
         public void DoQuery(ClassMatrixView View)
         {
             State = HasQueried() ? 7 : 6;
-            ClassGameSound.PlayGameSound(46);
+            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_QUERIED);
             View.DoQuery(this);
             // A query that finds decoys sets an alarm at once.
             if (GameGlobals.Character.DecoyCount > 0)
-                View.DoSetAlert(this, 1);
+                View.DoSetAlert(this, ClassSystem.ALERT_YELLOW);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace CyberDeck
                 case 1:
                     if (!Here || Bypassed)
                         break;
-                    if ((Type >= 4) && (C.System.Alert == 2))
+                    if ((Type >= 4) && (C.System.Alert == ClassSystem.ALERT_RED))
                     {
                         if (!Hidden(View))
                             ClassMatrixView.MarkIceAsHostile();
@@ -216,7 +216,7 @@ namespace CyberDeck
                         TargetNode = HomeNode;
                         DoMove(-1, View);
                     }
-                    else if (Here && !Bypassed && ((Type == 1) || (C.System.Alert == 2)))
+                    else if (Here && !Bypassed && ((Type == 1) || (C.System.Alert == ClassSystem.ALERT_RED)))
                     {
                         if (Hidden(View))
                             break;
@@ -235,7 +235,7 @@ namespace CyberDeck
                     if (Here && (Health < GameGlobals.MAX_HEALTH))
                     {
                         State = 1;
-                        View.DoSetAlert(this, 2);
+                        View.DoSetAlert(this, ClassSystem.ALERT_RED);
                     }
                     break;
                 case 6:
@@ -247,7 +247,7 @@ namespace CyberDeck
                         State = (Type == 1) ? 4 : 1;
                     else
                     {
-                        View.DoSetAlert(this, 1);
+                        View.DoSetAlert(this, ClassSystem.ALERT_YELLOW);
                         if (HasQueried() && Here)
                             DoQuery(View);
                         else if (HasQueried())
@@ -256,14 +256,14 @@ namespace CyberDeck
                     break;
                 case 17:
                     if (Here)
-                        View.DoSetAlert(this, 2);
+                        View.DoSetAlert(this, ClassSystem.ALERT_RED);
                     else
                         State = 1;
                     break;
                 case 18:
                     if (Here)
                     {
-                        View.DoSetAlert(this, 2);
+                        View.DoSetAlert(this, ClassSystem.ALERT_RED);
                         if (Type >= 4)
                             Attack(View);
                     }
@@ -308,7 +308,7 @@ namespace CyberDeck
                         Attack(View);
                     break;
                 case 1:
-                    View.DoSetAlert(this, 1);
+                    View.DoSetAlert(this, ClassSystem.ALERT_YELLOW);
                     break;
                 case 2:
                     if ((Type == 1) || (Type >= 4))
@@ -351,7 +351,7 @@ namespace CyberDeck
             }
             if (Here)
             {
-                ClassGameSound.PlayGameSound(60);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_FILEDESTROYED);
                 View.MessageView.AddMessage(string.Format("{0} has destroyed the file {1}!", Name, File.Name), Color.Red);
                 if (SubType != 0)
                     Attack(View);
@@ -376,7 +376,7 @@ namespace CyberDeck
                 View.MessageView.AddMessage(string.Format("{0} attacks and misses.", Name), Color.Black);
                 return;
             }
-            ClassGameSound.PlayGameSound(47);
+            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ATTACKED);
             if (Decoy < C.DecoyCount)
             {
                 C.DecoyCount--;
@@ -390,7 +390,7 @@ namespace CyberDeck
                 C.TraceICE = this;
                 C.TraceType = C.Traced ? SubType : 0;
                 C.TraceInitialTime = C.TraceTurnsLeft = Math.Max(4, 12 - Rating / 2);
-                ClassGameSound.PlayGameSound(51);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_TRACESTART);
                 View.MessageView.AddMessage(string.Format("{0} has started a trace!", Name), Color.Red);
                 View.UpdateBar(ClassMatrixView.BAR_TRACE);
                 return;
@@ -432,7 +432,7 @@ namespace CyberDeck
             }
             // Killer ICE hurt the decker's mind, less the neural damper; the rest hurt the deck.
             if ((Type == 4) && ((SubType & 4) != 0))
-                C.DamageMental += Math.Max(0, Damage - C.Hardware[2]);
+                C.DamageMental += Math.Max(0, Damage - C.Hardware[ClassCharacter.HW_NEURAL_DAMPER]);
             else
                 C.DamageDeck += Damage;
             if ((Health <= 0) && (Type != 3))
@@ -478,7 +478,7 @@ namespace CyberDeck
                 else if (CurrentNode != HomeNode)
                     State = Here ? 18 : 4;
                 else
-                    State = (Type == 1) ? 4 : ((Type < 4) || (C.System.Alert == 2)) ? 1 : 5;
+                    State = (Type == 1) ? 4 : ((Type < 4) || (C.System.Alert == ClassSystem.ALERT_RED)) ? 1 : 5;
             }
 
             bool Listed = C.CurrentICEList.Contains(this);
@@ -490,7 +490,7 @@ namespace CyberDeck
                     C.TargettedICE = null;
                     View.UpdateTarget();
                 }
-                ClassGameSound.PlayGameSound(56);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ICELEAVENODE);
                 View.MessageView.AddMessage(string.Format("{0} leaves the node.", Name), Color.Black);
             }
             else if (!Listed && Here)
@@ -498,7 +498,7 @@ namespace CyberDeck
                 C.CurrentICEList.Add(this);
                 WasAccessed = false;
                 Bypassed = Rating <= C.HighestDeceivedICE;
-                ClassGameSound.PlayGameSound(55);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ICEENTERNODE);
                 View.MessageView.AddMessage(string.Format("{0} enters the node.", Name), Color.Black);
                 // An ICE that knows the decker, or a traced decker, turns the whole node hostile.
                 if (((State & 16) != 0) || C.Traced)

@@ -81,9 +81,9 @@ namespace CyberDeck
                         r.Height -= (int) (Min.Y - p.Y);
                         p.Y = Min.Y;
                     }
-                    if (p.X + (float)r.Width > Max.X)
+                    if (p.X + r.Width > Max.X)
                         r.Width = (int)(Max.X - p.X);
-                    if (p.Y + (float)r.Height > Max.Y)
+                    if (p.Y + r.Height > Max.Y)
                         r.Height = (int)(Max.Y - p.Y);
 
                     if (r.Width > 0 && r.Height > 0)

@@ -310,23 +310,24 @@ namespace CyberDeck
             MapView = new ClassMapView();
             for (int k = 0; k < NUM_BARS; k++)
                 HealthBar[k] = new ClassHealthBar();
-            // With Hardware[4] at zero the mental and lethal bars are hidden, and Draw covers them
-            // with "BioCover". Hardware[3] at zero does the same for the trace bar.
-            if (GameGlobals.Character.Hardware[4] == 0)
+            // With Hardware[HW_BIO_MONITOR] at zero the mental and lethal bars are hidden, and Draw
+            // covers them with "BioCover". Hardware[HW_TRACE_MONITOR] at zero does the same for the
+            // trace bar.
+            if (GameGlobals.Character.Hardware[ClassCharacter.HW_BIO_MONITOR] == 0)
             {
                 HealthBar[1].Visible = false;
                 HealthBar[2].Visible = false;
             }
-            if (GameGlobals.Character.Hardware[3] == 0)
+            if (GameGlobals.Character.Hardware[ClassCharacter.HW_TRACE_MONITOR] == 0)
             {
                 HealthBar[5].Visible = false;
             }
             ActiveChar.ImageIndex[CHAR_ARMOR] = 12;
             ActiveChar.ImageIndex[CHAR_HIDE] = 13;
-            ActiveChar.ImageIndex[CHAR_REFLECT] = BUTTON_GET_FILE;
+            ActiveChar.ImageIndex[CHAR_REFLECT] = 20;
             ActiveChar.ImageIndex[CHAR_SHIELD] = 8;
-            ActiveNode.ImageIndex[NODE_CLIENT] = BUTTON_GET_MAP;
-            ActiveNode.ImageIndex[NODE_SCAN] = BUTTON_UNLOAD_PROGRAM;
+            ActiveNode.ImageIndex[NODE_CLIENT] = 25;
+            ActiveNode.ImageIndex[NODE_SCAN] = 17;
             ActiveNode.ImageIndex[NODE_SILENCE] = 5;
             ActiveNode.ImageIndex[NODE_SMOKE] = 9;
 
@@ -501,9 +502,9 @@ namespace CyberDeck
             ActiveNode.Draw(Batch, new Vector2(NODE_ACTIVE_X, NODE_ACTIVE_Y));
             ActiveIce.Draw(Batch, new Vector2(TARGET_ACTIVE_X, TARGET_ACTIVE_Y));
             ActiveChar.Draw(Batch, new Vector2(CHAR_ACTIVE_X, CHAR_ACTIVE_Y));
-            if (GameGlobals.Character.Hardware[4] == 0)
+            if (GameGlobals.Character.Hardware[ClassCharacter.HW_BIO_MONITOR] == 0)
                 Batch.Draw(PictureManager.GetPicture("BioCover"), new Vector2(BIO_COVER_X, BIO_COVER_Y), Color.White);
-            if (GameGlobals.Character.Hardware[3] == 0)
+            if (GameGlobals.Character.Hardware[ClassCharacter.HW_TRACE_MONITOR] == 0)
                 Batch.Draw(PictureManager.GetPicture("TraceCover"), new Vector2(TRACE_COVER_X, TRACE_COVER_Y), Color.White);
             foreach (ClassButton B in Buttons)
                 B.Draw(Batch);
@@ -943,7 +944,7 @@ namespace CyberDeck
                     Buttons[BUTTON_ENTER_PORTAL].Visible = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_COP :
-                    if (GameGlobals.Character.CurrentNode.SubType == 1)
+                    if (GameGlobals.Character.CurrentNode.SubType == ClassNode.COP_SECURITY)
                     {
                         Buttons[BUTTON_KILL_ALARM].Visible = true;
                         Buttons[BUTTON_KILL_TRACE].Visible = true;
@@ -982,7 +983,7 @@ namespace CyberDeck
                         ClassGameSound.PlayGameSound(Program.Sound);
                         // Damage is in health steps and shown as 5% each. Example: 4 steps shows
                         // "20%".
-                        Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * 5, Ice.Name);
+                        Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * GameGlobals.HEALTH_INCREMENT, Ice.Name);
                         MessageView.AddMessage(Txt.ToString(), Color.Black);
                         Txt.Length = 0;
                         Ice.Health -= Damage;
@@ -1032,7 +1033,7 @@ namespace CyberDeck
                             if (HalfDamage)
                                 Damage = (Damage + 1) / 2;
                             ClassGameSound.PlayGameSound(Program.Sound);
-                            Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * 5, I.Name);
+                            Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * GameGlobals.HEALTH_INCREMENT, I.Name);
                             MessageView.AddMessage(Txt.ToString(), Color.Black);
                             Txt.Length = 0;
                             I.Health -= Damage;
@@ -1084,7 +1085,7 @@ namespace CyberDeck
                         if (HalfDamage)
                             Damage = (Damage + 1) / 2;
                         ClassGameSound.PlayGameSound(Program.Sound);
-                        Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * 5, Ice.Name);
+                        Txt.AppendFormat("{0} program does {1}% damage to {2}.", Program.Name, Damage * GameGlobals.HEALTH_INCREMENT, Ice.Name);
                         MessageView.AddMessage(Txt.ToString(), Color.Black);
                         Txt.Length = 0;
                         Ice.Health -= Damage;
@@ -2003,7 +2004,7 @@ namespace CyberDeck
                 GameGlobals.Character.TransferTurnsLeft--;
                 if (GameGlobals.Character.TransferTurnsLeft == 0)
                 {
-                    if (GameGlobals.Character.FileTransferType == 2)
+                    if (GameGlobals.Character.FileTransferType == ClassFile.FO_EDIT)
                     {
                         ClassGameSound.PlayGameSound(54);
                         Txt.AppendFormat("File {0} has been edited.", GameGlobals.Character.TransferFile.Name);
@@ -2026,16 +2027,16 @@ namespace CyberDeck
             UpdateBar(BAR_TRANSFER);
             if (GameGlobals.Character.ActiveScan != null)
             {
-                ClassFile IterF = GameGlobals.Character.ScanFile;
+                ClassFile StartF = GameGlobals.Character.ScanFile;
                 // Each turn adds 5 MP per loaded rating point. A file is finished once its Size
                 // fits within the accumulated MP.
                 GameGlobals.Character.CurrentScanMP += 5 * GameGlobals.Character.ActiveScan.LoadedRating;
-                ClassFile TmpF = IterF;
-                int Loc = GameGlobals.Character.CurrentNode.FileList.FindIndex((ClassFile f) => f == TmpF);
+                ClassFile ScanF = StartF;
+                int Loc = GameGlobals.Character.CurrentNode.FileList.FindIndex((ClassFile f) => f == ScanF);
                 // Walks forward from the current scan file, wrapping to the start, until it finds
                 // a valid file. Coming back to the start file, or an empty list, means the scan is
                 // complete.
-                while (!TmpF.IsValidForScanEval(GameGlobals.Character.ActiveScan.Class))
+                while (!ScanF.IsValidForScanEval(GameGlobals.Character.ActiveScan.Class))
                 {
                     Loc++;
                     if (Loc >= GameGlobals.Character.CurrentNode.FileList.Count)
@@ -2043,18 +2044,18 @@ namespace CyberDeck
                         Loc = 0;
                         if (GameGlobals.Character.CurrentNode.FileList.Count == 0)
                         {
-                            TmpF = null;
+                            ScanF = null;
                             break;
                         }
                     }
-                    TmpF = GameGlobals.Character.CurrentNode.FileList[Loc];
-                    if (TmpF == IterF)
+                    ScanF = GameGlobals.Character.CurrentNode.FileList[Loc];
+                    if (ScanF == StartF)
                     {
-                        TmpF = null;
+                        ScanF = null;
                         break;
                     }
                 }
-                if (TmpF == null)
+                if (ScanF == null)
                 {
                     if (GameGlobals.Character.ActiveScan.Class == 17)
                         ClassGameSound.PlayGameSound(58);
@@ -2066,54 +2067,54 @@ namespace CyberDeck
                     GameGlobals.Character.ActiveScan = null;
                     UpdateNodeIcons();
                 }
-                else if (TmpF.Size <= GameGlobals.Character.CurrentScanMP)
+                else if (ScanF.Size <= GameGlobals.Character.CurrentScanMP)
                 {
                     if (GameGlobals.Character.ActiveScan.Class == 17)
                     {
-                        TmpF.State |= ClassFile.STATE_SCAN;
-                        Txt.AppendFormat("File {0} has been scanned. ({1})", TmpF.Name, TmpF.GetScanString());
+                        ScanF.State |= ClassFile.STATE_SCAN;
+                        Txt.AppendFormat("File {0} has been scanned. ({1})", ScanF.Name, ScanF.GetScanString());
                         MessageView.AddMessage(Txt.ToString(), Color.Black);
                         Txt.Length = 0;
-                        if (TmpF.Type == 4)
+                        if (ScanF.Type == 4)
                         {
                             GameGlobals.Character.CurrentNode.SpecialImage = ClassNode.NODE_SPECIAL_IMAGE.NSI_DS_QUEST;
                         }
                     }
                     else
                     {
-                        TmpF.State |= ClassFile.STATE_EVAL;
-                        if (TmpF.Type == 1)
+                        ScanF.State |= ClassFile.STATE_EVAL;
+                        if (ScanF.Type == 1)
                         {
-                            Txt.AppendFormat("File {0} has been evaluated. ({1})", TmpF.Name, TmpF.GetScanString());
+                            Txt.AppendFormat("File {0} has been evaluated. ({1})", ScanF.Name, ScanF.GetScanString());
                         }
-                        else if (TmpF.Type == 3)
+                        else if (ScanF.Type == 3)
                         {
-                            Txt.AppendFormat("File {0} has been evaluated. <Clue>", TmpF.Name);
+                            Txt.AppendFormat("File {0} has been evaluated. <Clue>", ScanF.Name);
                             // Evaluating a Type 3 clue file marks the contract nodes on the map.
                             GameGlobals.Character.System.MarkContractNodes(this);
                         }
-                        else if (TmpF.Type == 2)
+                        else if (ScanF.Type == 2)
                         {
                             GameGlobals.Character.System.PasscodeAccessed = true;
                             MessageView.AddMessage("Passcode file accessed!", Color.Blue);
-                            Txt.AppendFormat("File {0} has been evaluated. <Passcode>", TmpF.Name);
+                            Txt.AppendFormat("File {0} has been evaluated. <Passcode>", ScanF.Name);
                         }
-                        else if (TmpF.Type == 5)
+                        else if (ScanF.Type == 5)
                         {
-                            Txt.AppendFormat("File {0} has been evaluated. <{1}>", TmpF.Name, ClassProgram.GetSoftwareText(TmpF.Contents, TmpF.Value));
+                            Txt.AppendFormat("File {0} has been evaluated. <{1}>", ScanF.Name, ClassProgram.GetSoftwareText(ScanF.Contents, ScanF.Value));
                         }
-                        else if (TmpF.Type == 6)
+                        else if (ScanF.Type == 6)
                         {
-                            Txt.AppendFormat("File {0} has been evaluated. <{1} Source>", TmpF.Name, ClassProgram.GetSoftwareText(TmpF.Contents, TmpF.Value));
+                            Txt.AppendFormat("File {0} has been evaluated. <{1} Source>", ScanF.Name, ClassProgram.GetSoftwareText(ScanF.Contents, ScanF.Value));
                         }
-                        else if (TmpF.Type == 7)
+                        else if (ScanF.Type == 7)
                         {
-                            Txt.AppendFormat("File {0} has been evaluated. <{1} {2} Source>", TmpF.Name, ClassShopItem.GetChipName(TmpF.Contents), TmpF.Value);
+                            Txt.AppendFormat("File {0} has been evaluated. <{1} {2} Source>", ScanF.Name, ClassShopItem.GetChipName(ScanF.Contents), ScanF.Value);
                         }
                         MessageView.AddMessage(Txt.ToString(), Color.Black);
                         Txt.Length = 0;
                     }
-                    while (!TmpF.IsValidForScanEval(GameGlobals.Character.ActiveScan.Class))
+                    while (!ScanF.IsValidForScanEval(GameGlobals.Character.ActiveScan.Class))
                     {
                         Loc++;
                         if (Loc >= GameGlobals.Character.CurrentNode.FileList.Count)
@@ -2121,18 +2122,18 @@ namespace CyberDeck
                             Loc = 0;
                             if (GameGlobals.Character.CurrentNode.FileList.Count == 0)
                             {
-                                TmpF = null;
+                                ScanF = null;
                                 break;
                             }
                         }
-                        TmpF = GameGlobals.Character.CurrentNode.FileList[Loc];
-                        if (TmpF == IterF)
+                        ScanF = GameGlobals.Character.CurrentNode.FileList[Loc];
+                        if (ScanF == StartF)
                         {
-                            TmpF = null;
+                            ScanF = null;
                             break;
                         }
                     }
-                    if (TmpF == null)
+                    if (ScanF == null)
                     {
                         if (GameGlobals.Character.ActiveScan.Class == 17)
                             ClassGameSound.PlayGameSound(58);
@@ -2145,7 +2146,7 @@ namespace CyberDeck
                         UpdateNodeIcons();
                     }
                     else
-                        GameGlobals.Character.CurrentScanMP -= TmpF.Size;
+                        GameGlobals.Character.CurrentScanMP -= ScanF.Size;
                 }
             }
             if (GameGlobals.Character.ClientProgramStatus != 0)
@@ -2418,9 +2419,9 @@ namespace CyberDeck
                     break;
                 case DUMP_DEATH :
                     Sound = 42;
-                    // Hardware[4] at 2 or more turns death into a dump with 1 physical health.
-                    // Without it, the death box goes straight to OnDeath and skips results.
-                    if (GameGlobals.Character.Hardware[4] >= 2)
+                    // Hardware[HW_BIO_MONITOR] at 2 or more turns death into a dump with 1 physical
+                    // health. Without it, the death box goes straight to OnDeath and skips results.
+                    if (GameGlobals.Character.Hardware[ClassCharacter.HW_BIO_MONITOR] >= 2)
                     {
                         Txt.Append("You have been saved by your Biomonitor's AutoDump.");
                         GameGlobals.Character.HealthPhysical = 1;
@@ -2441,10 +2442,10 @@ namespace CyberDeck
                     // Picks one of 6 chip slots. An empty slot, or a roll below 1, fries nothing.
                     // Otherwise the rating loss equals the roll, capped at the chip's current
                     // rating.
-                    Index = GameGlobals.Random(6);
+                    Index = GameGlobals.Random(ClassCharacter.NUM_CHIPS);
                     if (GameGlobals.Character.Chip[Index] != 0)
                     {
-                        Target = 10 - GameGlobals.Character.TraceICE.GetEffectiveRating(1, false) + (GameGlobals.Character.Chip[Index] + GameGlobals.Character.Hardware[1]);
+                        Target = 10 - GameGlobals.Character.TraceICE.GetEffectiveRating(1, false) + (GameGlobals.Character.Chip[Index] + GameGlobals.Character.Hardware[ClassCharacter.HW_SURGE_SUPP]);
                         Roll = GameGlobals.DoDieRoll(Target);
                     }
                     else
@@ -2484,11 +2485,11 @@ namespace CyberDeck
         {
             if (Trace)
             {
-                // Hardware[8] is used up to cancel the trace's consequences.
-                if (GameGlobals.Character.Hardware[8] > 0)
+                // Hardware[HW_PROXY] is used up to cancel the trace's consequences.
+                if (GameGlobals.Character.Hardware[ClassCharacter.HW_PROXY] > 0)
                 {
                     new ClassMessageBox(new Rectangle(490, 310, 300, 100), "An extended trace was completed against you.\nYour Anti-Trace Proxy has destroyed itself to defeat the trace.", Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(ShowResults), null);
-                    GameGlobals.Character.Hardware[8] = 0;
+                    GameGlobals.Character.Hardware[ClassCharacter.HW_PROXY] = 0;
                     return;
                 }
                 else 
@@ -2511,7 +2512,7 @@ namespace CyberDeck
         //-------------------------------------
         public void ShowResults()
         {
-            int Success, PayPenalty, Pay, Reward, Total, Lesson, DiffModifier, LevelPoints;
+            int Success, RepChange, Pay, Reward, Total, Lesson, DiffModifier, LevelPoints;
             string Result = "";
             string Task = "";
             List<ClassFile> FileList = new List<ClassFile>();
@@ -2557,11 +2558,11 @@ namespace CyberDeck
                 // level below.
                 if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1)))
                 {
-                    PayPenalty = -1;
+                    RepChange = -1;
                     GameGlobals.Character.RepLevel -= 1;
                 }
                 else
-                    PayPenalty = 0;
+                    RepChange = 0;
             }
             else if (Success == 0)
             {
@@ -2572,11 +2573,11 @@ namespace CyberDeck
                     GameGlobals.Character.RepPoints = 0;
                 if ((GameGlobals.Character.RepLevel > 0) && (GameGlobals.Character.RepPoints < GameGlobals.CalcRepPointsForNextLevel(GameGlobals.Character.RepLevel - 1)))
                 {
-                    PayPenalty = -1;
+                    RepChange = -1;
                     GameGlobals.Character.RepLevel -= 1;
                 }
                 else
-                    PayPenalty = 0;
+                    RepChange = 0;
             }
             else
             {
@@ -2602,16 +2603,16 @@ namespace CyberDeck
                     if (GameGlobals.Character.RepLevel < (GameGlobals.Character.Lifestyle + 1) * 4)
                     {
                         GameGlobals.Character.RepLevel++;
-                        PayPenalty = 1;
+                        RepChange = 1;
                     }
                     else 
                     {
                         GameGlobals.Character.RepPoints = LevelPoints - 1;
-                        PayPenalty = 2;
+                        RepChange = 2;
                     }
                 }
                 else
-                    PayPenalty = 0;
+                    RepChange = 0;
             }
             Total = Reward + Pay;
             GameGlobals.Character.SkillPoints += Lesson;
@@ -2653,11 +2654,11 @@ namespace CyberDeck
             Pos.X += 140;
             MB.AddMessage(Pay.ToString(), Pos, Color.Black);
             Pos.X += 360;
-            if (PayPenalty == 0)
+            if (RepChange == 0)
                 MB.AddMessage("Reputation: No Change", Pos, Color.Black);
-            else if (PayPenalty == 1)
+            else if (RepChange == 1)
                 MB.AddMessage(string.Format("Reputation: Raised to {0}", GameGlobals.RepLevelString[GameGlobals.Character.RepLevel]), Pos, Color.Black);
-            else if (PayPenalty == 2)
+            else if (RepChange == 2)
                 MB.AddMessage(string.Format("Reputation: Capped at {0}", GameGlobals.RepLevelString[GameGlobals.Character.RepLevel]), Pos, Color.Black);
             else
                 MB.AddMessage(string.Format("Reputation: Falls to {0}", GameGlobals.RepLevelString[GameGlobals.Character.RepLevel]), Pos, Color.Black);
@@ -2852,47 +2853,47 @@ namespace CyberDeck
         {
             // All six flags start hidden. Only the current node type turns on its buttons, so
             // leaving a node hides the previous type's actions.
-            bool d = GameGlobals.W_HIDE;
-            bool i = GameGlobals.W_HIDE;
-            bool o = GameGlobals.W_HIDE;
-            bool q = GameGlobals.W_HIDE;
-            bool a = GameGlobals.W_HIDE;
-            bool t = GameGlobals.W_HIDE;
+            bool ShowDS = GameGlobals.W_HIDE;
+            bool ShowIO = GameGlobals.W_HIDE;
+            bool ShowCPU = GameGlobals.W_HIDE;
+            bool ShowCPUOrSPU = GameGlobals.W_HIDE;
+            bool ShowPortal = GameGlobals.W_HIDE;
+            bool ShowSecurity = GameGlobals.W_HIDE;
             switch (GameGlobals.Character.CurrentNode.NodeType)
             {
                 case ClassNode.NODE_TYPES.NT_CPU:
-                    o = true;
-                    q = true;
+                    ShowCPU = true;
+                    ShowCPUOrSPU = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_SPU:
-                    q = true;
+                    ShowCPUOrSPU = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_DS:
-                    d = true;
+                    ShowDS = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_IO:
-                    i = true;
+                    ShowIO = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_PORTAL_IN:
                 case ClassNode.NODE_TYPES.NT_PORTAL_OUT:
-                    a = true;
+                    ShowPortal = true;
                     break;
                 case ClassNode.NODE_TYPES.NT_COP:
                     if (GameGlobals.Character.CurrentNode.SubType == ClassNode.COP_SECURITY)
-                        t = true;
+                        ShowSecurity = true;
                     break;
             }
-            Buttons[BUTTON_GET_FILE].Visible = d;
-            Buttons[BUTTON_EDIT_FILE].Visible = d;
-            Buttons[BUTTON_ERASE_FILE].Visible = d;
-            Buttons[BUTTON_USE_IO].Visible = i;
-            Buttons[BUTTON_CRASH].Visible = o;
-            Buttons[BUTTON_GET_MAP].Visible = q;
-            Buttons[BUTTON_BACKDOOR].Visible = o;
-            Buttons[BUTTON_KILL_SHUTDOWN].Visible = q;
-            Buttons[BUTTON_KILL_ALARM].Visible = t;
-            Buttons[BUTTON_KILL_TRACE].Visible = t;
-            Buttons[BUTTON_ENTER_PORTAL].Visible = a;
+            Buttons[BUTTON_GET_FILE].Visible = ShowDS;
+            Buttons[BUTTON_EDIT_FILE].Visible = ShowDS;
+            Buttons[BUTTON_ERASE_FILE].Visible = ShowDS;
+            Buttons[BUTTON_USE_IO].Visible = ShowIO;
+            Buttons[BUTTON_CRASH].Visible = ShowCPU;
+            Buttons[BUTTON_GET_MAP].Visible = ShowCPUOrSPU;
+            Buttons[BUTTON_BACKDOOR].Visible = ShowCPU;
+            Buttons[BUTTON_KILL_SHUTDOWN].Visible = ShowCPUOrSPU;
+            Buttons[BUTTON_KILL_ALARM].Visible = ShowSecurity;
+            Buttons[BUTTON_KILL_TRACE].Visible = ShowSecurity;
+            Buttons[BUTTON_ENTER_PORTAL].Visible = ShowPortal;
         }
         //-------------------------------------
         public void OnOptions()
@@ -3058,7 +3059,7 @@ namespace CyberDeck
         {
             if (SoftwareView.SelectedItem == null)
                 return;
-            new ClassMessageBox(new Rectangle(NODE_SIZE, 260, 400, 200), "Unloading the program will require that it be reloaded before use.\nAre your sure?", Color.Black, Color.LightGreen, 12, this, new ClassMessageBox.Callback(OnUnloadOK), null);
+            new ClassMessageBox(new Rectangle(240, 260, 400, 200), "Unloading the program will require that it be reloaded before use.\nAre your sure?", Color.Black, Color.LightGreen, 12, this, new ClassMessageBox.Callback(OnUnloadOK), null);
         }
         //-------------------------------------
         public void OnUnloadOK()
@@ -3095,9 +3096,9 @@ namespace CyberDeck
             }
 
             if (HalfTime)
-                GameGlobals.Character.FileTransferType = 2;
+                GameGlobals.Character.FileTransferType = ClassFile.FO_EDIT;
             else
-                GameGlobals.Character.FileTransferType = 1;
+                GameGlobals.Character.FileTransferType = ClassFile.FO_GET;
             GameGlobals.Character.TransferFile = F;
             GameGlobals.Character.TransferInitialTime = F.GetLoadTime();
             // Editing takes half the load time, rounded up, and never less than 1 turn. Example: 5
@@ -3306,7 +3307,7 @@ namespace CyberDeck
                 F.State &= ~ClassFile.STATE_IN_NODE;
                 // A running download or edit keeps its own type.
                 if (GameGlobals.Character.TransferFile == null)
-                    GameGlobals.Character.FileTransferType = 3;
+                    GameGlobals.Character.FileTransferType = ClassFile.FO_ERASE;
                 MessageView.AddMessage("File erased.", Color.Black);
                 DoEndPlayerTurn();
             }
@@ -3702,21 +3703,21 @@ namespace CyberDeck
         //-------------------------------------
         public void OnViewContract()
         {
-            int Value;
+            int Status;
             ClassMessageBox MB = new ClassMessageBox(new Rectangle(440, 60, 400, 600), null, Color.Black, Color.LightGray, 1, this, null, null);
             MB.AddMessage("Contract Details", new Vector2(125, 10), Color.Black);
             MB.AddMessage(GameGlobals.Character.Contract.GetDescriptiveText().ToString(), new Vector2(5, MB.GetNextY() + 20), Color.Black);
             string Txt = "";
-            string C = "";
+            string Task = "";
             Color Col = Color.Gray;
-            Value = ClassContract.GetContractStatus(ref Txt, ref C, true, false);
-            switch (Value)
+            Status = ClassContract.GetContractStatus(ref Txt, ref Task, true, false);
+            switch (Status)
             {
             case -1 : Col = Color.Red; break;
             case 0 : Col = Color.DarkBlue; break;
             case 1 : Col = Color.Green; break;
             }
-            MB.AddMessage(C, new Vector2(10, MB.GetNextY() + 20), Col);
+            MB.AddMessage(Task, new Vector2(10, MB.GetNextY() + 20), Col);
             MB.AddMessage(Txt, new Vector2(135, MB.GetNextY() + 10), Col);
         }
         //-------------------------------------
@@ -3822,7 +3823,7 @@ namespace CyberDeck
             UpdateTarget();
             GameGlobals.Character.HighestDeceivedICE = 0;
             GameGlobals.Character.CurrentNode.Mapped = true;
-            if (GameGlobals.Character.Hardware[6] > 0)
+            if (GameGlobals.Character.Hardware[ClassCharacter.HW_MAPPER] > 0)
             {
                 for (int i = 0; i < 4; i++)
                     if (GameGlobals.Character.CurrentNode.AdjNode[i] != null)

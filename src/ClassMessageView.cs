@@ -27,7 +27,7 @@ namespace CyberDeck {
         public ClassMessageView() {
             LineSpacing = (int) GameGlobals.fnt.MeasureString("Ay").Y;
             // Integer division; a line height of 20 gives 7 visible lines.
-            DisplayLines = 150 / LineSpacing;
+            DisplayLines = ClassMatrixView.MSG_SIZE_Y / LineSpacing;
         }
         public void Draw(SpriteBatch spriteBatch, Vector2 Pos) {
             // Starts at the oldest line still visible, or at 0 while there are fewer lines than
@@ -43,7 +43,7 @@ namespace CyberDeck {
         }
 		public void AddMessage(string Message, Color txtColor) {
 			// If this message is longer than there is room for, splitting is needed
-			if (GameGlobals.fnt.MeasureString(Message).X > 893)
+			if (GameGlobals.fnt.MeasureString(Message).X > ClassMatrixView.MSG_SIZE_X)
 			{
 				AddSplitMessage(Message, txtColor);
 				return;
@@ -55,12 +55,12 @@ namespace CyberDeck {
             Lines.Add(new MessageLine(Message, txtColor));
 		}
 		void AddSplitMessage(string Message, Color txtColor) {
-			StringBuilder MyString;
+			StringBuilder LineText;
 			string[] MsgWords;
 			int LineLen, I;
 			int WordLen, SpaceLen;
 
-            MyString = new StringBuilder(50);
+            LineText = new StringBuilder(50);
 			MsgWords = Message.Split(new char[] {' '});
 			LineLen = (int)GameGlobals.fnt.MeasureString(MsgWords[0]).X;
             SpaceLen = (int)GameGlobals.fnt.MeasureString(" ").X;
@@ -68,22 +68,22 @@ namespace CyberDeck {
 			WordLen = 0;
 			while(I < MsgWords.Length)
 			{
-				MyString.Append(MsgWords[I++]);
+				LineText.Append(MsgWords[I++]);
 				if (I < MsgWords.Length)
 					WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
 				// 893 pixels is the same limit AddMessage uses to decide on splitting; each
 				// wrapped line is added as it is, even a single word wider than that.
-				while ((I < MsgWords.Length) && ((LineLen + SpaceLen + WordLen) < 893)) {
-					MyString.Append(" ");
-					MyString.Append(MsgWords[I++]);
+				while ((I < MsgWords.Length) && ((LineLen + SpaceLen + WordLen) < ClassMatrixView.MSG_SIZE_X)) {
+					LineText.Append(" ");
+					LineText.Append(MsgWords[I++]);
 					LineLen += SpaceLen + WordLen;
 					if (I < MsgWords.Length)
 						WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
 				}
 				if (Lines.Count == 20)
 					Lines.RemoveAt(0);
-				Lines.Add(new MessageLine(MyString.ToString(), txtColor));
-				MyString.Length = 0;
+				Lines.Add(new MessageLine(LineText.ToString(), txtColor));
+				LineText.Length = 0;
 				LineLen = WordLen;
 			}
 		}

@@ -28,14 +28,14 @@ namespace CyberDeck
 			Vector2 RatingSize = GameGlobals.fnt.MeasureString("Rating ");
 
 			LineSize = (int)RatingSize.Y;
-			Width = 330;
+			Width = ClassMatrixView.SOFTWARE_CX;
 			// Index of the last row that fits under the header in a 597-pixel-high area. With a
 			// 20-pixel line: (597 - 20) / 20 - 1 = 27.
-			NumDisplay = ((597 - LineSize) / LineSize) - 1;
+			NumDisplay = ((ClassMatrixView.SOFTWARE_CY - LineSize) / LineSize) - 1;
 			// The rating column is centred half a "Rating " width in from the right edge.
 			Rating_X = (int)(Width - (RatingSize.X / 2));
-			int StringLen = (int)(Width - RatingSize.X);
-			HeaderNamePos = new Vector2((Width - StringLen)/2, 0);
+			int NameColumnWidth = (int)(Width - RatingSize.X);
+			HeaderNamePos = new Vector2((Width - NameColumnWidth)/2, 0);
 			HeaderNamePos.X -= (int)(GameGlobals.fnt.MeasureString("Program").X / 2);
 			HeaderNamePos.X += 10;
 			HeaderRatingPos = new Vector2(Rating_X, 0);

@@ -123,7 +123,7 @@ namespace CyberDeck
         {
             CPU = null;
             PortalOut = null;
-            alert = 0;
+            alert = ClassSystem.ALERT_GREEN;
             TurnsUntilCrash = 0;
             ExternalAlarmsDeactivated = false;
             backdoor = false;
@@ -214,7 +214,7 @@ namespace CyberDeck
 				        ClassFile F = new ClassFile();
 
 				        // Type 4 marks a contract file; BuildFileList filters on the same value.
-				        F.Type = 4;
+				        F.Type = ClassFile.FT_QUEST;
 				        F.Generate(node);
 				
 				        //
@@ -246,7 +246,7 @@ namespace CyberDeck
 						{
 							// Only nodes not already targeted (SubType 0) qualify, so the same
 							// node is not picked twice.
-							if (n.NodeType == ClassNode.NODE_TYPES.NT_IO && n.SubType == 0)
+							if (n.NodeType == ClassNode.NODE_TYPES.NT_IO && n.SubType == ClassNode.IO_DEFAULT)
 								cNodes.Add(n);
 						}
 						// When the chosen area has no free I/O node, a new one is attached to the
@@ -263,7 +263,7 @@ namespace CyberDeck
 							node = cNodes[s];
 							cNodes.Clear();
 						}
-						node.SubType=1;
+						node.SubType=ClassNode.IO_QUEST;
 					}
 					break;
 				case ClassContract.CONTRACT_TYPE.CONT_RUN_PROGRAM:
@@ -366,16 +366,16 @@ namespace CyberDeck
             IceReactivateTime = 10 - (Rating >> 2);
             if (!AlreadyActive)
             {
-                int reactDecrease;
+                int reactIncrease;
 
                 if (Alert == ClassSystem.ALERT_RED)
-                    reactDecrease = 21 - Rating;
+                    reactIncrease = 21 - Rating;
                 else
-                    reactDecrease = 21 - Rating;
+                    reactIncrease = 21 - Rating;
                 // Adds a random share of 21 - Rating on top of the base; for rating 8 that share
                 // comes from 13.
-                reactDecrease -= GameGlobals.Random(reactDecrease);
-                IceReactivateTime += reactDecrease;
+                reactIncrease -= GameGlobals.Random(reactIncrease);
+                IceReactivateTime += reactIncrease;
             }
         }
 
@@ -394,7 +394,7 @@ namespace CyberDeck
 						foreach(ClassFile file in node.FileList)
 						{
 							// Type 4 picks out contract files only.
-							if(file.Type==4)
+							if(file.Type==ClassFile.FT_QUEST)
 								Files.Add(file);
 						}
 					}
@@ -418,7 +418,7 @@ namespace CyberDeck
 					{
 						if(ContractOnly)
 						{
-							if(Type==ClassNode.NODE_TYPES.NT_IO && node.SubType==1)
+							if(Type==ClassNode.NODE_TYPES.NT_IO && node.SubType==ClassNode.IO_QUEST)
 								Nodes.Add(node);
 							else if(Type==ClassNode.NODE_TYPES.NT_DS && node.SubType==1)
 								Nodes.Add(node);
@@ -446,9 +446,7 @@ namespace CyberDeck
             // PortalOut is stored as an index into the last area's node list; AreaList.Last throws
             // when the list is empty.
             ClassArea lastArea = AreaList.Last();
-            int PortalOutNdx=lastArea.NodeList.FindIndex((ClassNode n)=> {return n==PortalOut;});
-
-            sw.WriteLine(PortalOutNdx);
+            sw.WriteLine(lastArea.NodeList.FindIndex((ClassNode n)=> {return n==PortalOut;}));
 
             sw.WriteLine(iceList.Count);
             foreach (ClassICE icePtr in iceList)
@@ -547,7 +545,7 @@ namespace CyberDeck
             {
                 foreach (ClassNode node in nodeList)
                 {
-                    if (node.NodeType == ClassNode.NODE_TYPES.NT_IO && node.SubType == 1)
+                    if (node.NodeType == ClassNode.NODE_TYPES.NT_IO && node.SubType == ClassNode.IO_QUEST)
                     {
                         node.Mapped = true;
                         node.SpecialImage = ClassNode.NODE_SPECIAL_IMAGE.NSI_IO_QUEST;
