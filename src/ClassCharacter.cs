@@ -143,7 +143,7 @@ namespace CyberDeck
         public byte[] SystemAlerts = new byte[GameGlobals.NUM_CORP];
 
         // chips
-        public int[] Chip = new int[6];
+        public int[] Chip = new int[NUM_CHIPS];
         // hardware
         public int[] Hardware = new int[NUM_HW_RESERVED];
 
@@ -468,15 +468,15 @@ namespace CyberDeck
             int MaxContracts = 3 + (RepLevel / 5);
 
             // MaxContracts is 3 plus one per 5 rep levels; RepLevel 7 gives 4. At or over the cap,
-            // num becomes zero or negative and the loop below adds nothing.
-            int num = 1 + GameGlobals.Random(MaxContracts);
+            // addCount becomes zero or negative and the loop below adds nothing.
+            int addCount = 1 + GameGlobals.Random(MaxContracts);
             // don't go over the maximum number of contracts
-            if (num + Contracts.Count > MaxContracts)
+            if (addCount + Contracts.Count > MaxContracts)
             {
-                num = MaxContracts - Contracts.Count;
+                addCount = MaxContracts - Contracts.Count;
             }
 
-            while (num-- > 0)
+            while (addCount-- > 0)
             {
                 ClassContract cont = new ClassContract();
                 cont.Generate();
@@ -536,9 +536,9 @@ namespace CyberDeck
             ShopList.Clear();
 
             // 3 to 12 common program spots
-            int num = 3 + GameGlobals.Random(4) + GameGlobals.Random(4) + GameGlobals.Random(4);
+            int itemCount = 3 + GameGlobals.Random(4) + GameGlobals.Random(4) + GameGlobals.Random(4);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 ClassShopItem item = new ClassShopItem();
 
@@ -554,9 +554,9 @@ namespace CyberDeck
             }
 
             // 1 to 4 programs that can only be purchased in small numbers
-            num = 1 + GameGlobals.Random(4);
+            itemCount = 1 + GameGlobals.Random(4);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 ClassShopItem item = new ClassShopItem();
 
@@ -569,9 +569,9 @@ namespace CyberDeck
             }
 
             // finally 2 to 8 random spots
-            num = 2 + GameGlobals.Random(4) + GameGlobals.Random(4);
+            itemCount = 2 + GameGlobals.Random(4) + GameGlobals.Random(4);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < itemCount; i++)
             {
                 ClassShopItem item = new ClassShopItem();
 
@@ -743,19 +743,19 @@ namespace CyberDeck
             // Averages the triangular totals of the six skills, unspent points included, and
             // returns the level whose triangle that average reaches. The average is
             // integer-divided by 6.
-            int easing = SkillPoints;
-            easing += TotalPoints(Attack);
-            easing += TotalPoints(Defense);
-            easing += TotalPoints(Stealth);
-            easing += TotalPoints(Analysis);
-            easing += TotalPoints(Programming);
-            easing += TotalPoints(ChipDesign);
-            easing /= 6;
+            int points = SkillPoints;
+            points += TotalPoints(Attack);
+            points += TotalPoints(Defense);
+            points += TotalPoints(Stealth);
+            points += TotalPoints(Analysis);
+            points += TotalPoints(Programming);
+            points += TotalPoints(ChipDesign);
+            points /= 6;
 
             int i = 1;
-            while (easing >= i)
+            while (points >= i)
             {
-                easing -= i;
+                points -= i;
                 i++;
             }
 
@@ -805,8 +805,7 @@ namespace CyberDeck
                 if (Credits >= GameGlobals.LifestyleMonthlyCost[Lifestyle])
                 {
                     Credits -= GameGlobals.LifestyleMonthlyCost[Lifestyle];
-                    string str = String.Format("Your monthly rent of {0}cr has been collected.", GameGlobals.LifestyleMonthlyCost[Lifestyle]);
-                    GameGlobals.DeckerMessageBox(str, Parent);
+                    GameGlobals.DeckerMessageBox(String.Format("Your monthly rent of {0}cr has been collected.", GameGlobals.LifestyleMonthlyCost[Lifestyle]), Parent);
                 }
                 else
                 {
@@ -814,7 +813,7 @@ namespace CyberDeck
                     // Level 0 that still cannot be paid ends the game.
                     while (Credits < GameGlobals.LifestyleMonthlyCost[Lifestyle])
                     {
-                        if (Lifestyle == 0)
+                        if (Lifestyle == LS_STREET)
                         {
                             // game over!
                             GameGlobals.DeckerMessageBox("You are broke.  Some thugs come to repossess all of your possessions, including your cyberdeck.\nGame over.", Parent);
@@ -829,8 +828,7 @@ namespace CyberDeck
                     // Rent is charged at the downgraded level, so Credits never goes negative
                     // here.
                     Credits -= GameGlobals.LifestyleMonthlyCost[Lifestyle];
-                    string str = String.Format("You do not have enough money for rent.  Your lifestyle has been downgraded to {0}.", GetLifestyleString());
-                    GameGlobals.DeckerMessageBox(str, Parent);
+                    GameGlobals.DeckerMessageBox(String.Format("You do not have enough money for rent.  Your lifestyle has been downgraded to {0}.", GetLifestyleString()), Parent);
                 }
 
                 // reduce backdoor codes by one month
@@ -877,11 +875,10 @@ namespace CyberDeck
                 {
                     c.DaysLeft -= Days;
                     // pay goes up a little every day
-                    int modpay = (c.Pay * Days) / 10;
                     // Pay grows by a tenth per day passed, in integer arithmetic and compounding
                     // across calls. For example, 1000cr over 3 days becomes 1300, while 5cr over 1
                     // day gains nothing.
-                    c.Pay += modpay;
+                    c.Pay += (c.Pay * Days) / 10;
                 }
             }
 
@@ -1250,8 +1247,8 @@ namespace CyberDeck
                 Hardware[i] = int.Parse(sr.ReadLine());
             }
 
-            int num = int.Parse(sr.ReadLine());
-            for (int i = 0; i < num; i++)
+            int count = int.Parse(sr.ReadLine());
+            for (int i = 0; i < count; i++)
             {
                 ClassProgram p = new ClassProgram();
                 p.Load(sr, MajorVer, MinorVer);
@@ -1282,16 +1279,16 @@ namespace CyberDeck
                 }
             }
 
-            num = int.Parse(sr.ReadLine());
-            for (int i = 0; i < num; i++)
+            count = int.Parse(sr.ReadLine());
+            for (int i = 0; i < count; i++)
             {
                 ClassContract con = new ClassContract();
                 con.Load(sr, MajorVer, MinorVer);
                 Contracts.Add(con);
             }
 
-            num = int.Parse(sr.ReadLine());
-            if (num == 0)
+            count = int.Parse(sr.ReadLine());
+            if (count == 0)
             {
                 Contract = null;
             }
@@ -1315,8 +1312,8 @@ namespace CyberDeck
                 }
             }
 
-            num = int.Parse(sr.ReadLine());
-            for (int i = 0; i < num; i++)
+            count = int.Parse(sr.ReadLine());
+            for (int i = 0; i < count; i++)
             {
                 ClassSource src = new ClassSource();
                 src.Load(sr, MajorVer, MinorVer);
@@ -1333,8 +1330,8 @@ namespace CyberDeck
             ChipBurning = defProgram == -1 ? null : SourceCode[defProgram];
             ChipBurnTimeLeft = int.Parse(sr.ReadLine());
 
-            num = int.Parse(sr.ReadLine());
-            for (int i = 0; i < num; i++)
+            count = int.Parse(sr.ReadLine());
+            for (int i = 0; i < count; i++)
             {
                 ClassShopItem item = new ClassShopItem();
                 item.Load(sr, MajorVer, MinorVer);
@@ -1372,11 +1369,11 @@ namespace CyberDeck
 
                 // CurrentICEList is not saved. It is rebuilt from ICE standing on the current
                 // node, so CurrentNode must be set first.
-                foreach (ClassICE i in System.IceList)
+                foreach (ClassICE ice in System.IceList)
                 {
-                    if (i.CurrentNode == CurrentNode)
+                    if (ice.CurrentNode == CurrentNode)
                     {
-                        CurrentICEList.Add(i);
+                        CurrentICEList.Add(ice);
                     }
                 }
 

@@ -92,9 +92,8 @@ namespace CyberDeck
                 "rating, the more likely the ICE is to resist the effects of your " +
                 "programs, and the more likely it is for the ICE to damage you in combat." +
                 "\n\nICE falls into two main categories: White ICE and Black ICE. White ICE is always active in a system. Its job is to monitor the normal operations of the system and look for security problems. Once a problem is found, it raises an alarm and activates the Black ICE. Black ICE are the soldiers of the system. They actively seek to attack intruders. Black ICE is normally inactive until a system goes into red alert. White ICE get a bonus to detecting intruders under a yellow or red alert, but have a penalty in combat, while Black ICE incur a penalty to their ability to detect intruders. Although ICE can take on any appearance, there are several general classifications of ICE.", Vector2.Zero, Color.Black);
-            // The literal 4 equals the ICE constant. The step is saved as soon as the box is
-            // shown, so a quit resumes on this same box.
-            GameData.TutorialSteps[4] = 1;
+            // The step is saved as soon as the box is shown, so a quit resumes on this same box.
+            GameData.TutorialSteps[ICE] = 1;
             Player.WriteAdjust();
         }
 
@@ -102,7 +101,7 @@ namespace CyberDeck
         {
             ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut3, null);
             MB.AddMessage("White Ice\n\nGateway ICE acts as a security door from one part of a system to another. It bars passage to anyone who does not have access to that portion of the system. You can use a Hide or Deceive program to bypass a gateway.\n\nGuardian ICE guards access to the node itself. If a guardian is present in a node, you must bypass it with a Hide or Deceive program in order to access the node’s functions.\n\nA tapeworm is similar to a guardian, except that instead of guarding a whole node, it guards a single file within a datastore. The tapeworm is designed to destroy the file it is guarding if it is accessed illegally, or if the tapeworm is attacked. Tapeworms can be bypassed with a Deceive program in order to scan the file, but must be defeated with a Decrypt program in order to access the file.\n\nA databomb is a special type of tapeworm that attacks the Decker as it destroys its file. Otherwise, it is just like a tapeworm.\n\nProbe ICE wanders the system examining the credentials of users in order to check for people being where they are not allowed. Probes will actively look for users to query. They can be bypassed with a hide or deceive program.", Vector2.Zero, Color.Black);
-            GameData.TutorialSteps[4] = 2;
+            GameData.TutorialSteps[ICE] = 2;
             Player.WriteAdjust();
         }
 
@@ -110,7 +109,7 @@ namespace CyberDeck
         {
             ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut4, null);
             MB.AddMessage("Black Ice\n\nAttack ICE is the primary response force for a system. Attack ICE seeks to attack the intruder directly. Normally, Attack ICE will attack the intruder's deck, attempting to dump the intruder from the system. Killer Attack ICE, however, attempts to actually kill the decker (you) by creating neural bio-feedback surges into the decker's brain. There are two options that an attack ICE may have: Phasing and Hardening.\n\nPhasing is special programming the makes the ICE harder to target by randomly changing its location in the node, making the ICE's location indistinct. Normal Attack programs have a hard time hitting phasing ICE. However, phasing ICE is vulnerable to Area-Attack programs. Phasing ICE is particularly resistant to Piercing-Attack programs.\n\nHardening is special programming that makes an ICE more difficult to damage in combat, similar to a decker's Armor program. Normal Attack programs have a hard time damaging hardened ICE. However, hardened ICE is vulnerable to Piercing-Attack programs. Hardened ICE is particularly resistant to Area-Attack programs.\n\nTrace ICE attempts to trace the user's entry point into the system. When a trace ICE attacks the decker and hits, a trace is started. It will take several turns for the trace to complete, in which time you can use a Relocate program to stop the trace, or crash the Trace ICE through normal combat. Once a trace completes, all ICE in the system will automatically know that you are hostile. In addition, your defense and stealth ratings will be lowered.", Vector2.Zero, Color.Black);
-            GameData.TutorialSteps[4] = 3;
+            GameData.TutorialSteps[ICE] = 3;
             Player.WriteAdjust();
         }
 
@@ -118,7 +117,7 @@ namespace CyberDeck
         {
             ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut5, null);
             MB.AddMessage("Black Ice, Continued\n\nNormal Trace ICE will stop attacking once your entry point into the system has been traced. Some types of Trace ICE, however, will attempt a second trace to determine your entry point into the matrix, which in effect reveals your real-world location. When it finds this, it will attack your defenseless deck. What happens as a result of this attack depends on the type of ICE. Trace & Dump ICE will immediately dump you from the system. Trace & Fry will dump you from the system, and then attempt to cause a power surge in your cyberdeck to damage one of your chips. Any time an extended trace completes, there is a chance that the corporation will send law enforcement officials to arrest you. The moral of this story is, don't get traced.", Vector2.Zero, Color.Black);
-            GameData.TutorialSteps[4] = 4;
+            GameData.TutorialSteps[ICE] = 4;
             Player.WriteAdjust();
         }
 
@@ -129,7 +128,7 @@ namespace CyberDeck
             // The second paragraph is placed below the first, using the message box's running y
             // position.
             MB.AddMessage("\nWhenever an ICE recognizes you as hostile, it immediately alerts all other ICE in the same node that you are hostile. In addition, if the node is not silenced, the ICE will alert other ICE in the system to your whereabouts. Most systems allocate a certain amount of Black ICE as \"response ICE\", who respond to security alerts. Expect company.\n\nIf you leave a node, all ICE which remain in the node lose knowledge of you. If you then reenter that node, the ICE will not automatically know that you are hostile. They may, however, query you to determine your legitimacy. The exception to this rule is that if you are being trailed by an ICE who knows that you are hostile, it will alert all ICE in the node that you are hostile. What this means is that as long as one ICE who knows you are illegal is following you from node to node, any ICE you encounter will learn of your hostility.", new Vector2(0, MB.GetNextY()), Color.Black);
-            GameData.TutorialSteps[4] = 5;
+            GameData.TutorialSteps[ICE] = 5;
             Player.WriteAdjust();
         }
 
@@ -139,7 +138,7 @@ namespace CyberDeck
         /// </summary>
         private static void ICETut6()
         {
-            GameData.TutorialSteps[4] = 6;
+            GameData.TutorialSteps[ICE] = 6;
             Player.WriteAdjust();
         }
 
@@ -284,8 +283,7 @@ namespace CyberDeck
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 7, new Vector2(x, y));
             MB.AddMessage("Weaken", new Vector2(x + 40, y), Color.Black);
 
-            // Literal 3 is the Programs constant.
-            GameData.TutorialSteps[3] = 1;
+            GameData.TutorialSteps[Programs] = 1;
             Player.WriteAdjust();
         }
 
@@ -323,7 +321,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("The basic attack program is used to attack an ICE in order to cause it to crash. Each successful 'hit' by this program will reduce the health of the target ICE. When the ICE's health is gone, the ICE crashes. Attacking an ICE immediately reveals your hostility to all ICE in the node, who will attempt to set the system alarm and possibly attack you. Area attack attacks all ICE in a node, but is less effective against phasing ICE. Piercing attacks have a higher chance to hit, but do less damage, except against hardened ICE.", new Vector2(x, y), Color.Black);
 
-            GameData.TutorialSteps[3] = 2;
+            GameData.TutorialSteps[Programs] = 2;
             Player.WriteAdjust();
         }
 
@@ -354,7 +352,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("This is a special program supplied by the client for a specific job. It is only available for the duration of the contract. This program could be anything from a virus to a communications snooper, but that's not your concern. You only need to know where to run it.", new Vector2(x, y), Color.Black);
             
-            GameData.TutorialSteps[3] = 3;
+            GameData.TutorialSteps[Programs] = 3;
             Player.WriteAdjust();
         }
 
@@ -377,7 +375,7 @@ namespace CyberDeck
             MB.AddMessage("Decoy", new Vector2(x + 40, y), Color.Black);
             y = MB.GetNextY() + 20;
             MB.AddMessage("A decoy program attempts to create multiple \"ghost images\" of your character in the node. These images cannot attack, but have a defense rating equal to yours. Any ICE that attempts to attack you will be unable to tell you from a decoy, and will randomly pick a target. Once a decoy takes any damage, it is destroyed. Be warned that using a decoy will impose a severe penalty to the effectiveness of your Hide program, and any ICE which attempts to query you while a decoy is active will set an alarm.", new Vector2(x, y), Color.Black);
-            GameData.TutorialSteps[3] = 4;
+            GameData.TutorialSteps[Programs] = 4;
             Player.WriteAdjust();
         }
 
@@ -401,7 +399,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("A hide program attempts to make your signal in a system appear as \"line noise\". Any ICE which are fooled by this program will ignore your character. This program does not affect hostile ICE, however. The hide program runs continuously once activated. It automatically attempts to bypass any ICE you encounter, as needed.", new Vector2(x, y), Color.Black);
 
-            GameData.TutorialSteps[3] = 5;
+            GameData.TutorialSteps[Programs] = 5;
             Player.WriteAdjust();
         }
 
@@ -425,7 +423,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("A relocate program attempts to reroute or hide your entry point into the system. This will cancel any trace that is currently in progress, but will not protect you from future trace attempts.", new Vector2(x, y), Color.Black);
 
-            GameData.TutorialSteps[3] = 6;
+            GameData.TutorialSteps[Programs] = 6;
             Player.WriteAdjust();
         }
 
@@ -449,7 +447,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("This program attempts to make a node ignore all alert attempts from the ICE in it. While a node is silenced, any ICE in it cannot raise an alarm, or summon other ICE from outside the node. However, any ICE in the node that tries to raise an alert while silenced will automatically become hostile. A silence program seldom fails to run, but the node may only be silenced for one turn if your stealth rating is too low.", new Vector2(x, y), Color.Black);
 
-            GameData.TutorialSteps[3] = 7;
+            GameData.TutorialSteps[Programs] = 7;
             Player.WriteAdjust();
         }
 
@@ -477,7 +475,7 @@ namespace CyberDeck
             y = MB.GetNextY() + 20;
             MB.AddMessage("A weaken program attempts to reduce the strength of an ICE. While weakened, the ICE will perform as an ICE at a rating of four below normal.", new Vector2(x, y), Color.Black);
 
-            GameData.TutorialSteps[3] = 8;
+            GameData.TutorialSteps[Programs] = 8;
             Player.WriteAdjust();
         }
 
@@ -486,7 +484,7 @@ namespace CyberDeck
         /// </summary>
         private static void ProgramsTut9()
         {
-            GameData.TutorialSteps[3] = 9;
+            GameData.TutorialSteps[Programs] = 9;
             Player.WriteAdjust();
         }
 

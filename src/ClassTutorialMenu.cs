@@ -102,7 +102,7 @@ namespace CyberDeck
             else if (input.GPPressed(Microsoft.Xna.Framework.Input.Buttons.Y))
             {
                 // Y starts the same tutorial as the second menu entry.
-                ClassTutorial.StartTutorial(1, this);
+                ClassTutorial.StartTutorial(ClassTutorial.MatrixView, this);
             }
 
             TipBox.Update(gameTime);
@@ -125,29 +125,29 @@ namespace CyberDeck
 
         private void OnMatrix()
         {
-            ClassTutorial.StartTutorial(1, this);
+            ClassTutorial.StartTutorial(ClassTutorial.MatrixView, this);
         }
 
         private void OnICE()
         {
-            ClassTutorial.StartTutorial(4, this);
+            ClassTutorial.StartTutorial(ClassTutorial.ICE, this);
         }
 
         private void OnMatrixButtons()
         {
             GameGlobals.DeckerMessageBox("This tutorial has not been completed yet.", this);
 
-            ClassTutorial.StartTutorial(2, this);
+            ClassTutorial.StartTutorial(ClassTutorial.MatrixButtons, this);
         }
 
         private void OnHomeView()
         {
-            ClassTutorial.StartTutorial(0, this);
+            ClassTutorial.StartTutorial(ClassTutorial.HomeView, this);
         }
 
         private void OnPrograms()
         {
-            ClassTutorial.StartTutorial(3, this);
+            ClassTutorial.StartTutorial(ClassTutorial.Programs, this);
         }
 
         private void OnMenu()

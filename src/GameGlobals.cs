@@ -207,11 +207,11 @@ namespace CyberDeck
                 Success = -1;
             else
             {
-                int temp = DieRoll - TargetNumber;
-                if (temp < 0) Success = 0;
+                int Margin = DieRoll - TargetNumber;
+                if (Margin < 0) Success = 0;
                 else
                 {
-                    Success = (temp + 4) / 4;
+                    Success = (Margin + 4) / 4;
                     if (Success > 5) Success = 5;
                 }
             }
@@ -235,9 +235,7 @@ namespace CyberDeck
         public static int CalcRepPointsAfterLoss(int NewLevel)
         {
             int NLEV = NewLevel + 1;
-            int POINTS = ((NLEV * NLEV) * REP_LEVEL_FACTOR) / 2;
-
-            return POINTS;
+            return ((NLEV * NLEV) * REP_LEVEL_FACTOR) / 2;
         }
 
         /// <summary>
@@ -247,9 +245,7 @@ namespace CyberDeck
         public static int CalcRepPointsForNextLevel(int CurrentLevel)
         {
             int CLEV = CurrentLevel + 1;
-            int POINTS = (REP_LEVEL_FACTOR * CLEV * (CLEV + 1)) / 2;
-
-            return POINTS;
+            return (REP_LEVEL_FACTOR * CLEV * (CLEV + 1)) / 2;
         }
 
         /// <summary>
@@ -384,7 +380,7 @@ namespace CyberDeck
                 string CLS = ClassProgram.GetProgramClassName(P.Class);
                 string Rat = P.Rating.ToString();
                 string Siz = String.Format("{0} MP", P.GetSize());
-                string LBD = IsDefaultProgram(P) ? "Yes" : "No";
+                string DEF = IsDefaultProgram(P) ? "Yes" : "No";
                 string LOD;
                 // Off a run, "Load" shows whether the program loads by default. On a run, it shows
                 // whether a rating is currently loaded.
@@ -396,7 +392,7 @@ namespace CyberDeck
                 if (Character.OnRun)
                     Dialog.AddRow(new string[] { Name, CLS, Rat, Siz, LOD }, Count);
                 else
-                    Dialog.AddRow(new string[] { Name, CLS, Rat, Siz, LOD, LBD }, Count);
+                    Dialog.AddRow(new string[] { Name, CLS, Rat, Siz, LOD, DEF }, Count);
             }
 
             Dialog.Display();

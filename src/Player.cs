@@ -464,8 +464,7 @@ namespace CyberDeck
 
 			try
 			{
-				string [] List=isd.GetFiles(GameData.IsolatedContainerName, string.Format("Saves/{0}/*.Char", Name));
-				return List;
+				return isd.GetFiles(GameData.IsolatedContainerName, string.Format("Saves/{0}/*.Char", Name));
 			}
 			catch
 			{
