@@ -176,14 +176,14 @@ namespace CyberDeck
             NumDisplayed = (InnerRect.Height / LineHeight) - 2;
 
             //Buttons time, ye filthy animal!  First the textures...
-            Vector2 ButtonOffset = new Vector2((float)(MidRect.Width / 4), 0);
+            Vector2 ButtonOffset = new Vector2(MidRect.Width / 4, 0);
             AButtonPos = new Vector2(MidRect.X, MidRect.Bottom - AButton.Height);
             XButtonPos = AButtonPos + ButtonOffset;
             YButtonPos = XButtonPos + ButtonOffset;
             BButtonPos = YButtonPos + ButtonOffset;
 
             //And the text positions!
-            ButtonOffset = new Vector2((float)AButton.Width, 0);
+            ButtonOffset = new Vector2(AButton.Width, 0);
             AButtonTextPos = AButtonPos + ButtonOffset;
             XButtonTextPos = XButtonPos + ButtonOffset;
             YButtonTextPos = YButtonPos + ButtonOffset;
@@ -243,40 +243,40 @@ namespace CyberDeck
             StringBuilder sb = new StringBuilder(50);
             // Splits on single spaces only; repeated spaces give empty words that still take up a
             // space width.
-            string[] arr = Msg.Split(' ');
+            string[] Words = Msg.Split(' ');
 
             //We like to know how the line is doing
-            int CurrentWidth = (int)(GameGlobals.fnt.MeasureString(arr[0]).X);
+            int CurrentWidth = (int)(GameGlobals.fnt.MeasureString(Words[0]).X);
 
             //Temp first, iterator second
-            int i = 0, g = 0;
+            int i = 0, NextWidth = 0;
 
             //Space Width
             int SpaceWidth = (int)(GameGlobals.fnt.MeasureString(" ").X);
 
             //Okay, for each word in the original string...
-            while (i < arr.Length)
+            while (i < Words.Length)
             {
                 //Add it...increment...and get the width to avoid double-recalcing
-                sb.Append(arr[i++]);
+                sb.Append(Words[i++]);
 
                 //Get the next width unless we are at the end...
-                if (i < arr.Length)
-                    g = (int)(GameGlobals.fnt.MeasureString(arr[i]).X);
+                if (i < Words.Length)
+                    NextWidth = (int)(GameGlobals.fnt.MeasureString(Words[i]).X);
 
                 //While we can fit the next one...
-                while (i < arr.Length && CurrentWidth + SpaceWidth + g < LineWidth)
+                while (i < Words.Length && CurrentWidth + SpaceWidth + NextWidth < LineWidth)
                 {
                     //Add the space and the word...add the width...and get the next one.
                     sb.Append(" ");
                     // A word wider than LineWidth is still put on a line of its own and never
                     // broken.
-                    sb.Append(arr[i++]);
-                    CurrentWidth += SpaceWidth + g;
+                    sb.Append(Words[i++]);
+                    CurrentWidth += SpaceWidth + NextWidth;
 
                     //Get the next width unless we are at the end...
-                    if (i < arr.Length)
-                        g = (int)(GameGlobals.fnt.MeasureString(arr[i]).X);
+                    if (i < Words.Length)
+                        NextWidth = (int)(GameGlobals.fnt.MeasureString(Words[i]).X);
                 }
 
                 //Add the string (endline)
@@ -284,7 +284,7 @@ namespace CyberDeck
                 //Empty the buffer
                 sb.Length = 0;
                 //Reset the current width
-                CurrentWidth = g;
+                CurrentWidth = NextWidth;
             }
         }
 
@@ -565,7 +565,7 @@ namespace CyberDeck
         public override void Update(GameTime gameTime)
         {
             //Set up our little arrangement.
-            bool DeledAlready = false;
+            bool ProcessPress = false;
             Callback Cb = null;
             // Runs before the IsActive check so base behavior still happens while another screen
             // is on top.
@@ -599,27 +599,27 @@ namespace CyberDeck
             //Let's now see if any of the buttons were pressed...set the boolean to true if so...
             if (AButtonText != null && input.GPPressed(Buttons.A))
             {
-                DeledAlready = true;
+                ProcessPress = true;
                 Cb = APressed;
             }
             else if (BButtonText != null && input.GPPressed(Buttons.B))
             {
-                DeledAlready = true;
+                ProcessPress = true;
                 Cb = BPressed;
             }
             else if (XButtonText != null && input.GPPressed(Buttons.X))
             {
-                DeledAlready = true;
+                ProcessPress = true;
                 Cb = XPressed;
             }
             else if (YButtonText != null && input.GPPressed(Buttons.Y))
             {
-                DeledAlready = true;
+                ProcessPress = true;
                 Cb = YPressed;
             }
 
             //If the booleen's set (i.e. the input was parsed as a good input...)
-            if (DeledAlready)
+            if (ProcessPress)
             {
                 //GTFO!
                 this.GoPrevious();
@@ -672,8 +672,7 @@ namespace CyberDeck
 
             for (int i = 0; i < RowData.Length; i++)
             {
-                List<string> Col = ColData[i];
-                Col.Add(RowData[i]);
+                ColData[i].Add(RowData[i]);
             }
 
             ReturnIndices.Add(ReturnIndex);

@@ -100,34 +100,34 @@ namespace CyberDeck
                 System.Text.StringBuilder Line = new System.Text.StringBuilder(50);
 
                 string[] MsgOut = Msg.Split(' ');
-                // LineUp holds the running pixel width of the current line. It starts with the
+                // LineLen holds the running pixel width of the current line. It starts with the
                 // first word, and that word is always placed even if it is wider than LineWidth.
-                int LineUp = (int)GameGlobals.fnt.MeasureString(MsgOut[0]).X;
+                int LineLen = (int)GameGlobals.fnt.MeasureString(MsgOut[0]).X;
                 int x = 0;
-                int Text = 0;
+                int WordLen = 0;
                 int Spc = (int)GameGlobals.fnt.MeasureString(" ").X;
                 while (x < MsgOut.Length)
                 {
                     Line.Append(MsgOut[x++]);
 
-                    Text = x < MsgOut.Length ? (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X : 0;
+                    WordLen = x < MsgOut.Length ? (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X : 0;
 
                     // A word joins the line only if the width with a space and the word stays
-                    // strictly below LineWidth. For example, with LineWidth 300, LineUp 250, Spc 8
+                    // strictly below LineWidth. For example, with LineWidth 300, LineLen 250, Spc 8
                     // and a 42-pixel word, 300 is not below 300, so the word wraps.
-                    while (x < MsgOut.Length && LineUp + Spc + Text < LineWidth)
+                    while (x < MsgOut.Length && LineLen + Spc + WordLen < LineWidth)
                     {
                         Line.Append(" ");
                         Line.Append(MsgOut[x++]);
-                        LineUp += Spc + Text;
-                        if (x < MsgOut.Length) Text = (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X;
+                        LineLen += Spc + WordLen;
+                        if (x < MsgOut.Length) WordLen = (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X;
                     }
                     AddString(Line.ToString(), LocalPos, Clr);
                     LocalPos.Y += LineHeight;
                     Line.Length = 0;
                     // The next line starts with the width of the word that did not fit. When the
-                    // text is used up, Text is 0 and the loop exits.
-                    LineUp = Text;
+                    // text is used up, WordLen is 0 and the loop exits.
+                    LineLen = WordLen;
                 }
             }
         }

@@ -43,7 +43,7 @@ namespace CyberDeck
             else Finish = null;
             if (GameGlobals.Updated)
             {
-                new ClassMessageBox(new Rectangle(340, 110, 600, 500), GameGlobals.UpdatedInfo, Color.Black, Color.LightGray, 1, this, Finish, null);
+                new ClassMessageBox(new Rectangle(340, 110, 600, 500), GameGlobals.UpdatedInfo, Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, Finish, null);
                 // Adjustment data is written whenever the update notes are shown.
                 Player.WriteAdjust();
             }
@@ -67,7 +67,7 @@ namespace CyberDeck
             tr.Close();
             ClassMatrixView mv = new ClassMatrixView(this);
             ScreenManager.AddScreen(mv);
-            ClassGameSound.PlayGameSound(38);
+            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ENTERMATRIX);
             GameGlobals.Character.System = new ClassSystem();
             GameGlobals.Character.System.Generate(GameGlobals.Character.Contract.Corporation, GameGlobals.Character.Contract.SystemSize, 0);
             GameGlobals.Character.RunFlags = 0x00;
@@ -193,12 +193,12 @@ namespace CyberDeck
 
         private string GetLegal(string str)
         {
-            string lc = "1234567890qwertyuiopasdfghjklzxcvbnmQWERTYUIOPASDFGHJKLZXCVBNM";
+            string legalChars = "1234567890qwertyuiopasdfghjklzxcvbnmQWERTYUIOPASDFGHJKLZXCVBNM";
             StringBuilder val = new StringBuilder();
             // Only ASCII letters and digits survive, in their original order. Spaces and accented
             // letters are dropped, and an input with none of these characters gives an empty
             // string.
-            for (int i = 0; i < str.Length; i++) if (lc.Contains(str.Substring(i, 1))) val.Append(str.Substring(i, 1));
+            for (int i = 0; i < str.Length; i++) if (legalChars.Contains(str.Substring(i, 1))) val.Append(str.Substring(i, 1));
             return val.ToString();
         }
 
@@ -281,7 +281,7 @@ namespace CyberDeck
             // stops.
             if (playerName != Player.Name)
             {
-                new ClassMessageBox(new Rectangle(465, 310, 350, 100), "The signed-in player has changed.\nOperation aborted.", Color.Black, Color.LightBlue, 1, this, null, null);
+                new ClassMessageBox(new Rectangle(465, 310, 350, 100), "The signed-in player has changed.\nOperation aborted.", Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, this, null, null);
                 return;
             }
             // The list is read again and the row index is assumed to match the order shown in the
@@ -341,7 +341,7 @@ namespace CyberDeck
             // meaningless.
             if (playerName != Player.Name)
             {
-                new ClassMessageBox(new Rectangle(465, 310, 350, 100), "The signed-in player has changed.\nOperation aborted.", Color.Black, Color.LightBlue, 1, this, null, null);
+                new ClassMessageBox(new Rectangle(465, 310, 350, 100), "The signed-in player has changed.\nOperation aborted.", Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, this, null, null);
                 return;
             }
             string[] list = Player.GetSaveList();
@@ -354,17 +354,17 @@ namespace CyberDeck
 
         private void OnTutorial()
         {
-            ClassTutorialMenu me = new ClassTutorialMenu();
+            ClassTutorialMenu menu = new ClassTutorialMenu();
             this.IsActive = false;
-            me.IsActive = true;
-            me.DrawScreen = true;
-            me.PreviousScreen = this;
-            ScreenManager.AddScreen(me);
+            menu.IsActive = true;
+            menu.DrawScreen = true;
+            menu.PreviousScreen = this;
+            ScreenManager.AddScreen(menu);
         }
 
         private void OnCredits()
         {
-            ClassMessageBox mb = new ClassMessageBox(new Rectangle(240, 110, 800, 500), "", Color.White, Color.DarkBlue, 1, this, null, null);
+            ClassMessageBox mb = new ClassMessageBox(new Rectangle(240, 110, 800, 500), "", Color.White, Color.DarkBlue, ClassMessageBox.MB_OK, this, null, null);
             // The x value is 400 minus half the title's width, measured from the box's left edge,
             // and 400 is half of the box's 800-pixel width.
             mb.AddMessage("Credits", new Vector2(400-(int)GameGlobals.fnt.MeasureString("Credits").X / 2, 0), Color.Yellow);

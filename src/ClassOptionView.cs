@@ -91,8 +91,7 @@ namespace CyberDeck {
             // view is reopened after loading.
             if ((GameGlobals.Character.OnRun) && (PreviousScreen.GetType() == typeof(ClassHomeView)))
             {
-                ClassMatrixView Dialog = new ClassMatrixView(PreviousScreen);
-                ScreenManager.AddScreen(Dialog);
+                ScreenManager.AddScreen(new ClassMatrixView(PreviousScreen));
             }
         }
         public void OnSave() {

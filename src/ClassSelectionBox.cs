@@ -194,8 +194,8 @@ namespace CyberDeck
 
             StringBuilder NewLine = new StringBuilder(50);
             string[] words = Msg.Split(' ');
-            int i = (int)GameGlobals.fnt.MeasureString(words[0]).X;
-            int j = 0, k = 0;
+            int CurrentWidth = (int)GameGlobals.fnt.MeasureString(words[0]).X;
+            int j = 0, NextWidth = 0;
 
             int SpaceWidth = (int)GameGlobals.fnt.MeasureString(" ").X;
 
@@ -206,20 +206,20 @@ namespace CyberDeck
                 NewLine.Append(words[j++]);
                 if (j < words.Length)
                 {
-                    k = (int)GameGlobals.fnt.MeasureString(words[j]).X;
+                    NextWidth = (int)GameGlobals.fnt.MeasureString(words[j]).X;
                 }
 
-                // i is the width of the line so far and k is the width of the next word. The next
+                // CurrentWidth is the line's width so far, NextWidth the next word's. The next
                 // word fits only if the line plus a space plus that word stays below LineWidth.
-                while (j < words.Length && i + SpaceWidth + k < LineWidth)
+                while (j < words.Length && CurrentWidth + SpaceWidth + NextWidth < LineWidth)
                 {
                     NewLine.Append(' ');
                     NewLine.Append(words[j++]);
 
-                    i += SpaceWidth + k;
+                    CurrentWidth += SpaceWidth + NextWidth;
                     if (j < words.Length)
                     {
-                        k = (int)GameGlobals.fnt.MeasureString(words[j]).X;
+                        NextWidth = (int)GameGlobals.fnt.MeasureString(words[j]).X;
                     }
                 }
 
@@ -228,7 +228,7 @@ namespace CyberDeck
 
                 // The word that did not fit starts the next line, so its width becomes the
                 // starting width.
-                i = k;
+                CurrentWidth = NextWidth;
             }
         }
 
@@ -279,7 +279,7 @@ namespace CyberDeck
             {
                 // This holds the column width in pixels for now and is turned into the header X
                 // position in the next loop. For example, 25% of 400 gives 100.
-                HeaderX[i] = (int)(((float)WidthPercentages[i] / 100) * (float)SelectWidth);
+                HeaderX[i] = (int)(((float)WidthPercentages[i] / 100) * SelectWidth);
             }
 
             int LastX = InnerRect.X;
@@ -549,8 +549,7 @@ namespace CyberDeck
 
             for (int x = 0; x < RowData.Length; x++)
             {
-                List<string> Col = ColData[x];
-                Col.Add(RowData[x]);
+                ColData[x].Add(RowData[x]);
             }
 
             ReturnIndices.Add(ReturnIndex);

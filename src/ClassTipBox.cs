@@ -108,30 +108,30 @@ namespace CyberDeck
                 StringBuilder Line = new StringBuilder(50);
 
                 string[] MsgOut = Msg.Split(' ');
-                int LineUp = (int)GameGlobals.fnt.MeasureString(MsgOut[0]).X;
+                int LineLen = (int)GameGlobals.fnt.MeasureString(MsgOut[0]).X;
                 int x = 0;
-                int Text = 0;
+                int WordLen = 0;
                 int Spc = (int)GameGlobals.fnt.MeasureString(" ").X;
                 while (x < MsgOut.Length)
                 {
                     Line.Append(MsgOut[x++]);
 
-                    Text = x < MsgOut.Length ? (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X : 0;
+                    WordLen = x < MsgOut.Length ? (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X : 0;
 
                     // A word joins the line only while the width stays strictly below the box
                     // width. A word that does not fit starts the next line.
-                    while (x < MsgOut.Length && LineUp + Spc + Text < LineWidth)
+                    while (x < MsgOut.Length && LineLen + Spc + WordLen < LineWidth)
                     {
                         Line.Append(" ");
                         Line.Append(MsgOut[x++]);
-                        LineUp += Spc + Text;
-                        if (x < MsgOut.Length) Text = (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X;
+                        LineLen += Spc + WordLen;
+                        if (x < MsgOut.Length) WordLen = (int)GameGlobals.fnt.MeasureString(MsgOut[x]).X;
                     }
                     AddString(Line.ToString(), LocalPos, Clr);
                     LocalPos.Y += LineHeight;
                     Line.Length = 0;
                     // The width of the carried-over word seeds the next line.
-                    LineUp = Text;
+                    LineLen = WordLen;
                 }
             }
         }

@@ -218,7 +218,7 @@ namespace CyberDeck
             MidPos = new Vector2(game.GraphicsDevice.Viewport.Width / 2, 600);
             TextSize /= 2;
             MidPos -= TextSize;
-            Sprite.DrawString(fnt, "Press Start", MidPos, new Color((int)255, (int)TextColor, 0));
+            Sprite.DrawString(fnt, "Press Start", MidPos, new Color(255, (int)TextColor, 0));
             // The Start image goes 3 pixels left of the text and is centred on the text's vertical
             // middle.
             MidPos.X -= (PictureManager.GetPicture("Start").Width + 3);
@@ -226,24 +226,24 @@ namespace CyberDeck
 
             Sprite.Draw(PictureManager.GetPicture("Start"), MidPos, Color.White);
 
-            int d = 0;
-            int x2 = 0;
+            int drawn = 0;
+            int line = 0;
 
             // Whole lines are drawn until the letter budget runs out, then part of the next line.
-            // LettersToDraw never exceeds MaxLetters, so x2 stays in range.
-            while (d < LettersToDraw)
+            // LettersToDraw never exceeds MaxLetters, so line stays in range.
+            while (drawn < LettersToDraw)
             {
-                if (LettersToDraw - d >= Message[x2].Length)
+                if (LettersToDraw - drawn >= Message[line].Length)
                 {
-                    d += Message[x2].Length;
-                    Sprite.DrawString(GameGlobals.largerFnt, Message[x2], MsgPos[x2], MsgColor[x2]);
+                    drawn += Message[line].Length;
+                    Sprite.DrawString(GameGlobals.largerFnt, Message[line], MsgPos[line], MsgColor[line]);
                 }
                 else
                 {
-                    Sprite.DrawString(GameGlobals.largerFnt, Message[x2].Substring(0, LettersToDraw - d), MsgPos[x2], MsgColor[x2]);
-                    d = LettersToDraw;
+                    Sprite.DrawString(GameGlobals.largerFnt, Message[line].Substring(0, LettersToDraw - drawn), MsgPos[line], MsgColor[line]);
+                    drawn = LettersToDraw;
                 }
-                x2++;
+                line++;
             }
 
             if (Fading == true)
@@ -251,7 +251,7 @@ namespace CyberDeck
                 Color FadeColor = new Color();
                 // Opacity goes from 100 down to 0, which maps to alpha 0 up to 255. A default
                 // Color has RGB 0, so the overlay darkens.
-                float Percent = (float)(100f - OpacityPercent);
+                float Percent = 100f - OpacityPercent;
                 float Opacity = (Percent * 255) / 100;
                 if (Opacity < 0) Opacity = 0;
                 if (Opacity > 255) Opacity = 255;
@@ -281,27 +281,27 @@ namespace CyberDeck
                 StringBuilder Line = new StringBuilder(50);
 
                 string[] MsgOut = Msg.Split(' ');
-                int LineUp = (int)GameGlobals.largerFnt.MeasureString(MsgOut[0]).X;
+                int LineLen = (int)GameGlobals.largerFnt.MeasureString(MsgOut[0]).X;
                 int x = 0;
-                int Text = 0;
+                int WordLen = 0;
                 int Spc = (int)GameGlobals.largerFnt.MeasureString(" ").X;
                 while (x < MsgOut.Length)
                 {
                     Line.Append(MsgOut[x++]);
 
-                    Text = x < MsgOut.Length ? (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X : 0;
+                    WordLen = x < MsgOut.Length ? (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X : 0;
 
-                    while (x < MsgOut.Length && LineUp + Spc + Text < LineWidth)
+                    while (x < MsgOut.Length && LineLen + Spc + WordLen < LineWidth)
                     {
                         Line.Append(" ");
                         Line.Append(MsgOut[x++]);
-                        LineUp += Spc + Text;
-                        if (x < MsgOut.Length) Text = (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X;
+                        LineLen += Spc + WordLen;
+                        if (x < MsgOut.Length) WordLen = (int)GameGlobals.largerFnt.MeasureString(MsgOut[x]).X;
                     }
                     AddString(Line.ToString(), LocalPos, Clr);
                     LocalPos.Y += LineHeight;
                     Line.Length = 0;
-                    LineUp = Text;
+                    LineLen = WordLen;
                 }
             }
         }
