@@ -485,7 +485,7 @@ namespace CyberDeck
             base.Draw(gameTime);
             SpriteBatch Batch = ScreenManager.spriteBatch;
 
-            ScreenManager.graphManager.Clear(Color.Black);
+            ScreenManager.graphicsDevice.Clear(Color.Black);
             Batch.Begin();
             MapView.Draw(Batch, new Vector2(MAP_X, MAP_Y), new Vector2(MAP_CX, MAP_CY));
             Batch.Draw(PictureManager.GetPicture("Matrix"), new Vector2(0, 0), Color.White);

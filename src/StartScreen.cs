@@ -82,7 +82,7 @@ namespace CyberDeck
                 MaxLetters += m.Length;
             }
 
-            Rectangle Safe = ScreenManager.graphManager.Viewport.TitleSafeArea;
+            Rectangle Safe = ScreenManager.graphicsDevice.Viewport.TitleSafeArea;
             MusicManager.NotifyPosition = new Vector2(640f, Safe.Top + 40);
         }
 
@@ -256,8 +256,8 @@ namespace CyberDeck
                 if (Opacity < 0) Opacity = 0;
                 if (Opacity > 255) Opacity = 255;
                 FadeColor.A = (byte)Opacity;
-                Width = ScreenManager.graphManager.Viewport.Width;
-                Height = ScreenManager.graphManager.Viewport.Height;
+                Width = ScreenManager.graphicsDevice.Viewport.Width;
+                Height = ScreenManager.graphicsDevice.Viewport.Height;
 
                 Sprite.Draw(PictureManager.GetPicture("Fade"), new Rectangle(0, 0, Width, Height), FadeColor);
             }

@@ -11,7 +11,7 @@ namespace Managers
     public static class ScreenManager
     {
         public static SpriteBatch spriteBatch;
-        public static GraphicsDevice graphManager;
+        public static GraphicsDevice graphicsDevice;
         public static Game game;
         public static InputManager inputManager;
 
@@ -19,7 +19,7 @@ namespace Managers
 
         public static void Initialize(GraphicsDevice device, InputManager input, Game theGame)
         {
-            graphManager = device;
+            graphicsDevice = device;
             inputManager = input;
             game = theGame;
             spriteBatch = new SpriteBatch(device);
@@ -61,7 +61,7 @@ namespace Managers
 
         public static void Draw(GameTime gameTime)
         {
-            graphManager.Clear(Color.Black);
+            graphicsDevice.Clear(Color.Black);
             foreach (Screen s in screens.ToArray())
             {
                 if (s.DrawScreen)
