@@ -805,7 +805,7 @@ namespace CyberDeck
                     I.State = 1;
                 }
             }
-            ClassGameSound.PlayGameSound(36);
+            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_MOVE);
             // OppDir gives the side of the new node the decker arrives from, so the entry location
             // is chosen next to that side.
             DoEnterNode(GameGlobals.Character.CurrentNode.AdjNode[nDir], ClassNode.OppDir(nDir));
@@ -902,7 +902,7 @@ namespace CyberDeck
                 Buttons[BUTTON_BACKDOOR].Enable(true);
                 // A yellow alert (1) can always be attacked. A red one (2) only when no Type 2 ICE
                 // is present.
-                Buttons[BUTTON_KILL_ALARM].Enable((GameGlobals.Character.System.Alert == 1) || ((GameGlobals.Character.System.Alert == 2) && (!Defense)));
+                Buttons[BUTTON_KILL_ALARM].Enable((GameGlobals.Character.System.Alert == ClassSystem.ALERT_YELLOW) || ((GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED) && (!Defense)));
                 Buttons[BUTTON_ENTER_PORTAL].Enable(GameGlobals.Character.CurrentNode != GameGlobals.Character.System.PortalOut);
                 Buttons[BUTTON_KILL_TRACE].Enable(GameGlobals.Character.Traced);
                 Buttons[BUTTON_KILL_SHUTDOWN].Enable(GameGlobals.Character.System.TurnsUntilCrash != 0);
@@ -969,7 +969,7 @@ namespace CyberDeck
                     // decker's rating and the program's loaded rating. Example: 10 + (2*3 + 4) -
                     // (5 + 3) = 12. Every program class below uses this form with its own ratings
                     // and offsets.
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                     // The || binds loosely: SubType bit 2 adds 3 for any ICE type, while bit 1
                     // adds 3 only for Type 4.
                     if ((Ice.Type == 4) && ((Ice.SubType & 1) != 0) || ((Ice.SubType & 2) != 0))
@@ -1013,7 +1013,7 @@ namespace CyberDeck
                         // bit 1 takes +6 and half damage. Type 4 with neither bit takes +2, as
                         // does every non-Type 4 ICE. Type 4 with bit 2 only takes no change.
                         HalfDamage = false;
-                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + I.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + I.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                         if (I.Type == 4)
                         {
                             if ((I.SubType & 1) != 0)
@@ -1059,7 +1059,7 @@ namespace CyberDeck
                 // bit, and every other type, take -3 and half damage. Only Type 4 with bit 1 alone
                 // is hit at full strength with no change.
                 case 2:
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                     if (Ice.Type == 4)
                     {
                         if ((Ice.SubType & 2) != 0)
@@ -1109,7 +1109,7 @@ namespace CyberDeck
                 case 3:
                     foreach (ClassICE I in GameGlobals.Character.CurrentICEList)
                     {
-                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + I.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + I.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                         AttackRoll = GameGlobals.DoDieRoll(Target);
                         if (AttackRoll > 0)
                         {
@@ -1139,7 +1139,7 @@ namespace CyberDeck
                     MarkIceAsHostile();
                     break;
                 case 4:
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     if (AttackRoll > 0)
                     {
@@ -1163,7 +1163,7 @@ namespace CyberDeck
                     // hostility is raised.
                     if ((Ice.State & 16) != 0)
                     {
-                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                        Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                         AttackRoll = GameGlobals.DoDieRoll(Target);
                         if (AttackRoll > 0)
                         {
@@ -1181,7 +1181,7 @@ namespace CyberDeck
                     }
                     break;
                 case 6:
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     if (AttackRoll > 0)
                     {
@@ -1212,7 +1212,7 @@ namespace CyberDeck
                     MarkIceAsHostile();
                     break;
                 case 7:
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(0) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     if (AttackRoll > 0)
                     {
@@ -1240,7 +1240,7 @@ namespace CyberDeck
                 case 13:
                     // Hide check. Decoys make it 4 harder. The method returns the result without
                     // sending any message, so callers report it.
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     if (GameGlobals.Character.DecoyCount > 0)
                         Target += 4;
                     AttackRoll = GameGlobals.DoDieRoll(Target);
@@ -1263,7 +1263,7 @@ namespace CyberDeck
                         Txt.Length = 0;
                         return false;
                     }
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     // An evaluated passcode file makes deceiving 4 easier.
                     if (GameGlobals.Character.System.PasscodeAccessed)
                         Target -= 4;
@@ -1298,8 +1298,8 @@ namespace CyberDeck
                         }
                         else
                         {
-                            DoSetAlert(Ice, 1);
-                            if ((GameGlobals.Character.System.Alert == 2) && (Ice.Type == 3))
+                            DoSetAlert(Ice, ClassSystem.ALERT_YELLOW);
+                            if ((GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED) && (Ice.Type == 3))
                             {
                                 Ice.State = 5;
                             }
@@ -1307,7 +1307,7 @@ namespace CyberDeck
                     }
                     break;
                 case 15:
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(1, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     if (AttackRoll > 0)
                     {
@@ -1324,7 +1324,7 @@ namespace CyberDeck
                     }
                     break;
                 case 16:
-                    Target = 8 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(0, true)) - (GameGlobals.Character.GetEffectiveRating(3) + Program.LoadedRating);
+                    Target = 8 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(0, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ANALYSIS) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     // A first analysis needs a roll above 0. Once analyzed, it needs above 1 to
                     // report again. Each success level shows as 20%.
@@ -1351,7 +1351,7 @@ namespace CyberDeck
                         MessageView.AddMessage(Txt, Color.Black);
                         return false;
                     }
-                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(0, true)) - (GameGlobals.Character.GetEffectiveRating(3) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(0, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ANALYSIS) + Program.LoadedRating);
                     if (GameGlobals.Character.System.PasscodeAccessed)
                         Target -= 2;
                     AttackRoll = GameGlobals.DoDieRoll(Target);
@@ -1370,7 +1370,7 @@ namespace CyberDeck
                     }
                     // After a failed decrypt a second roll decides whether the ICE notices.
                     // Noticing makes the node hostile and puts the ICE in State 5.
-                    Target = 8 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 8 + (GameGlobals.Character.System.Rating * 2 + Ice.GetEffectiveRating(2, true)) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     AttackRoll = GameGlobals.DoDieRoll(Target);
                     if (AttackRoll <= 0)
                     {
@@ -1401,7 +1401,7 @@ namespace CyberDeck
 
             // Under a red alert nothing is raised further. Response ICE are routed to the decker
             // when the signal comes from the decker's node or has no ICE.
-            if (GameGlobals.Character.System.Alert == 2)
+            if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED)
             {
                 if ((Ice == null) || (Ice.CurrentNode == GameGlobals.Character.CurrentNode))
                 {
@@ -1410,10 +1410,10 @@ namespace CyberDeck
                 }
                 return;
             }
-            else if ((GameGlobals.Character.System.Alert == 0) && (AlertLevel == 1))
+            else if ((GameGlobals.Character.System.Alert == ClassSystem.ALERT_GREEN) && (AlertLevel == ClassSystem.ALERT_YELLOW))
             {
-                ClassGameSound.PlayGameSound(48);
-                GameGlobals.Character.System.Alert = 1;
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_YELLOWALERT);
+                GameGlobals.Character.System.Alert = ClassSystem.ALERT_YELLOW;
                 if (Ice != null)
                 {
                     Txt.AppendFormat("{0} in node {1} signals a yellow alert.", Ice.Name, Ice.CurrentNode.Name);
@@ -1422,8 +1422,8 @@ namespace CyberDeck
             }
             else
             {
-                ClassGameSound.PlayGameSound(49);
-                GameGlobals.Character.System.Alert = 2;
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_REDALERT);
+                GameGlobals.Character.System.Alert = ClassSystem.ALERT_RED;
                 GameGlobals.Character.RunFlags |= ClassCharacter.CRF_ALARMS_SET;
                 if (Ice != null)
                 {
@@ -1470,7 +1470,7 @@ namespace CyberDeck
             if (Ice.CurrentNode == GameGlobals.Character.CurrentNode)
             {
                 if (Ice.Type != 3)
-                    ClassGameSound.PlayGameSound(52);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ICECRASH);
                 Txt.AppendFormat("{0} has crashed!", Ice.Name);
                 MessageView.AddMessage(Txt, Color.DarkBlue);
             }
@@ -1572,7 +1572,7 @@ namespace CyberDeck
                 case 5 :
                     // Silence and smoke accept a roll of 0. They last 2 + 2*roll turns. Example: a
                     // roll of 0 gives 2 turns and a roll of 2 gives 6.
-                    Target = 10 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     Roll = GameGlobals.DoDieRoll(Target);
                     if (Roll >= 0)
                     {
@@ -1589,7 +1589,7 @@ namespace CyberDeck
                     }
                     break;
                 case 9 :
-                    Target = 10 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 10 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     Roll = GameGlobals.DoDieRoll(Target);
                     if (Roll >= 0)
                     {
@@ -1606,7 +1606,7 @@ namespace CyberDeck
                     }
                     break;
                 case 10 :
-                    Target = 8 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(2) + Program.LoadedRating);
+                    Target = 8 + (GameGlobals.Character.System.Rating * 3) - (GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_STEALTH) + Program.LoadedRating);
                     Roll = GameGlobals.DoDieRoll(Target);
                     if (Roll > 0)
                     {
@@ -1636,7 +1636,7 @@ namespace CyberDeck
                         MessageView.AddMessage(Txt, Color.Black);
                         break;
                     }
-                    Target = 8 + (GameGlobals.Character.System.Rating * 3) - (Program.LoadedRating + GameGlobals.Character.GetEffectiveRating(1));
+                    Target = 8 + (GameGlobals.Character.System.Rating * 3) - (Program.LoadedRating + GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_DEFENSE));
                     Roll = GameGlobals.DoDieRoll(Target);
                     if (Roll > 0)
                     {
@@ -1993,7 +1993,7 @@ namespace CyberDeck
                     GameGlobals.Character.TransferProgram.LoadedRating = GameGlobals.Character.TransferProgram.Rating;
                     SoftwareView.InsertItem(GameGlobals.Character.TransferProgram);
                     GameGlobals.Character.CalcCurrentLoad();
-                    ClassGameSound.PlayGameSound(57);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_PROGRAMLOADED);
                     if (GameGlobals.Character.TransferProgram == GameGlobals.Character.ActiveShield)
                         UpdateBar(BAR_SHIELD);
                     GameGlobals.Character.TransferProgram = null;
@@ -2006,7 +2006,7 @@ namespace CyberDeck
                 {
                     if (GameGlobals.Character.FileTransferType == ClassFile.FO_EDIT)
                     {
-                        ClassGameSound.PlayGameSound(54);
+                        ClassGameSound.PlayGameSound(ClassGameSound.SOUND_EDITCOMPLETE);
                         Txt.AppendFormat("File {0} has been edited.", GameGlobals.Character.TransferFile.Name);
                         // An edit marks the file as edited in the node. A download of a file
                         // already edited in the node is marked STATE_EDITED_D as well.
@@ -2014,7 +2014,7 @@ namespace CyberDeck
                     }
                     else
                     {
-                        ClassGameSound.PlayGameSound(53);
+                        ClassGameSound.PlayGameSound(ClassGameSound.SOUND_DOWNLOADCOMPLETE);
                         Txt.AppendFormat("File {0} has been downloaded.", GameGlobals.Character.TransferFile.Name);
                         GameGlobals.Character.TransferFile.State |= ClassFile.STATE_IN_DECK;
                         if ((GameGlobals.Character.TransferFile.State & ClassFile.STATE_EDITED_N) != 0)
@@ -2058,9 +2058,9 @@ namespace CyberDeck
                 if (ScanF == null)
                 {
                     if (GameGlobals.Character.ActiveScan.Class == 17)
-                        ClassGameSound.PlayGameSound(58);
+                        ClassGameSound.PlayGameSound(ClassGameSound.SOUND_SCANCOMPLETE);
                     else
-                        ClassGameSound.PlayGameSound(59);
+                        ClassGameSound.PlayGameSound(ClassGameSound.SOUND_EVALCOMPLETE);
                     Txt.AppendFormat("{0} has completed.", GameGlobals.Character.ActiveScan.Name);
                     MessageView.AddMessage(Txt.ToString(), Color.Blue);
                     Txt.Length = 0;
@@ -2075,7 +2075,7 @@ namespace CyberDeck
                         Txt.AppendFormat("File {0} has been scanned. ({1})", ScanF.Name, ScanF.GetScanString());
                         MessageView.AddMessage(Txt.ToString(), Color.Black);
                         Txt.Length = 0;
-                        if (ScanF.Type == 4)
+                        if (ScanF.Type == ClassFile.FT_QUEST)
                         {
                             GameGlobals.Character.CurrentNode.SpecialImage = ClassNode.NODE_SPECIAL_IMAGE.NSI_DS_QUEST;
                         }
@@ -2083,31 +2083,31 @@ namespace CyberDeck
                     else
                     {
                         ScanF.State |= ClassFile.STATE_EVAL;
-                        if (ScanF.Type == 1)
+                        if (ScanF.Type == ClassFile.FT_VALUABLE)
                         {
                             Txt.AppendFormat("File {0} has been evaluated. ({1})", ScanF.Name, ScanF.GetScanString());
                         }
-                        else if (ScanF.Type == 3)
+                        else if (ScanF.Type == ClassFile.FT_CLUE)
                         {
                             Txt.AppendFormat("File {0} has been evaluated. <Clue>", ScanF.Name);
                             // Evaluating a Type 3 clue file marks the contract nodes on the map.
                             GameGlobals.Character.System.MarkContractNodes(this);
                         }
-                        else if (ScanF.Type == 2)
+                        else if (ScanF.Type == ClassFile.FT_PASSCODE)
                         {
                             GameGlobals.Character.System.PasscodeAccessed = true;
                             MessageView.AddMessage("Passcode file accessed!", Color.Blue);
                             Txt.AppendFormat("File {0} has been evaluated. <Passcode>", ScanF.Name);
                         }
-                        else if (ScanF.Type == 5)
+                        else if (ScanF.Type == ClassFile.FT_PROGRAM)
                         {
                             Txt.AppendFormat("File {0} has been evaluated. <{1}>", ScanF.Name, ClassProgram.GetSoftwareText(ScanF.Contents, ScanF.Value));
                         }
-                        else if (ScanF.Type == 6)
+                        else if (ScanF.Type == ClassFile.FT_P_SOURCE)
                         {
                             Txt.AppendFormat("File {0} has been evaluated. <{1} Source>", ScanF.Name, ClassProgram.GetSoftwareText(ScanF.Contents, ScanF.Value));
                         }
-                        else if (ScanF.Type == 7)
+                        else if (ScanF.Type == ClassFile.FT_C_SOURCE)
                         {
                             Txt.AppendFormat("File {0} has been evaluated. <{1} {2} Source>", ScanF.Name, ClassShopItem.GetChipName(ScanF.Contents), ScanF.Value);
                         }
@@ -2136,9 +2136,9 @@ namespace CyberDeck
                     if (ScanF == null)
                     {
                         if (GameGlobals.Character.ActiveScan.Class == 17)
-                            ClassGameSound.PlayGameSound(58);
+                            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_SCANCOMPLETE);
                         else
-                            ClassGameSound.PlayGameSound(59);
+                            ClassGameSound.PlayGameSound(ClassGameSound.SOUND_EVALCOMPLETE);
                         Txt.AppendFormat("{0} has completed.", GameGlobals.Character.ActiveScan.Name);
                         MessageView.AddMessage(Txt.ToString(), Color.Blue);
                         Txt.Length = 0;
@@ -2287,13 +2287,13 @@ namespace CyberDeck
                     UpdateProgramRating(GameGlobals.Character.ActiveBoost);
                 }
             }
-            if ((GameGlobals.Character.System.Alert == 2) && (GameGlobals.Character.System.TurnsUntilCrash == 0) && !GameGlobals.Character.System.ExternalAlarmsDeactivated)
+            if ((GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED) && (GameGlobals.Character.System.TurnsUntilCrash == 0) && !GameGlobals.Character.System.ExternalAlarmsDeactivated)
             {
                 // Under a red alert, with no shutdown running and external alarms still active, a
                 // shutdown starts unless Random(1000) is at or below the system rating.
                 if (GameGlobals.Random(1000) > GameGlobals.Character.System.Rating)
                 {
-                    ClassGameSound.PlayGameSound(50);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_SHUTDOWN_COMMENCE);
                     // The countdown is 15 turns per started group of 4 rating points. Example:
                     // rating 5 gives ((5+3)/4)*15 = 30.
                     GameGlobals.Character.System.TurnsUntilCrash = ((GameGlobals.Character.System.Rating + 3) / 4) * 15;
@@ -2404,7 +2404,7 @@ namespace CyberDeck
             switch (Cause)
             {
                 case DUMP_DECK_DAMAGE :
-                    Sound = 40;
+                    Sound = ClassGameSound.SOUND_DUMPDECKDAMAGE;
                     Txt.Append("You have been dumped!");
                     // Damage and unconscious dumps count as traced only when the trace ICE has a
                     // non-zero SubType and the trace already completed.
@@ -2412,13 +2412,13 @@ namespace CyberDeck
                         Trace = true;
                     break;
                 case DUMP_UNCONS :
-                    Sound = 41;
+                    Sound = ClassGameSound.SOUND_DUMPUNCONSCIOUS;
                     Txt.Append("You have fallen unconscious, and have been dumped!");
                     if ((GameGlobals.Character.TraceICE != null) && (GameGlobals.Character.TraceICE.SubType != 0) && GameGlobals.Character.Traced)
                         Trace = true;
                     break;
                 case DUMP_DEATH :
-                    Sound = 42;
+                    Sound = ClassGameSound.SOUND_DUMPDEATH;
                     // Hardware[HW_BIO_MONITOR] at 2 or more turns death into a dump with 1 physical
                     // health. Without it, the death box goes straight to OnDeath and skips results.
                     if (GameGlobals.Character.Hardware[ClassCharacter.HW_BIO_MONITOR] >= 2)
@@ -2433,12 +2433,12 @@ namespace CyberDeck
                     }
                     break;
                 case DUMP_TRACE :
-                    Sound = 43;
+                    Sound = ClassGameSound.SOUND_DUMPTRACE;
                     Txt.Append("An extended trace has completed and you have been dumped as a result.");
                     Trace = true;
                     break;
                 case DUMP_TRACE_FRY :
-                    Sound = 43;
+                    Sound = ClassGameSound.SOUND_DUMPTRACE;
                     // Picks one of 6 chip slots. An empty slot, or a roll below 1, fries nothing.
                     // Otherwise the rating loss equals the roll, capped at the chip's current
                     // rating.
@@ -2464,15 +2464,15 @@ namespace CyberDeck
                     Trace = true;
                     break;
                 case DUMP_SYS_CRASH :
-                    Sound = 44;
+                    Sound = ClassGameSound.SOUND_DUMPSYSCRASH;
                     Txt.Append("You have crashed the system.");
                     break;
                 case DUMP_SYS_OFFLINE :
-                    Sound = 45;
+                    Sound = ClassGameSound.SOUND_DUMPSYSOFFLINE;
                     Txt.Append("The system has been taken offline due to an intruder alert.");
                     break;
                 case DUMP_DISCONNECT :
-                    Sound = 39;
+                    Sound = ClassGameSound.SOUND_DUMPDISCONNECT;
                     Txt.Append("You have disconnected from the matrix");
                     break;
             }
@@ -2526,15 +2526,15 @@ namespace CyberDeck
                 // credits, Type 5 becomes a program, and Types 6 and 7 become source code.
                 if (((F.State & ClassFile.STATE_IN_DECK) != 0) && ((F.State & ClassFile.STATE_EDITED_D) == 0))
                 {
-                    if (F.Type == 1)
+                    if (F.Type == ClassFile.FT_VALUABLE)
                         Reward += F.Value;
-                    else if (F.Type == 5)
+                    else if (F.Type == ClassFile.FT_PROGRAM)
                     {
                         ClassProgram P = new ClassProgram();
                         P.GetInitValues(F.Contents, F.Value);
                         GameGlobals.Character.Software.Add(P);
                     }
-                    else if ((F.Type == 6) || (F.Type == 7))
+                    else if ((F.Type == ClassFile.FT_P_SOURCE) || (F.Type == ClassFile.FT_C_SOURCE))
                     {
                         ClassSource S = new ClassSource();
                         S.Type = F.Type - 6;
@@ -2617,9 +2617,9 @@ namespace CyberDeck
             Total = Reward + Pay;
             GameGlobals.Character.SkillPoints += Lesson;
             GameGlobals.Character.Credits += Total;
-            if (GameGlobals.Character.System.Alert == 1)
+            if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_YELLOW)
                 GameGlobals.Character.SystemAlerts[GameGlobals.Character.System.nCorporation] = (byte)((GameGlobals.Character.System.Rating + 4) / 5 + 1);
-            else if (GameGlobals.Character.System.Alert == 2)
+            else if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED)
                 GameGlobals.Character.SystemAlerts[GameGlobals.Character.System.nCorporation] = (byte)((GameGlobals.Character.System.Rating + 4) / 5 * 7 + 1);
             else
                 GameGlobals.Character.SystemAlerts[GameGlobals.Character.System.nCorporation] = 0;
@@ -3117,7 +3117,7 @@ namespace CyberDeck
             string[] Titles = { "Name", "Contents", "Value", "Size", "Time", "Guard" };
             int[] FileDSP = { 20, 31, 12, 9, 9, 19 };
             ClassSelectionBox.Alignment[] Align = { ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center };
-            string Type;
+            string ValueText;
             string TimeAvail;
             int i;
             int Count = 0;
@@ -3153,38 +3153,38 @@ namespace CyberDeck
                     // contract files (Type 4). Type 0 always shows "-".
                     if ((F.State & ClassFile.STATE_SCAN) != 0)
                     {
-                        if (F.Type == 4)
-                            Type = "Contract";
-                        else if (F.Type == 0)
-                            Type = "-";
+                        if (F.Type == ClassFile.FT_QUEST)
+                            ValueText = "Contract";
+                        else if (F.Type == ClassFile.FT_USELESS)
+                            ValueText = "-";
                         else if ((F.State & ClassFile.STATE_EVAL) != 0)
                         {
-                            if (F.Type == 1)
+                            if (F.Type == ClassFile.FT_VALUABLE)
                             {
                                 if ((F.State & ClassFile.STATE_EDITED_N) != 0)
-                                    Type = "0";
+                                    ValueText = "0";
                                 else if ((F.State & ClassFile.STATE_IN_DECK) != 0)
-                                    Type = "-";
+                                    ValueText = "-";
                                 else 
-                                    Type = F.Value.ToString();
+                                    ValueText = F.Value.ToString();
                             }
-                            else if ((F.Type == 5) || (F.Type == 6))
+                            else if ((F.Type == ClassFile.FT_PROGRAM) || (F.Type == ClassFile.FT_P_SOURCE))
                             {
-                                Type = ClassProgram.GetSoftwareText(F.Contents, F.Value);
+                                ValueText = ClassProgram.GetSoftwareText(F.Contents, F.Value);
                             }
-                            else if (F.Type == 7)
+                            else if (F.Type == ClassFile.FT_C_SOURCE)
                             {
-                                Type = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
+                                ValueText = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
                             }
                             else 
-                                Type = "-";
+                                ValueText = "-";
                         }
                         else 
-                            Type = "?";
+                            ValueText = "?";
                     }
                     else
-                        Type = "?";
-                    Txt[2] = Type;
+                        ValueText = "?";
+                    Txt[2] = ValueText;
                     Txt[3] = F.Size.ToString() + " MP";
                     if ((F.State & ClassFile.STATE_IN_DECK) != 0)
                         TimeAvail = "-";
@@ -3212,7 +3212,7 @@ namespace CyberDeck
             string[] Titles = { "Name", "Contents", "Value", "Size", "Time", "Guard" };
             int[] FileDSP = { 20, 31, 12, 9, 9, 19 };
             ClassSelectionBox.Alignment[] Align = { ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center };
-            string Type;
+            string ValueText;
             string TimeAvail;
             int i;
             int Count = 0;
@@ -3242,38 +3242,38 @@ namespace CyberDeck
                         Txt[1] = "";
                     if ((F.State & ClassFile.STATE_SCAN) != 0)
                     {
-                        if (F.Type == 4)
-                            Type = "Contract";
-                        else if (F.Type == 0)
-                            Type = "-";
+                        if (F.Type == ClassFile.FT_QUEST)
+                            ValueText = "Contract";
+                        else if (F.Type == ClassFile.FT_USELESS)
+                            ValueText = "-";
                         else if ((F.State & ClassFile.STATE_EVAL) != 0)
                         {
-                            if (F.Type == 1)
+                            if (F.Type == ClassFile.FT_VALUABLE)
                             {
                                 if ((F.State & ClassFile.STATE_EDITED_N) != 0)
-                                    Type = "0";
+                                    ValueText = "0";
                                 else if ((F.State & ClassFile.STATE_IN_DECK) != 0)
-                                    Type = "-";
+                                    ValueText = "-";
                                 else 
-                                    Type = F.Value.ToString();
+                                    ValueText = F.Value.ToString();
                             }
-                            else if ((F.Type == 5) || (F.Type == 6))
+                            else if ((F.Type == ClassFile.FT_PROGRAM) || (F.Type == ClassFile.FT_P_SOURCE))
                             {
-                                Type = ClassProgram.GetSoftwareText(F.Contents, F.Value);
+                                ValueText = ClassProgram.GetSoftwareText(F.Contents, F.Value);
                             }
-                            else if (F.Type == 7)
+                            else if (F.Type == ClassFile.FT_C_SOURCE)
                             {
-                                Type = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
+                                ValueText = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
                             }
                             else 
-                                Type = "-";
+                                ValueText = "-";
                         }
                         else 
-                            Type = "?";
+                            ValueText = "?";
                     }
                     else
-                        Type = "?";
-                    Txt[2] = Type;
+                        ValueText = "?";
+                    Txt[2] = ValueText;
                     Txt[3] = F.Size.ToString() + " MP";
                     if ((F.State & ClassFile.STATE_IN_DECK) != 0)
                         TimeAvail = "-";
@@ -3319,7 +3319,7 @@ namespace CyberDeck
             string[] Titles = { "Name", "Contents", "Value", "Size", "Time", "Guard" };
             int[] FileDSP = { 20, 31, 12, 9, 9, 19 };
             ClassSelectionBox.Alignment[] Align = { ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center, ClassSelectionBox.Alignment.Center };
-            string Type;
+            string ValueText;
             string TimeAvail;
             int i;
             int Count = 0;
@@ -3348,38 +3348,38 @@ namespace CyberDeck
                         Txt[1] = "";
                     if ((F.State & ClassFile.STATE_SCAN) != 0)
                     {
-                        if (F.Type == 4)
-                            Type = "Contract";
-                        else if (F.Type == 0)
-                            Type = "-";
+                        if (F.Type == ClassFile.FT_QUEST)
+                            ValueText = "Contract";
+                        else if (F.Type == ClassFile.FT_USELESS)
+                            ValueText = "-";
                         else if ((F.State & ClassFile.STATE_EVAL) != 0)
                         {
-                            if (F.Type == 1)
+                            if (F.Type == ClassFile.FT_VALUABLE)
                             {
                                 if ((F.State & ClassFile.STATE_EDITED_N) != 0)
-                                    Type = "0";
+                                    ValueText = "0";
                                 else if ((F.State & ClassFile.STATE_IN_DECK) != 0)
-                                    Type = "-";
+                                    ValueText = "-";
                                 else 
-                                    Type = F.Value.ToString();
+                                    ValueText = F.Value.ToString();
                             }
-                            else if ((F.Type == 5) || (F.Type == 6))
+                            else if ((F.Type == ClassFile.FT_PROGRAM) || (F.Type == ClassFile.FT_P_SOURCE))
                             {
-                                Type = ClassProgram.GetSoftwareText(F.Contents, F.Value);
+                                ValueText = ClassProgram.GetSoftwareText(F.Contents, F.Value);
                             }
-                            else if (F.Type == 7)
+                            else if (F.Type == ClassFile.FT_C_SOURCE)
                             {
-                                Type = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
+                                ValueText = string.Format("{0} {1}", ClassShopItem.GetChipName(F.Contents), F.Value);
                             }
                             else 
-                                Type = "-";
+                                ValueText = "-";
                         }
                         else 
-                            Type = "?";
+                            ValueText = "?";
                     }
                     else
-                        Type = "?";
-                    Txt[2] = Type;
+                        ValueText = "?";
+                    Txt[2] = ValueText;
                     Txt[3] = F.Size.ToString() + " MP";
                     if ((F.State & ClassFile.STATE_IN_DECK) != 0)
                         TimeAvail = "-";
@@ -3407,7 +3407,7 @@ namespace CyberDeck
             // A blocked access still spends the turn.
             if (AttemptNodeAccess())
             {
-                ClassGameSound.PlayGameSound(29);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_USEIO);
                 switch (GameGlobals.Character.CurrentNode.SubType)
                 {
                 case ClassNode.IO_ALARM :
@@ -3443,7 +3443,7 @@ namespace CyberDeck
                         if (GameGlobals.Random(3) == 0)
                         {
                             MessageView.AddMessage("You have accidentally triggered an alarm.", Color.Red);
-                            DoSetAlert(null, 2);
+                            DoSetAlert(null, ClassSystem.ALERT_RED);
                         }
                         else
                             MessageView.AddMessage("Nothing happens!", Color.Blue);
@@ -3453,7 +3453,7 @@ namespace CyberDeck
                     if (GameGlobals.Random(3) == 0)
                     {
                         MessageView.AddMessage("You have accidentally triggered an alarm.", Color.Red);
-                        DoSetAlert(null, 2);
+                        DoSetAlert(null, ClassSystem.ALERT_RED);
                     }
                     else
                         MessageView.AddMessage("Nothing happens!", Color.Blue);
@@ -3473,18 +3473,18 @@ namespace CyberDeck
             {
                 // Crash target: 10 + 2*system rating - decker rating. A success ends the run at
                 // once without ending the turn.
-                Target = 10 + (2 * GameGlobals.Character.System.Rating - GameGlobals.Character.GetEffectiveRating(0));
+                Target = 10 + (2 * GameGlobals.Character.System.Rating - GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK));
                 Roll = GameGlobals.DoDieRoll(Target);
                 if (Roll > 0)
                 {
-                    ClassGameSound.PlayGameSound(28);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_CRASHSYSTEM);
                     DoDumpDecker(DUMP_SYS_CRASH);
                     return;
                 }
                 else
                 {
                     MessageView.AddMessage("System crash failed. You have triggered an alarm.", Color.Red);
-                    DoSetAlert(null, 2);
+                    DoSetAlert(null, ClassSystem.ALERT_RED);
                 }
             }
             DoEndPlayerTurn();
@@ -3494,7 +3494,7 @@ namespace CyberDeck
         {
             if (AttemptNodeAccess())
             {
-                ClassGameSound.PlayGameSound(30);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_GETMAP);
                 foreach (ClassNode N in GameGlobals.Character.CurrentNode.ParentArea.NodeList)
                 {
                     N.Mapped = true;
@@ -3524,11 +3524,11 @@ namespace CyberDeck
         {
             if (AttemptNodeAccess())
             {
-                int Target = 12 + 2 * GameGlobals.Character.System.Rating - GameGlobals.Character.GetEffectiveRating(3);
+                int Target = 12 + 2 * GameGlobals.Character.System.Rating - GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ANALYSIS);
                 int Roll = GameGlobals.DoDieRoll(Target);
                 if (Roll > 0)
                 {
-                    ClassGameSound.PlayGameSound(31);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_CREATEBACKDOOR);
                     MessageView.AddMessage("Backdoor successfully created.", Color.Blue);
                     GameGlobals.Character.System.Backdoor = true;
                     // The backdoor strength is stored per contract corporation as the roll.
@@ -3541,7 +3541,7 @@ namespace CyberDeck
                     if (Roll == -1)
                     {
                         MessageView.AddMessage("Oops! You have triggered an alert.", Color.Red);
-                        DoSetAlert(null, 2);
+                        DoSetAlert(null, ClassSystem.ALERT_RED);
                     }
                 }
             }
@@ -3552,23 +3552,23 @@ namespace CyberDeck
         {
             int Target, Roll;
 
-            if (GameGlobals.Character.System.Alert == 0)
+            if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_GREEN)
             {
                 MessageView.AddMessage("There is no alert to cancel.", Color.Black);
                 return;
             }
             if (AttemptNodeAccess())
             {
-                Target = 10 + ((GameGlobals.Character.System.Rating) * 2) - GameGlobals.Character.GetEffectiveRating(0);
+                Target = 10 + ((GameGlobals.Character.System.Rating) * 2) - GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK);
                 Roll = GameGlobals.DoDieRoll(Target);
                 if (Roll > 0)
                 {
-                    ClassGameSound.PlayGameSound(32);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_CANCELALERT);
                     MessageView.AddMessage("Alert cancelled.", Color.Blue);
                     // Cancelling a red alert drops it to yellow and calms the ICE. Types 4 and 5
                     // go home in State 3, Type 1 goes to State 4, and others lose State bit 16. A
                     // yellow alert clears to none.
-                    if (GameGlobals.Character.System.Alert == 2)
+                    if (GameGlobals.Character.System.Alert == ClassSystem.ALERT_RED)
                     {
                         foreach (ClassICE I in GameGlobals.Character.System.IceList)
                         {
@@ -3582,10 +3582,10 @@ namespace CyberDeck
                             else
                                 I.State &= ~16;
                         }
-                        GameGlobals.Character.System.Alert = 1;
+                        GameGlobals.Character.System.Alert = ClassSystem.ALERT_YELLOW;
                     }
                     else
-                        GameGlobals.Character.System.Alert = 0;
+                        GameGlobals.Character.System.Alert = ClassSystem.ALERT_GREEN;
                 }
                 else
                 {
@@ -3593,7 +3593,7 @@ namespace CyberDeck
                     if (Roll == -1)
                     {
                         MessageView.AddMessage("Oops! You have triggered an alarm!", Color.Red);
-                        DoSetAlert(null, 2);
+                        DoSetAlert(null, ClassSystem.ALERT_RED);
                     }
                 }
             }
@@ -3606,11 +3606,11 @@ namespace CyberDeck
 
             if (AttemptNodeAccess())
             {
-                Target = 10 + ((GameGlobals.Character.System.Rating) * 2) - GameGlobals.Character.GetEffectiveRating(0);
+                Target = 10 + ((GameGlobals.Character.System.Rating) * 2) - GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK);
                 Roll = GameGlobals.DoDieRoll(Target);
                 if (Roll > 0)
                 {
-                    ClassGameSound.PlayGameSound(34);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_CANCELTRACE);
                     MessageView.AddMessage("Trace has been removed.", Color.Blue);
                     GameGlobals.Character.Traced = false;
                 }
@@ -3620,7 +3620,7 @@ namespace CyberDeck
                     if (Roll == -1)
                     {
                         MessageView.AddMessage("Oops! You have triggered an alarm!", Color.Red);
-                        DoSetAlert(null, 2);
+                        DoSetAlert(null, ClassSystem.ALERT_RED);
                     }
                 }
             }
@@ -3633,11 +3633,11 @@ namespace CyberDeck
 
             if (AttemptNodeAccess())
             {
-                Target = 8 + (2 * GameGlobals.Character.System.Rating) - GameGlobals.Character.GetEffectiveRating(0);
+                Target = 8 + (2 * GameGlobals.Character.System.Rating) - GameGlobals.Character.GetEffectiveRating(ClassCharacter.RATING_ATTACK);
                 Roll = GameGlobals.DoDieRoll(Target);
                 if (Roll > 0)
                 {
-                    ClassGameSound.PlayGameSound(35);
+                    ClassGameSound.PlayGameSound(ClassGameSound.SOUND_CANCELSHUTDOWN);
                     MessageView.AddMessage("System shutdown halted.", Color.Blue);
                     GameGlobals.Character.System.TurnsUntilCrash = 0;
                 }
@@ -3647,7 +3647,7 @@ namespace CyberDeck
                     if (Roll == -1)
                     {
                         MessageView.AddMessage("Oops!  You have triggered an alarm!", Color.Red);
-                        DoSetAlert(null, 2);
+                        DoSetAlert(null, ClassSystem.ALERT_RED);
                     }
                 }
             }
@@ -3660,7 +3660,7 @@ namespace CyberDeck
 
             if (AttemptNodeAccess())
             {
-                ClassGameSound.PlayGameSound(33);
+                ClassGameSound.PlayGameSound(ClassGameSound.SOUND_ENTERPORTAL);
                 // In-portals lead to the previous area's out-portal, and out-portals to the next
                 // area's in-portal. Areas past either end of AreaList are not entered.
                 Area = GameGlobals.Character.System.AreaList.FindIndex((ClassArea A) => A == GameGlobals.Character.CurrentNode.ParentArea);
