@@ -248,7 +248,7 @@ namespace CyberDeck
             //We like to know how the line is doing
             int CurrentWidth = (int)(GameGlobals.fnt.MeasureString(Words[0]).X);
 
-            //Temp first, iterator second
+            //Iterator first, next word width second
             int i = 0, NextWidth = 0;
 
             //Space Width
