@@ -1255,16 +1255,16 @@ namespace CyberDeck
                 Software.Add(p);
             }
 
-            int defProgram = int.Parse(sr.ReadLine());
-            defAttack = defProgram == -1 ? null : Software[defProgram];
-            defProgram = int.Parse(sr.ReadLine());
-            defArmor = defProgram == -1 ? null : Software[defProgram];
-            defProgram = int.Parse(sr.ReadLine());
-            defShield = defProgram == -1 ? null : Software[defProgram];
-            defProgram = int.Parse(sr.ReadLine());
-            defHide = defProgram == -1 ? null : Software[defProgram];
-            defProgram = int.Parse(sr.ReadLine());
-            defReflect = defProgram == -1 ? null : Software[defProgram];
+            int savedIndex = int.Parse(sr.ReadLine());
+            defAttack = savedIndex == -1 ? null : Software[savedIndex];
+            savedIndex = int.Parse(sr.ReadLine());
+            defArmor = savedIndex == -1 ? null : Software[savedIndex];
+            savedIndex = int.Parse(sr.ReadLine());
+            defShield = savedIndex == -1 ? null : Software[savedIndex];
+            savedIndex = int.Parse(sr.ReadLine());
+            defHide = savedIndex == -1 ? null : Software[savedIndex];
+            savedIndex = int.Parse(sr.ReadLine());
+            defReflect = savedIndex == -1 ? null : Software[savedIndex];
 
             // hotkeys
             // version 2 added hotkeys
@@ -1274,8 +1274,8 @@ namespace CyberDeck
                 // keeps whatever it held before the load.
                 for (int i = 0; i < NUM_HOTKEYS; i++)
                 {
-                    defProgram = int.Parse(sr.ReadLine());
-                    Hotkeys[i] = defProgram == -1 ? null : Software[defProgram];
+                    savedIndex = int.Parse(sr.ReadLine());
+                    Hotkeys[i] = savedIndex == -1 ? null : Software[savedIndex];
                 }
             }
 
@@ -1325,9 +1325,9 @@ namespace CyberDeck
             ProjectRating = int.Parse(sr.ReadLine());
             ProjectInitialTime = int.Parse(sr.ReadLine());
             ProjectTimeLeft = int.Parse(sr.ReadLine());
-            defProgram = int.Parse(sr.ReadLine());
+            savedIndex = int.Parse(sr.ReadLine());
             // SourceCode must already be loaded for this index to resolve.
-            ChipBurning = defProgram == -1 ? null : SourceCode[defProgram];
+            ChipBurning = savedIndex == -1 ? null : SourceCode[savedIndex];
             ChipBurnTimeLeft = int.Parse(sr.ReadLine());
 
             count = int.Parse(sr.ReadLine());
@@ -1364,8 +1364,8 @@ namespace CyberDeck
                 CurrentNode = System.NodeList[int.Parse(sr.ReadLine())];
                 NodeLoc.X = int.Parse(sr.ReadLine());
                 NodeLoc.Y = int.Parse(sr.ReadLine());
-                defProgram = int.Parse(sr.ReadLine());
-                TargettedICE = defProgram == -1 ? null : System.IceList[defProgram];
+                savedIndex = int.Parse(sr.ReadLine());
+                TargettedICE = savedIndex == -1 ? null : System.IceList[savedIndex];
 
                 // CurrentICEList is not saved. It is rebuilt from ICE standing on the current
                 // node, so CurrentNode must be set first.
@@ -1378,18 +1378,18 @@ namespace CyberDeck
                 }
 
                 HighestDeceivedICE = int.Parse(sr.ReadLine());
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveArmor = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveShield = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveHide = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveScan = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveReflect = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                ActiveBoost = defProgram == -1 ? null : Software[defProgram];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveArmor = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveShield = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveHide = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveScan = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveReflect = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                ActiveBoost = savedIndex == -1 ? null : Software[savedIndex];
                 DecoyCount = int.Parse(sr.ReadLine());
 
                 // DecoyCount above MAX_DECOYS would overrun DecoyLocation.
@@ -1399,22 +1399,22 @@ namespace CyberDeck
                 }
 
                 ClientProgramStatus = int.Parse(sr.ReadLine());
-                defProgram = int.Parse(sr.ReadLine());
-                TraceICE = defProgram == -1 ? null : System.IceList[defProgram];
+                savedIndex = int.Parse(sr.ReadLine());
+                TraceICE = savedIndex == -1 ? null : System.IceList[savedIndex];
                 TraceInitialTime = int.Parse(sr.ReadLine());
                 TraceTurnsLeft = int.Parse(sr.ReadLine());
                 TraceType = int.Parse(sr.ReadLine());
                 Traced = Boolean.Parse(sr.ReadLine());
-                defProgram = int.Parse(sr.ReadLine());
-                TransferProgram = defProgram == -1 ? null : Software[defProgram];
-                defProgram = int.Parse(sr.ReadLine());
-                TransferFile = defProgram == -1 ? null : CurrentNode.FileList[defProgram];
+                savedIndex = int.Parse(sr.ReadLine());
+                TransferProgram = savedIndex == -1 ? null : Software[savedIndex];
+                savedIndex = int.Parse(sr.ReadLine());
+                TransferFile = savedIndex == -1 ? null : CurrentNode.FileList[savedIndex];
                 TransferInitialTime = int.Parse(sr.ReadLine());
                 TransferTurnsLeft = int.Parse(sr.ReadLine());
                 FileTransferType = int.Parse(sr.ReadLine());
                 CurrentScanMP = int.Parse(sr.ReadLine());
-                defProgram = int.Parse(sr.ReadLine());
-                ScanFile = defProgram == -1 ? null : CurrentNode.FileList[defProgram];
+                savedIndex = int.Parse(sr.ReadLine());
+                ScanFile = savedIndex == -1 ? null : CurrentNode.FileList[savedIndex];
 
             }
 
