@@ -13,28 +13,28 @@ namespace CyberDeck
     public class ClassImageList
     {
         Texture2D Image;
-        int ImageX;
-        int ImageY;
+        int FramesAcross;
+        int FramesDown;
         int ImageWidth;
         int ImageHeight;
 
         public ClassImageList(Texture2D Texture, int ImagesAcross, int ImagesDown)
         {
             Image = Texture;
-            ImageX = ImagesAcross;
-            ImageY = ImagesDown;
+            FramesAcross = ImagesAcross;
+            FramesDown = ImagesDown;
 
             // Integer division, so any leftover pixels on the right or bottom edge of the texture
             // are never drawn.
-            ImageWidth = Texture.Width / ImageX;
-            ImageHeight = Texture.Height / ImageY;
+            ImageWidth = Texture.Width / FramesAcross;
+            ImageHeight = Texture.Height / FramesDown;
         }
 
         public void DrawImage(SpriteBatch spriteBatch, int ImageNum, Vector2 Pos)
         {
             // With 4 frames across, frame 6 is column 2, row 1.
-            int x = ImageNum % ImageX;
-            int y = ImageNum / ImageX;
+            int x = ImageNum % FramesAcross;
+            int y = ImageNum / FramesAcross;
 
             x *= ImageWidth;
             y *= ImageHeight;
