@@ -383,8 +383,6 @@ namespace CyberDeck
         {
             int oDir = ClassNode.OppDir(Dir);
 
-            ClassNode newJunc;
-
             if (Parent.AdjNode[Dir] == null)
             {
                 Microsoft.Xna.Framework.Point nLoc = Parent.Location.Plus(ClassSystem.DirCoord[Dir]);

@@ -292,7 +292,7 @@ namespace CyberDeck
 
         void OnRest()
         {
-            ClassRestDialog D = new ClassRestDialog(this);
+            new ClassRestDialog(this);
         }
 
         void OnMatrix()
@@ -381,7 +381,7 @@ namespace CyberDeck
 
         void OnOptions()
         {
-            ClassOptionView O = new ClassOptionView(this);
+            new ClassOptionView(this);
         }
     }
 }
