@@ -949,7 +949,7 @@ namespace CyberDeck
                     // The box keeps InstallChip as its callback. InstallChip reads ChipBurnt, so
                     // the finished chip is moved there before the player can answer.
                     new ClassMessageBox(new Rectangle(640, 260, 400, 200), str,
-                        Color.Black, Color.LightGray, 12, Parent,
+                        Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, Parent,
                         new ClassMessageBox.Callback(InstallChip),
                         null);
 

@@ -944,7 +944,7 @@ namespace CyberDeck
                 {
                     new ClassMessageBox(new Rectangle(440, 260, 400, 200), "You can only set a hotkey on a program that is loaded." +
                         "\nTo set a hotkey on this program, please set it to load by default.", Color.Black, Color.LightGray,
-                        1, this, null, null);
+                        ClassMessageBox.MB_OK, this, null, null);
                 }
 
                 // The X branch returns early, so UpdateControls is skipped for this frame.

@@ -81,7 +81,7 @@ namespace CyberDeck
             }
             if(m.GPPressed(Microsoft.Xna.Framework.Input.Buttons.B) == true)
             {
-                new ClassMessageBox(new Rectangle(440,260,400,200), "Exiting will lose any saved data.\nContinue?", Color.Black, Color.LightGray, 12, this, ExitMenu, null);
+                new ClassMessageBox(new Rectangle(440,260,400,200), "Exiting will lose any saved data.\nContinue?", Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, this, ExitMenu, null);
             }
         }
 
@@ -125,7 +125,7 @@ namespace CyberDeck
             // takes priority in the message.
             if (GameGlobals.Character.Contracts.Count == 0)
             {
-                new ClassMessageBox(new Rectangle(440, 260, 400, 200), "There are no contracts currently available.", Color.Black, Color.LightGray, 1, this, null, null);
+                new ClassMessageBox(new Rectangle(440, 260, 400, 200), "There are no contracts currently available.", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, null, null);
                 return;
             }
             ClassContractSelection D = new ClassContractSelection(new Rectangle(150, 50, 980, 620), this);
@@ -184,7 +184,7 @@ namespace CyberDeck
                                 BuyIndex = index;
                                 // Answering yes goes to CompletePurchase, which buys the item
                                 // without re-checking the other owned programs.
-                                new ClassMessageBox(new Rectangle(440, 310, 400, 100), "You already have a stronger version.  Do you still want to buy?", Color.Black, Color.LightGray, 12, this, CompletePurchase, null);
+                                new ClassMessageBox(new Rectangle(440, 310, 400, 100), "You already have a stronger version.  Do you still want to buy?", Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, this, CompletePurchase, null);
                                 return;
                             }
                         }
@@ -202,7 +202,7 @@ namespace CyberDeck
                 case ClassCharacter.IT_HARDWARE: //Hardware
                     if (GameGlobals.Character.Hardware[I.SubType] >= I.Rating)
                     {
-                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You own this level of hardware or better.", Color.Black, Color.LightGray, 1, this, OnShop, null);
+                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You own this level of hardware or better.", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, OnShop, null);
                         break;
                     }
 
@@ -212,7 +212,7 @@ namespace CyberDeck
                     if(I.SubType == ClassCharacter.HW_CHIP_BURNER && GameGlobals.Character.ChipBurning != null)
                     {
                         BuyIndex = index;
-                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You currently have chips cooking.\nIf you upgrade, it will destroy them.\nContinue?", Color.Black, Color.LightGray, 12, this, OnCancelChip, OnShop);
+                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You currently have chips cooking.\nIf you upgrade, it will destroy them.\nContinue?", Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, this, OnCancelChip, OnShop);
                         break;
                     }
 
@@ -224,7 +224,7 @@ namespace CyberDeck
                         refund = ClassShopItem.GetHardwarePrice(I.SubType, GameGlobals.Character.Hardware[I.SubType]);
                         txt.AppendFormat("Hardware purchased.  You sold your old hardware for {0} credits.", refund);
                         GameGlobals.Character.Credits += refund;
-                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), txt.ToString(), Color.Black, Color.LightGray, 1, this, OnShop, null);
+                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), txt.ToString(), Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, OnShop, null);
                         // The shared builder is cleared after use so the next message does not
                         // append to this one.
                         txt.Length = 0;
@@ -241,7 +241,7 @@ namespace CyberDeck
                     // replaces the old one, with no refund, unlike hardware.
                     if (GameGlobals.Character.Chip[I.SubType] >= I.Rating)
                     {
-                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You own this level of chip or better.", Color.Black, Color.LightGray, 1, this, OnShop, null);
+                        new ClassMessageBox(new Rectangle(490, 260, 300, 200), "You own this level of chip or better.", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, OnShop, null);
                         return;
                     }
                     GameGlobals.Character.Chip[I.SubType] = I.Rating;
@@ -349,7 +349,7 @@ namespace CyberDeck
             // run state above is already reset, so both answers only pick the entry node.
             if(GameGlobals.Character.Backdoor[GameGlobals.Character.Contract.Corporation] != 0)
             {
-                new ClassMessageBox(new Rectangle(490,260,300,200), "You have a backdoor to this system.\nWould you like to use it?", Color.Black, Color.LightGray, 12, CMV, UseBackdoor, NoBackdoor);
+                new ClassMessageBox(new Rectangle(490,260,300,200), "You have a backdoor to this system.\nWould you like to use it?", Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, CMV, UseBackdoor, NoBackdoor);
                 // The matrix view stays hidden and inactive until UseBackdoor or NoBackdoor calls
                 // DoEnterNode, so nothing of the system is shown before the choice is made.
                 CMV.DrawScreen = false;

@@ -2428,7 +2428,7 @@ namespace CyberDeck
                     }
                     else
                     {
-                        new ClassMessageBox(new Rectangle(490, 300, 300, 120), "You have died!\n(Does anyone smell gray matter burning?)", Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(OnDeath), null);
+                        new ClassMessageBox(new Rectangle(490, 300, 300, 120), "You have died!\n(Does anyone smell gray matter burning?)", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, new ClassMessageBox.Callback(OnDeath), null);
                         return;
                     }
                     break;
@@ -2476,7 +2476,7 @@ namespace CyberDeck
                     Txt.Append("You have disconnected from the matrix");
                     break;
             }
-            new ClassMessageBox(new Rectangle(490, 160, 300, 400), Txt.ToString(), Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(CheckTrace), null);
+            new ClassMessageBox(new Rectangle(490, 160, 300, 400), Txt.ToString(), Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, new ClassMessageBox.Callback(CheckTrace), null);
             Txt.Length = 0;
             ClassGameSound.PlayGameSound(Sound);
         }
@@ -2488,7 +2488,7 @@ namespace CyberDeck
                 // Hardware[HW_PROXY] is used up to cancel the trace's consequences.
                 if (GameGlobals.Character.Hardware[ClassCharacter.HW_PROXY] > 0)
                 {
-                    new ClassMessageBox(new Rectangle(490, 310, 300, 100), "An extended trace was completed against you.\nYour Anti-Trace Proxy has destroyed itself to defeat the trace.", Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(ShowResults), null);
+                    new ClassMessageBox(new Rectangle(490, 310, 300, 100), "An extended trace was completed against you.\nYour Anti-Trace Proxy has destroyed itself to defeat the trace.", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, new ClassMessageBox.Callback(ShowResults), null);
                     GameGlobals.Character.Hardware[ClassCharacter.HW_PROXY] = 0;
                     return;
                 }
@@ -2498,7 +2498,7 @@ namespace CyberDeck
                     // discards every contract and generates new ones.
                     if (GameGlobals.Random(10) <= GameGlobals.Character.System.nCorporation / 5)
                     {
-                        new ClassMessageBox(new Rectangle(490, 310, 300, 100), "The police have been sent to arrest you.\nYour lifestyle has dropped to poverty.", Color.Black, Color.LightGray, 1, this, new ClassMessageBox.Callback(ShowResults), null);
+                        new ClassMessageBox(new Rectangle(490, 310, 300, 100), "The police have been sent to arrest you.\nYour lifestyle has dropped to poverty.", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, new ClassMessageBox.Callback(ShowResults), null);
                         GameGlobals.Character.Lifestyle = 0;
                         Arrested = true;
                         GameGlobals.Character.Contracts.Clear();
@@ -2643,7 +2643,7 @@ namespace CyberDeck
             }
             // The results box is given to PreviousScreen because this screen has been left.
             GoPrevious();
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightGray, 1, PreviousScreen, null, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, PreviousScreen, null, null);
             MB.AddMessage(string.Format("Contract: {0}", ContractType), Vector2.Zero, Color.Black);
             MB.AddMessage(string.Format("Result: {0}", Result), new Vector2(0, MB.GetNextY()), Color.Black);
             MB.AddMessage("Task Summary:", new Vector2(0, MB.GetNextY()), Color.Black);
@@ -2932,7 +2932,7 @@ namespace CyberDeck
         //-------------------------------------
         public void OnDisconnect()
         {
-            new ClassMessageBox(new Rectangle(490, 310, 300, 100), "Are you sure you wish to disconnect?", Color.Purple, Color.LightGreen, 12, this, new ClassMessageBox.Callback(OnDisconnectYes), null);
+            new ClassMessageBox(new Rectangle(490, 310, 300, 100), "Are you sure you wish to disconnect?", Color.Purple, Color.LightGreen, ClassMessageBox.MB_YESNO, this, new ClassMessageBox.Callback(OnDisconnectYes), null);
         }
         //-------------------------------------
         public void OnAttack()
@@ -3036,7 +3036,7 @@ namespace CyberDeck
             if ((GameGlobals.Character.TransferFile != null) || (GameGlobals.Character.TransferProgram != null))
             {
                 DesiredIndex = Index;
-                new ClassMessageBox(new Rectangle(540, 260, 200, 200), "There is already a transfer in progress.\nWould you like to cancel it?", Color.Black, Color.LightBlue, 12, this, new ClassMessageBox.Callback(CancelTransferForProgram), null);
+                new ClassMessageBox(new Rectangle(540, 260, 200, 200), "There is already a transfer in progress.\nWould you like to cancel it?", Color.Black, Color.LightBlue, ClassMessageBox.MB_YESNO, this, new ClassMessageBox.Callback(CancelTransferForProgram), null);
                 return;
             }
 
@@ -3059,7 +3059,7 @@ namespace CyberDeck
         {
             if (SoftwareView.SelectedItem == null)
                 return;
-            new ClassMessageBox(new Rectangle(240, 260, 400, 200), "Unloading the program will require that it be reloaded before use.\nAre your sure?", Color.Black, Color.LightGreen, 12, this, new ClassMessageBox.Callback(OnUnloadOK), null);
+            new ClassMessageBox(new Rectangle(240, 260, 400, 200), "Unloading the program will require that it be reloaded before use.\nAre your sure?", Color.Black, Color.LightGreen, ClassMessageBox.MB_YESNO, this, new ClassMessageBox.Callback(OnUnloadOK), null);
         }
         //-------------------------------------
         public void OnUnloadOK()
@@ -3091,7 +3091,7 @@ namespace CyberDeck
             if ((GameGlobals.Character.TransferFile != null) || (GameGlobals.Character.TransferProgram != null))
             {
                 DesiredIndex = Index;
-                new ClassMessageBox(new Rectangle(540, 260, 200, 200), "There is already a transfer in progress.\nWould you like to cancel it?", Color.Black, Color.LightBlue, 12, this, new ClassMessageBox.Callback(CancelTransferForFile), null);
+                new ClassMessageBox(new Rectangle(540, 260, 200, 200), "There is already a transfer in progress.\nWould you like to cancel it?", Color.Black, Color.LightBlue, ClassMessageBox.MB_YESNO, this, new ClassMessageBox.Callback(CancelTransferForFile), null);
                 return;
             }
 
@@ -3704,7 +3704,7 @@ namespace CyberDeck
         public void OnViewContract()
         {
             int Status;
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(440, 60, 400, 600), null, Color.Black, Color.LightGray, 1, this, null, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(440, 60, 400, 600), null, Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, null, null);
             MB.AddMessage("Contract Details", new Vector2(125, 10), Color.Black);
             MB.AddMessage(GameGlobals.Character.Contract.GetDescriptiveText().ToString(), new Vector2(5, MB.GetNextY() + 20), Color.Black);
             string Txt = "";
@@ -3726,7 +3726,7 @@ namespace CyberDeck
             if (GameGlobals.Character.TargettedICE == null)
                 return;
             ClassICE I = GameGlobals.Character.TargettedICE;
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(490, 185, 300, 300), "", Color.Black, Color.LightGray, 1, this, null, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(490, 185, 300, 300), "", Color.Black, Color.LightGray, ClassMessageBox.MB_OK, this, null, null);
             MB.AddIndexedImage(GameGlobals.ICEImages, I.Image, new Vector2(5, 5));
             MB.AddMessage(string.Format("Name: {0}", I.Name), new Vector2(45, 5), Color.Black);
             MB.AddMessage(string.Format("Type: {0}", I.GetTypeString()), new Vector2(45, MB.GetNextY()), Color.Black);

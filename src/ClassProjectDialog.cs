@@ -420,7 +420,7 @@ namespace CyberDeck
                 FinalizeBegin();
             else
                 new ClassMessageBox(new Rectangle(490, 310, 300, 100), "You already have a project active." +
-                    "\nWould you like to replace it?", Color.Black, Color.LightGray, 12, this,
+                    "\nWould you like to replace it?", Color.Black, Color.LightGray, ClassMessageBox.MB_YESNO, this,
                     new ClassMessageBox.Callback(FinalizeBegin), null);
         }
 
@@ -467,7 +467,7 @@ namespace CyberDeck
                 if (GameGlobals.Character.ChipBurning != null)
                 {
                     new ClassMessageBox(new Rectangle(490, 260, 300, 100), "You already have a chip burning.\n" +
-                        "Do you want to cancel it?", Color.Black, Color.LightBlue, 12, this,
+                        "Do you want to cancel it?", Color.Black, Color.LightBlue, ClassMessageBox.MB_YESNO, this,
                         new ClassMessageBox.Callback(OnCancelChip), null);
                     return;
                 }
@@ -496,7 +496,7 @@ namespace CyberDeck
                 GameGlobals.DeckerMessageBox("That source is currently being used to burn a chip.", this);
             else
                 new ClassMessageBox(new Rectangle(490, 260, 300, 100), "Are you sure that you want to erase the source?",
-                    Color.Black, Color.LightBlue, 12, this, new ClassMessageBox.Callback(DoTrash), null);
+                    Color.Black, Color.LightBlue, ClassMessageBox.MB_YESNO, this, new ClassMessageBox.Callback(DoTrash), null);
         }
 
         private void DoTrash()

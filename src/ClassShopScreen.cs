@@ -251,7 +251,7 @@ namespace CyberDeck
             {
                 new ClassMessageBox(new Rectangle(490, 280, 300, 80),
                     String.Format("You already have an item on order.  It will arrive in {0} day(s).",
-                    GameGlobals.Character.OrderTimeLeft), Color.Black, Color.LightBlue, 1, this, null, null);
+                    GameGlobals.Character.OrderTimeLeft), Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, this, null, null);
                 return;
             }
 

@@ -81,7 +81,7 @@ namespace CyberDeck
         private static void ICETut1()
         {
             // Each box's callback is the next step, so dismissing the box advances the chain.
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut2, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ICETut2, null);
             MB.AddMessage("ICE (Intrusion Countermeasure Elements)" +
                 " are semi-autonomous programs which act as the security force for a system." +
                 " These ICE attempt to keep the system safe from hackers while allowing legitimate" +
@@ -99,7 +99,7 @@ namespace CyberDeck
 
         private static void ICETut2()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut3, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ICETut3, null);
             MB.AddMessage("White Ice\n\nGateway ICE acts as a security door from one part of a system to another. It bars passage to anyone who does not have access to that portion of the system. You can use a Hide or Deceive program to bypass a gateway.\n\nGuardian ICE guards access to the node itself. If a guardian is present in a node, you must bypass it with a Hide or Deceive program in order to access the node’s functions.\n\nA tapeworm is similar to a guardian, except that instead of guarding a whole node, it guards a single file within a datastore. The tapeworm is designed to destroy the file it is guarding if it is accessed illegally, or if the tapeworm is attacked. Tapeworms can be bypassed with a Deceive program in order to scan the file, but must be defeated with a Decrypt program in order to access the file.\n\nA databomb is a special type of tapeworm that attacks the Decker as it destroys its file. Otherwise, it is just like a tapeworm.\n\nProbe ICE wanders the system examining the credentials of users in order to check for people being where they are not allowed. Probes will actively look for users to query. They can be bypassed with a hide or deceive program.", Vector2.Zero, Color.Black);
             GameData.TutorialSteps[ICE] = 2;
             Player.WriteAdjust();
@@ -107,7 +107,7 @@ namespace CyberDeck
 
         private static void ICETut3()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut4, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 35, 1200, 650), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ICETut4, null);
             MB.AddMessage("Black Ice\n\nAttack ICE is the primary response force for a system. Attack ICE seeks to attack the intruder directly. Normally, Attack ICE will attack the intruder's deck, attempting to dump the intruder from the system. Killer Attack ICE, however, attempts to actually kill the decker (you) by creating neural bio-feedback surges into the decker's brain. There are two options that an attack ICE may have: Phasing and Hardening.\n\nPhasing is special programming the makes the ICE harder to target by randomly changing its location in the node, making the ICE's location indistinct. Normal Attack programs have a hard time hitting phasing ICE. However, phasing ICE is vulnerable to Area-Attack programs. Phasing ICE is particularly resistant to Piercing-Attack programs.\n\nHardening is special programming that makes an ICE more difficult to damage in combat, similar to a decker's Armor program. Normal Attack programs have a hard time damaging hardened ICE. However, hardened ICE is vulnerable to Piercing-Attack programs. Hardened ICE is particularly resistant to Area-Attack programs.\n\nTrace ICE attempts to trace the user's entry point into the system. When a trace ICE attacks the decker and hits, a trace is started. It will take several turns for the trace to complete, in which time you can use a Relocate program to stop the trace, or crash the Trace ICE through normal combat. Once a trace completes, all ICE in the system will automatically know that you are hostile. In addition, your defense and stealth ratings will be lowered.", Vector2.Zero, Color.Black);
             GameData.TutorialSteps[ICE] = 3;
             Player.WriteAdjust();
@@ -115,7 +115,7 @@ namespace CyberDeck
 
         private static void ICETut4()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "", Color.Black, Color.LightBlue, 3, TM, ICETut5, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ICETut5, null);
             MB.AddMessage("Black Ice, Continued\n\nNormal Trace ICE will stop attacking once your entry point into the system has been traced. Some types of Trace ICE, however, will attempt a second trace to determine your entry point into the matrix, which in effect reveals your real-world location. When it finds this, it will attack your defenseless deck. What happens as a result of this attack depends on the type of ICE. Trace & Dump ICE will immediately dump you from the system. Trace & Fry will dump you from the system, and then attempt to cause a power surge in your cyberdeck to damage one of your chips. Any time an extended trace completes, there is a chance that the corporation will send law enforcement officials to arrest you. The moral of this story is, don't get traced.", Vector2.Zero, Color.Black);
             GameData.TutorialSteps[ICE] = 4;
             Player.WriteAdjust();
@@ -123,7 +123,7 @@ namespace CyberDeck
 
         private static void ICETut5()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 60, 1200, 650), "", Color.Black, Color.LightBlue, 1, TM, ICETut6, null);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(40, 60, 1200, 650), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, TM, ICETut6, null);
             MB.AddMessage("ICE Behavior\n\nNormally, White ICE does its job guarding the system and looking for intruders, while Black ICE is dormant. Probe ICE will wander the system querying anyone it finds, while other white ICE only query those who attempt to access or bypass them. When an ICE queries you, it is asking for your passcode, which says that you are a legitimate user who has permission to be in the system. Since you don't really have one, you can use a Deceive program to attempt to fool the ICE. If the deceive fails, or if you don't answer the query, the ICE will set a yellow alert and attempt to query you again. If the system is already in yellow alert and you fail to answer a query, the ICE will set a red alert and mark you as hostile. Under a yellow or red alert, all White ICE get a bonus to their ability to detect intruders. This is because the system is devoting more processing power to the ICE to increase the effectiveness of their detection algorithms. All ICE will also attempt to set a red alert if attacked.", Vector2.Zero, Color.Black);
             // The second paragraph is placed below the first, using the message box's running y
             // position.
@@ -183,7 +183,7 @@ namespace CyberDeck
         {
             // The first box uses the constructor overload that takes the intro text as its body.
             ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 650), "Deckers run various types of programs on their deck to accomplish their contracts. There are a variety of classes of programs. Each program also has a rating which will also affect the load on the deck. Improving the CPU will allow the decker to load more programs."
-                , Color.Black, Color.LightBlue, 3, TM, ProgramsTut2);
+                , Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut2);
             int y = MB.GetNextY();
             MB.AddMessage("\nThe program icons, which will each be covered in their own step, are as follows:", new Vector2(0, y), Color.Black);
 
@@ -289,7 +289,7 @@ namespace CyberDeck
 
         private static void ProgramsTut2()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut3);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut3);
             int x = 0;
             int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 16, new Vector2(x, y));
@@ -327,7 +327,7 @@ namespace CyberDeck
 
         private static void ProgramsTut3()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut4);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut4);
             int x = 0;
             int y = 0;
             //Boosts
@@ -358,7 +358,7 @@ namespace CyberDeck
 
         private static void ProgramsTut4()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut5);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut5);
             int x = 0;
             int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 6, new Vector2(x, y));
@@ -381,7 +381,7 @@ namespace CyberDeck
 
         private static void ProgramsTut5()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut6);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut6);
             int x = 0;
             int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 19, new Vector2(x, y));
@@ -405,7 +405,7 @@ namespace CyberDeck
 
         private static void ProgramsTut6()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut7);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut7);
             int x = 0;
             int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 11, new Vector2(x, y));
@@ -429,7 +429,7 @@ namespace CyberDeck
 
         private static void ProgramsTut7()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightBlue, 3, TM, ProgramsTut8);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 60, 1000, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, ProgramsTut8);
             int x = 0;
             int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 17, new Vector2(x, y));
@@ -453,7 +453,7 @@ namespace CyberDeck
 
         private static void ProgramsTut8()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 10, 1000, 700), "", Color.Black, Color.LightBlue, 1, TM, ProgramsTut9);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(140, 10, 1000, 700), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, TM, ProgramsTut9);
             int x = 0; int y = 0;
             MB.AddIndexedImage(GameGlobals.SoftwareImages, 3, new Vector2(x, y));
             MB.AddMessage("Slow", new Vector2(x + 40, y), Color.Black);
@@ -527,7 +527,7 @@ namespace CyberDeck
 
         private static void HomeTut1()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "The Home View, which is the main menu during the game contains buttons for carrying out important activities, including character development.", Color.Black, Color.LightBlue, 3, TM, HomeTut2);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "The Home View, which is the main menu during the game contains buttons for carrying out important activities, including character development.", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut2);
             int y = MB.GetNextY();
             MB.AddMessage("\nThe buttons, which will each be covered in their own step, are as follows:", new Vector2(0, y), Color.Black);
             y = MB.GetNextY();
@@ -561,7 +561,7 @@ namespace CyberDeck
 
         private static void HomeTut2()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut3);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut3);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 18, new Vector2(0, 0));
             MB.AddMessage("Character Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("This screen allows you to develop the character by allocating earned skill points. You do this by selecting the desired skill and pressing the A button. Each level of skill costs the same as the current level. So, to go from level 3 to level 4 would cost 3 points.\n\nYou also use this screen to increase your lifestyle. You would want to do this in order to allow yourself access to better contracts, plus there is a limit to your reputation level based on your lifestyle.",
@@ -572,7 +572,7 @@ namespace CyberDeck
 
         private static void HomeTut3()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut4);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut4);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 28, Vector2.Zero);
             MB.AddMessage("View Deck Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("This screen allows you to modify the settings of your deck. You can set programs to be loaded by default as well as setting programs to be the default Attack, Hide, Scan, programs. There is no need to enter this screen after purchasing new chips or hardware, though, as they are automatically installed. The View Deck Screen only allows you to manage programs. If, however, you would like to see what hardware is currently installed in your deck, then this is the place to go.",
@@ -583,7 +583,7 @@ namespace CyberDeck
 
         private static void HomeTut4()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut5);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut5);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 20, Vector2.Zero);
             MB.AddMessage("View Contract Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("This screen is integral to a decker. Any currently offered contracts are found here along with details like a description, deadline, difficulty, and amount of pay. New contracts will become available at the end of each week. If there are no contracts available, spend some time resting or creating a project.\n\nYou will not be able to enter this screen if you have already accepted a contract. Read the details of the contract carefully as a failed contract will damage your reputation.",
@@ -594,7 +594,7 @@ namespace CyberDeck
 
         private static void HomeTut5()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut6);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut6);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 83, Vector2.Zero);
             MB.AddMessage("View Shop Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("The Shop Screen allows you to purchase new programs, chips, and hardware. At the start of your career you will start with some of each of these items, but they will only last you for so long before the ICE becomes too difficult for them to handle.\n\nIf the items that you need are not available in the shop, you can special order them, but you will pay extra. You can also wait for new items to arrive at the end of the week.",
@@ -605,7 +605,7 @@ namespace CyberDeck
 
         private static void HomeTut6()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut7);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut7);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 85, Vector2.Zero);
             MB.AddMessage("Project Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("The Project Screen allows you to develop source code for both programs and chips. This is a cheaper alternative to ordering from the shop, but it also takes time. You can only create a program with a rating less than or equal to your programming skill.\n\nAs far as chips are concerned, you can develop all of the source code that you want, but you must have a Chip Burner to create the chip.  Chips are limited by your Chip Design skill.\n\nThe Project Screen will list the details of your current project, your currently burning chip, and all of the source code you have available.",
@@ -616,7 +616,7 @@ namespace CyberDeck
 
         private static void HomeTut7()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 3, TM, HomeTut8);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OKCANCEL, TM, HomeTut8);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 86, Vector2.Zero);
             MB.AddMessage("Rest and Recuperate Screen", new Vector2(40, 0), Color.Black);
             MB.AddMessage("Occasionally, a decker takes damage on a matrix run. In order to restore health, the decker must spend some time resting. You can either do this at home or in the hospital. Home is less effective, but the hospital costs more. The cost is listed on the Rest and Recuperate Screen.",
@@ -627,7 +627,7 @@ namespace CyberDeck
   
         private static void HomeTut8()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, 1, TM, HomeTut9);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(240, 60, 800, 600), "", Color.Black, Color.LightBlue, ClassMessageBox.MB_OK, TM, HomeTut9);
             MB.AddIndexedImage(GameGlobals.ButtonImages, 84, Vector2.Zero);
             MB.AddMessage("Enter the Matrix", new Vector2(40, 0), Color.Black);
             MB.AddMessage("This button does exactly what it says. It allows the decker to use the deck to connect to the matrix this will place you in the system of the current contract. You must have a contract selected to enter the matrix.",
@@ -797,7 +797,7 @@ namespace CyberDeck
 
         private static void MatrixTut1()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 110, 465, 500), "", Color.Black, Color.DarkGreen, 1, CMV, MatrixTut2);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 110, 465, 500), "", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, MatrixTut2);
             MB.AddIndexedImage(GameGlobals.CharImages, GameGlobals.Character.Image, Vector2.Zero);
             MB.AddMessage("This icon represents your avatar in the matrix.", new Vector2(35, 0), Color.Black);
             MB.AddMessage("Each system that you infiltrate in the matrix is built up of individual nodes.  These nodes are interconnected and each has a specific purpose and a unique look.  The one that you are currently in is a portal node and is the portal out node for this system.  Unless you have a backdoor into a system, you will always start in the Portal Out node. You can tell the node type by looking at the name bar or the graphic.  Note that the name of this node is PO-00006 and locate the name bar for future reference."
@@ -810,7 +810,7 @@ namespace CyberDeck
         {
             // This box has no continuation callback. Progress is driven by WaitForNode1 through
             // CheckStep instead.
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 60, 450, 600), "", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 60, 450, 600), "", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             MB.AddMessage("The view of each node will also indicate to you which directions are open to visit.  You will notice in this node that there is a blue bar on the left hand side of the node view.  This indicates that there is an exit to the left.  There are two ways to move between nodes.  One is to use the buttons to the right and slightly below the node view by selecting the arrow buttons. However, a shortcut is also provided by pressing the D-Pad in the appropriate direction.",
                 Vector2.Zero, Color.Black);
             MB.AddMessage("At this time, I will release control to you to explore this system.  Disconnecting from the matrix will end the tutorial.  The tutorial will resume once you find the node labeled IO-00002", new Vector2(0, MB.GetNextY() + 10), Color.Black);
@@ -836,7 +836,7 @@ namespace CyberDeck
         private static void MatrixTut3()
         {
             // Dismissing the box adds the demo programs and shows step 4.
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 110, 450, 500), "", Color.Black, Color.DarkGreen, 1, CMV, SetupMatrixTut2);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 110, 450, 500), "", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, SetupMatrixTut2);
             MB.AddMessage("Great! You have demonstrated that you can move around the matrix and find particular nodes. A valuable skill indeed.", Vector2.Zero, Color.Black);
             MB.AddMessage("Now, let's talk a little bit about the list of software for your deck.  Dismiss this screen, and I will add some programs for you.", new Vector2(0, MB.GetNextY() + 10), Color.Black);
             GameData.TutorialSteps[MatrixView] = 3;
@@ -889,7 +889,7 @@ namespace CyberDeck
         /// </summary>
         public static void MatrixTut4()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 10, 450, 700), "", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(800, 10, 450, 700), "", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             MB.AddMessage("Your software list now contains three programs. You have an attack program, a scan program, and a hide program.", new Vector2(0, MB.GetNextY()), Color.Black);
             MB.AddMessage("At the bottom of the list are the buttons to control program use.  Here is what they do:", new Vector2(0, MB.GetNextY() + 10), Color.Black);
 
@@ -928,7 +928,7 @@ namespace CyberDeck
 
         public static void MatrixTut5()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(200, 60, 600, 600), "", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(200, 60, 600, 600), "", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             MB.AddMessage("For this next part, you must understand how to use the matrix buttons, located to the right and below the node view.  These buttons do various tasks, often depending on the node that you are in.  Several buttons are always present, such as View Character, View Deck, View Contract, Disconnect from the Matrix, and Options. These are all located toward the bottom of the buttons.", Vector2.Zero, Color.Black);
             MB.AddMessage("Toward the top, there are also four direction buttons, which do the same as the D-Pad directions if you use them.  In the middle of those is the Sleep button that will wait a turn. You move the selector on these buttons with RS and select a button by pressing A.", new Vector2(0, MB.GetNextY()), Color.Black);
             MB.AddMessage("You will notice on the right side that there are three progress bars currently active.  The bottom one is for measuring the progress of transferring programs and files to and from the deck.  It is full now because you are loading a program. Please use the wait button (more than once) until the program completes loading.", new Vector2(0, MB.GetNextY()), Color.Black);
@@ -953,7 +953,7 @@ namespace CyberDeck
 
         public static void MatrixTut6()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(355, 60, 600, 600), "This concludes the portion about using programs. Keep in mind that there are several other types of programs and a tutorial that explains programs can be accessed through the menu.", Color.Black, Color.DarkGreen, 1, CMV, MatrixTut7);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(355, 60, 600, 600), "This concludes the portion about using programs. Keep in mind that there are several other types of programs and a tutorial that explains programs can be accessed through the menu.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, MatrixTut7);
             MB.AddMessage("We will talk specifically about a couple of programs in a moment, but for now, let's forget about them.\n\nWhen you dismiss this box, I will move you back to the start node to continue the tutorial.", new Vector2(0, MB.GetNextY()), Color.Black);
             GameData.TutorialSteps[MatrixView] = 6;
             Player.WriteAdjust();
@@ -967,7 +967,7 @@ namespace CyberDeck
         {
             GameGlobals.Character.CurrentNode = GameGlobals.Character.System.NodeList[6];
             CMV.DoEnterNode(GameGlobals.Character.CurrentNode, -1);
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(440, 160, 400, 400), "Up to this point, you have been in the system alone. That is not realistic and not very secure for the corporation. I will now add some ICE to this node.", Color.Black, Color.DarkGreen, 1, CMV, SetupStep8a);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(440, 160, 400, 400), "Up to this point, you have been in the system alone. That is not realistic and not very secure for the corporation. I will now add some ICE to this node.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, SetupStep8a);
             GameData.TutorialSteps[MatrixView] = 7;
             Player.WriteAdjust();
         }
@@ -1009,21 +1009,21 @@ namespace CyberDeck
 
         public static void MatrixTut8()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "I have added two ICE programs to the node.  One is a gateway, and the other is an attack program. Don't worry, though, the attack program will ignore you unless you trigger an alarm by doing something like attacking it or the gateway. These two ICE represent the two types of ICE found in a system. There are White ICE, such as the gateway, which are always active and intended to prevent or detect intrusions.  Black ICE, such as the Attack program in this node, are activated only after the White ICE trigger a red alert. Please note that a yellow alert does not activate the Black ICE.  Only Black ICE and certain higer level White ICE can harm the decker.", Color.Black, Color.DarkGreen, 1, CMV, MatrixTut9);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "I have added two ICE programs to the node.  One is a gateway, and the other is an attack program. Don't worry, though, the attack program will ignore you unless you trigger an alarm by doing something like attacking it or the gateway. These two ICE represent the two types of ICE found in a system. There are White ICE, such as the gateway, which are always active and intended to prevent or detect intrusions.  Black ICE, such as the Attack program in this node, are activated only after the White ICE trigger a red alert. Please note that a yellow alert does not activate the Black ICE.  Only Black ICE and certain higer level White ICE can harm the decker.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, MatrixTut9);
             GameData.TutorialSteps[MatrixView] = 8;
             Player.WriteAdjust();
         }
 
         public static void MatrixTut9()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "This is the time to point out the information below the node view. You have already used the bar on the left just below the view. This bar tells you the name of the node that you are currently in. The bar below that displays icons for any programs that are currently affecting the node.  Below that is the System Alert bar which will change colors as the system alert level changes. The two top bars on the right do the same as those on the left, but for ICE instead of nodes.  The bottom bar on the right indicates the health of the currently targeted ICE. The box in the middle depicts which ICE is targetted and the background will indicate the ICE's alert level.", Color.Black, Color.DarkGreen, 1, CMV, MatrixTut10);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "This is the time to point out the information below the node view. You have already used the bar on the left just below the view. This bar tells you the name of the node that you are currently in. The bar below that displays icons for any programs that are currently affecting the node.  Below that is the System Alert bar which will change colors as the system alert level changes. The two top bars on the right do the same as those on the left, but for ICE instead of nodes.  The bottom bar on the right indicates the health of the currently targeted ICE. The box in the middle depicts which ICE is targetted and the background will indicate the ICE's alert level.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, MatrixTut10);
             GameData.TutorialSteps[MatrixView] = 9;
             Player.WriteAdjust();
         }
 
         public static void MatrixTut10()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "I'm going to try to move you out of this node...\n\nOh wait! I guess that the Gateway ICE noticed you. There are two ways to bypass ICE. One is to run a PassGen program, but you do not have one. The other is to run a Hide program, which will give you a chance to automatically go unnoticed by any ICE in the node. This is a passive program that runs in the background, but it must first be activated. You happen to have a \"Cloak\" program that is of the Hide class.\n\nPlease run that program now.", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "I'm going to try to move you out of this node...\n\nOh wait! I guess that the Gateway ICE noticed you. There are two ways to bypass ICE. One is to run a PassGen program, but you do not have one. The other is to run a Hide program, which will give you a chance to automatically go unnoticed by any ICE in the node. This is a passive program that runs in the background, but it must first be activated. You happen to have a \"Cloak\" program that is of the Hide class.\n\nPlease run that program now.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             // The move is started at once, so the gateway notices the player as the message
             // describes. The player then has to run the hide program, which WaitForProgram2
             // detects.
@@ -1046,7 +1046,7 @@ namespace CyberDeck
 
         public static void MatrixTut11()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Great! Keep in mind that you can set this type of program to run by default in the Deck screen accessible in the Home menu.", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Great! Keep in mind that you can set this type of program to run by default in the Deck screen accessible in the Home menu.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             MB.AddMessage("\nNow, move to the node to the west (left). As you do, notice how easily you bypass the ICE.", new Vector2(0, MB.GetNextY()), Color.Black);
             CheckStep = Setup12;
             GameData.TutorialSteps[MatrixView] = 11;
@@ -1079,7 +1079,7 @@ namespace CyberDeck
 
         public static void MatrixTut12()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Great! Just a couple more things to show you before you venture off on your own.", Color.Black, Color.DarkGreen, 1, CMV, Setup13);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Great! Just a couple more things to show you before you venture off on your own.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, Setup13);
             MB.AddMessage("\nUp to now, you have seen stationary ICE. Some ICE roam through the system, looking for you. In particular, probes. I am now going to remove all of your programs and add a probe to this node. I will also give you a PassGen program -- you're going to need it!", new Vector2(0, MB.GetNextY()), Color.Black);
             GameData.TutorialSteps[MatrixView] = 12;
             Player.WriteAdjust();
@@ -1122,7 +1122,7 @@ namespace CyberDeck
 
         public static void MatrixTut13()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "The ICE that is in this node is a probe. Probes query you and you must respond or else they will know that you are hostile. You respond by targetting them and running a Deceive (PassGen) program. This is currently the only program that you can run. Optionally, if you have a Deceive program set as a default (in the Deck screen from the Home menu), then you can use the upper right matrix button to run the program.\n\nThe ICE has queried you (there was a sound), and you must respond.", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "The ICE that is in this node is a probe. Probes query you and you must respond or else they will know that you are hostile. You respond by targetting them and running a Deceive (PassGen) program. This is currently the only program that you can run. Optionally, if you have a Deceive program set as a default (in the Deck screen from the Home menu), then you can use the upper right matrix button to run the program.\n\nThe ICE has queried you (there was a sound), and you must respond.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             // The query is raised immediately. Check14 then waits for the ICE to be bypassed by
             // the player's Deceive.
             TargetICE.DoQuery(CMV);
@@ -1151,7 +1151,7 @@ namespace CyberDeck
             GameGlobals.Character.CurrentICEList.Clear();
             GameGlobals.Character.Software.Clear();
             CMV.SoftwareView.Clear();
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Dealing with files found in Datastore nodes on the matrix are the lifeblood of a decker. While there are many contracts that deal with stealing, editing, or erasing files, the intelligent and industrious decker will also steal any file they can find during any run. These files are often very valuable to the right people. To reach the nearest datastore, please go one node down. I will see you there.", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 350, 700), "Dealing with files found in Datastore nodes on the matrix are the lifeblood of a decker. While there are many contracts that deal with stealing, editing, or erasing files, the intelligent and industrious decker will also steal any file they can find during any run. These files are often very valuable to the right people. To reach the nearest datastore, please go one node down. I will see you there.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             CheckStep = Check15;
             GameData.TutorialSteps[MatrixView] = 14;
             Player.WriteAdjust();
@@ -1184,7 +1184,7 @@ namespace CyberDeck
                 F.Generate(GameGlobals.Character.CurrentNode);
                 GameGlobals.Character.CurrentNode.FileList.Add(F);
             }
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 250, 700), "To determine the type of files in a node, you use a scan program. Please run the scan program that has been added to get a list of files. You will need to wait until the program has finished the list.", Color.Black, Color.DarkGreen, 1, CMV);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 250, 700), "To determine the type of files in a node, you use a scan program. Please run the scan program that has been added to get a list of files. You will need to wait until the program has finished the list.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV);
             // Must be cleared before Check16 is installed, because Check16 uses null to mean that
             // no scan has been seen yet.
             TargetProgram = null;
@@ -1221,7 +1221,7 @@ namespace CyberDeck
 
         public static void MatrixTut17()
         {
-            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 250, 700), "Congratulations, you now know how to find files, so you are ready to enter the matrix on your own.\n\nPlease enjoy the game and feel free to rerun this tutorial if you need to.", Color.Black, Color.DarkGreen, 1, CMV, CloseMatrixTut);
+            ClassMessageBox MB = new ClassMessageBox(new Rectangle(10, 10, 250, 700), "Congratulations, you now know how to find files, so you are ready to enter the matrix on your own.\n\nPlease enjoy the game and feel free to rerun this tutorial if you need to.", Color.Black, Color.DarkGreen, ClassMessageBox.MB_OK, CMV, CloseMatrixTut);
             // Step 16 is never stored. Finishing records 17, and the resume switch sends 17 back
             // to step 1.
             GameData.TutorialSteps[MatrixView] = 17;

@@ -292,7 +292,7 @@ namespace CyberDeck
         public static void DeckerMessageBox(string Message, Screen Parent)
         {
             ClassMessageBox MessageScreen = new ClassMessageBox(new Rectangle(200, 200, 300, 300), Message,
-                Color.Yellow, Color.Brown, 1, Parent, null, null);
+                Color.Yellow, Color.Brown, ClassMessageBox.MB_OK, Parent, null, null);
 
             ScreenManager.AddScreen(MessageScreen);
         }
