@@ -140,7 +140,7 @@ namespace CyberDeck {
                 }
                 return;
             }
-            StringBuilder MyString = new StringBuilder(50);
+            StringBuilder LineText = new StringBuilder(50);
             string[] MsgWords = Msg.Split(new char[] { ' ' });
             // The first word is measured before the loop; after each line, LineLen takes the width
             // of the word that did not fit, which starts the next line.
@@ -149,21 +149,21 @@ namespace CyberDeck {
             int WordLen = 0;
             int SpaceLen = (int)GameGlobals.fnt.MeasureString(" ").X;
             while (I < MsgWords.Length) {
-                MyString.Append(MsgWords[I++]);
+                LineText.Append(MsgWords[I++]);
                 if (I < MsgWords.Length)
                     WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
                 // Strict less-than, so a line never reaches LineWidth exactly. A single word wider
                 // than the box still gets a line of its own.
                 while ((I < MsgWords.Length) && ((LineLen + SpaceLen + WordLen) < LineWidth)) {
-                    MyString.Append(" ");
-                    MyString.Append(MsgWords[I++]);
+                    LineText.Append(" ");
+                    LineText.Append(MsgWords[I++]);
                     LineLen += SpaceLen + WordLen;
                     if (I < MsgWords.Length)
                         WordLen = (int)GameGlobals.fnt.MeasureString(MsgWords[I]).X;
                 }
-                AddString(MyString.ToString(), LocalPos, Clr);
+                AddString(LineText.ToString(), LocalPos, Clr);
                 LocalPos.Y += LineHeight;
-                MyString.Length = 0;
+                LineText.Length = 0;
                 LineLen = WordLen;
             }
         }
